@@ -1,0 +1,16 @@
+namespace ChartDirector
+{
+    /*
+     * A LineLayer used for scatter points.
+     */
+    public class ScatterLayer : LineLayer
+    {
+
+        /*
+         * Create a ScatterLayer object.
+         */
+        public ScatterLayer()
+        {
+        }
+    }
+}
