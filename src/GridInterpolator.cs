@@ -11,6 +11,19 @@ namespace ChartDirector
         public GridInterpolator() {}
 
         /// <summary>
+        /// Fills the output by SplineInterpolate when smooth, else by LinearInterpolate; returns
+        /// the output.
+        /// </summary>
+        internal double[] a(int[] xCoords, int[] yCoords, double[] values, double[] output, int outputWidth, int step, bool smooth)
+        {
+            if (smooth)
+                SplineInterpolate(xCoords, yCoords, values, output, outputWidth, step);
+            else
+                LinearInterpolate(xCoords, yCoords, values, output, outputWidth, step);
+            return output;
+        }
+
+        /// <summary>
         /// Reorders in place so x ends up ascending and y descending; the caller's xCoords, yCoords
         /// and values arrays are changed.
         /// </summary>

@@ -2287,7 +2287,7 @@ namespace ChartDirector
 						m_wData = grid.a(ws, (double[]) output.Clone(), xSamples, resolution, m_smoothColor);
 					grid.a(zs, output, xSamples, resolution, m_smoothGeometry);
 				} else{
-					GridRasterizer rasterizer = new GridRasterizer();
+					GridInterpolator rasterizer = new GridInterpolator();
 					if (hasWData)
 						m_wData = rasterizer.a((int[]) xPos.Clone(), (int[]) yPos.Clone(), m_wData, (double[]) output.Clone(), xSamples, resolution, m_smoothColor);
 					rasterizer.a(xPos, yPos, m_zData, output, xSamples, resolution, m_smoothGeometry);

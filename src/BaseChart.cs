@@ -1,0 +1,184 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using ChartDirector.Internal;
+
+namespace ChartDirector
+{
+    /// <summary>
+    /// The base of all charts: the chart's size, background and border, its drawing surface, and
+    /// the steps that turn it into an image (layout once, then paint).
+    /// </summary>
+    public abstract class BaseChart
+    {
+        // The chart surface and the chart size.
+        internal DrawArea kz;
+        internal int kx;
+        internal int ky;
+
+        // Formats the numbers in hot spot templates.
+        internal NumberFormatter d = new NumberFormatter();
+
+        // The plot area edges in chart pixels, set by the chart type.
+        internal int m_plotLeft;
+        internal int m_plotTop;
+        internal int m_plotRight;
+        internal int m_plotBottom;
+
+        private int m_bgColor;
+        private int m_edgeColor;
+        private int m_raisedEffect;
+        private bool m_laidOut;
+
+        internal BaseChart(int width, int height, int bgColor, int edgeColor, int raisedEffect)
+        {
+            kx = width;
+            ky = height;
+            m_bgColor = bgColor;
+            m_edgeColor = edgeColor;
+            m_raisedEffect = raisedEffect;
+            kz = new DrawArea();
+            kz.setSize(width, height);
+            m_plotRight = width;
+            m_plotBottom = height;
+        }
+
+        /// <summary>
+        /// Lays out the chart, so that the axes know their scales. Runs once; later calls do
+        /// nothing.
+        /// </summary>
+        public void layout()
+        {
+            if (m_laidOut)
+                return;
+            m_laidOut = true;
+            onLayoutContents();
+        }
+
+        /// <summary>
+        /// Sets output options, with the syntax of DrawArea.setOutputOptions; "+dpi=N" sets the
+        /// resolution of makeImage and "-dpi" removes it.
+        /// </summary>
+        public void setOutputOptions(string options)
+        {
+            kz.setOutputOptions(options);
+        }
+
+        /// <summary>
+        /// Draws the chart if needed and returns a new image of it, with the dynamic layer.
+        /// </summary>
+        public Image makeImage()
+        {
+            return makeChart3().outImage();
+        }
+
+        /// <summary>
+        /// Draws the chart if needed and returns its drawing surface, with the dynamic layer.
+        /// </summary>
+        public DrawArea makeChart3()
+        {
+            layout();
+            if (!kz.m_painted)
+            {
+                kz.clear();
+                kz.rect(0, 0, kx - 1, ky - 1, m_edgeColor, m_bgColor, m_raisedEffect);
+                onPaintContents(0);
+                kz.m_painted = true;
+            }
+            return kz;
+        }
+
+        public DrawArea getDrawArea()
+        {
+            return kz;
+        }
+
+        public int getWidth()
+        {
+            return kx;
+        }
+
+        public int getHeight()
+        {
+            return ky;
+        }
+
+        /// <summary>
+        /// A chart property: the plot area bottom (514), left (516), right (518) or top (520) in
+        /// pixels. The chart is laid out first.
+        /// </summary>
+        internal double getProperty(int id)
+        {
+            layout();
+            switch (id)
+            {
+                case 514:
+                    return m_plotBottom;
+                case 516:
+                    return m_plotLeft;
+                case 518:
+                    return m_plotRight;
+                case 520:
+                    return m_plotTop;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Clears the dynamic layer, creating it if needed, and returns it. The layer lies over
+        /// the chart in every image made afterwards.
+        /// </summary>
+        public DrawArea initDynamicLayer()
+        {
+            DrawArea layer = kz.m_overlay;
+            if (layer == null)
+            {
+                layer = new DrawArea();
+                layer.setSize(kx, ky);
+                kz.m_overlay = layer;
+            }
+            else
+                layer.clear();
+            return layer;
+        }
+
+        public void removeDynamicLayer()
+        {
+            kz.m_overlay = null;
+        }
+
+        /// <summary>
+        /// The HTML image map of the chart's hot spots.
+        /// </summary>
+        /// <param name="url">The URL of the hot spots.</param>
+        /// <param name="queryFormat">The query added to the URL, with {field} parts.</param>
+        /// <param name="extraAttr">Extra attributes of each area tag, such as a title.</param>
+        public string getHTMLImageMap(string url, string queryFormat, string extraAttr)
+        {
+            layout();
+            return onGetHTMLImageMap(url, queryFormat, extraAttr, 0, 0);
+        }
+
+        internal virtual void onLayoutContents()
+        {
+        }
+
+        internal virtual void onPaintContents(int origin)
+        {
+        }
+
+        internal virtual string onGetHTMLImageMap(string url, string queryFormat, string extraAttr, int offsetX, int offsetY)
+        {
+            return "";
+        }
+
+        /// <summary>
+        /// Fills the attributes of a dynamic hot spot for the mouse position. Returns a value
+        /// above 0 when it filled them; the base has no dynamic hot spots.
+        /// </summary>
+        internal virtual int getDynaMap(int id, Hashtable attributes, double x, double y)
+        {
+            return -1;
+        }
+    }
+}
