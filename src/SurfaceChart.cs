@@ -2237,6 +2237,8 @@ namespace ChartDirector
 						xs[validCount] = (int) ChartMath.g(xScale * (xAxis().g(m_xData[i]) - xOrigin));
 						ys[validCount] = (int) ChartMath.g(yScale * (yAxis().g(m_yData[i]) - yOrigin));
 						zs[validCount] = m_zData[i];
+						if (hasWData)
+							m_wData[validCount] = m_wData[i];
 						validCount++;
 					}
 
