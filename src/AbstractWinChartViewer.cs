@@ -841,7 +841,7 @@ namespace ChartDirector
         //
 
         string m_imageMap;
-        ChartDirector.Internal.by m_imageMapHandler;
+        ChartClickHandler m_imageMapHandler;
 
         /// <summary>
         /// Get or sets the image map string of the previously drawn chart.
@@ -857,7 +857,7 @@ namespace ChartDirector
                     return;
                 }
 
-                m_imageMapHandler = new ChartDirector.Internal.by(m_imageMap);
+                m_imageMapHandler = new ChartClickHandler(m_imageMap);
             }
         }
 

@@ -159,6 +159,37 @@ namespace ChartDirector
             return onGetHTMLImageMap(url, queryFormat, extraAttr, 0, 0);
         }
 
+        /// <summary>
+        /// The chart as a WebImage for the web controls, encoded as Chart.PNG, GIF, JPG or BMP.
+        /// </summary>
+        public WebImage makeWebImage(int format)
+        {
+            System.Drawing.Imaging.ImageFormat[] formats = { System.Drawing.Imaging.ImageFormat.Png,
+                System.Drawing.Imaging.ImageFormat.Gif, System.Drawing.Imaging.ImageFormat.Jpeg,
+                System.Drawing.Imaging.ImageFormat.Bmp };
+            WebImage ret = new WebImage();
+            using (Image img = makeImage())
+            using (System.IO.MemoryStream s = new System.IO.MemoryStream())
+            {
+                img.Save(s, formats[((format >= 0) && (format < formats.Length)) ? format : 0]);
+                ret.image = s.ToArray();
+                ret.width = img.Width;
+                ret.height = img.Height;
+            }
+            ret.decodeImageMap(getChartMetrics());
+            return ret;
+        }
+
+        /// <summary>
+        /// The chart size and plot area margins, as text that WebImage.decodeImageMap reads.
+        /// </summary>
+        public string getChartMetrics()
+        {
+            layout();
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "w={0};h={1};l={2};t={3};r={4};b={5}",
+                kx, ky, m_plotLeft, m_plotTop, kx - m_plotRight, ky - m_plotBottom);
+        }
+
         internal virtual void onLayoutContents()
         {
         }

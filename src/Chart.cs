@@ -14,6 +14,14 @@ namespace ChartDirector
         public const int Transparent = unchecked((int)0xFF000000);
 
         /// <summary>
+        /// Image formats of BaseChart.makeWebImage.
+        /// </summary>
+        public const int PNG = 0;
+        public const int GIF = 1;
+        public const int JPG = 2;
+        public const int BMP = 3;
+
+        /// <summary>
         /// Border effects from flatBorder start here; smaller positive effects are raised and
         /// negative ones sunken.
         /// </summary>

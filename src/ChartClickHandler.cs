@@ -2,6 +2,7 @@ namespace ChartDirector
 {
 using System;
 using System.Collections;
+using System.Text.RegularExpressions;
 
 //
 // Support for handling click events in image maps
@@ -68,6 +69,26 @@ internal class ChartClickHandler
         return null;
     }
 
+    //
+    // Get the attribute collection of the first area at a given coordinate when fromStart is true,
+    // or of the next area after the one last returned by this method when fromStart is false.
+    // Returns null when there is no (further) area at the coordinate. Areas are tested in map
+    // order, so the lastHit shortcut of getHotSpot plays no part here.
+    //
+    internal Hashtable a(int x, int y, bool fromStart)
+    {
+        for (int i = fromStart ? 0 : nextArea; i < coors.Length; ++i)
+            if ((coors[i] != null) && inShape(coors[i], x, y))
+            {
+                nextArea = i + 1;
+                if (avlists[i] == null)
+                    avlists[i] = toCollection(lines[i]);
+                return avlists[i];
+            }
+        nextArea = coors.Length;
+        return null;
+    }
+
     // check if a (x,y)  point is inside a shape
     private bool inShape(int[] xy, int x, int y)
     {
@@ -130,6 +151,13 @@ internal class ChartClickHandler
         Hashtable avlist = URLtoHashtable(getAttr(s, "href"));
         avlist["coords"] = getAttr(s, "coords");
         avlist["title"] = unEscapeHTML(getAttr(s, "title"));
+        // Every other attribute of the area (such as dynamic or id) is kept too, as text.
+        foreach (Match m in Regex.Matches(s, "([A-Za-z_:][-A-Za-z0-9_:.]*)\\s*=\\s*(?:\"([^\"]*)\"|'([^']*)'|([^\\s\"'>]+))"))
+        {
+            string name = m.Groups[1].Value.ToLower();
+            if ((name != "href") && (name != "coords") && (name != "title") && !avlist.ContainsKey(name))
+                avlist[name] = unEscapeHTML(m.Groups[2].Value + m.Groups[3].Value + m.Groups[4].Value);
+        }
         return avlist;
     }
 
@@ -214,6 +242,7 @@ internal class ChartClickHandler
     private Hashtable[] avlists;
     private int[][] coors;
     private int lastHit;
+    private int nextArea;
 }
 
 }

@@ -423,10 +423,14 @@ namespace ChartDirector
         /// </summary>
         public Image outImage()
         {
-            m_graphics.Flush();
             double dpi = ChartMath.f(ChartMath.a<string, string>(m_options, "dpi", "96"));
-            if (dpi <= 0)
-                dpi = 96;
+            return render((dpi <= 0) ? 96 : dpi);
+        }
+
+        // A new bitmap of the surface, with the dynamic layer, at the dpi.
+        private Bitmap render(double dpi)
+        {
+            m_graphics.Flush();
             int w = Math.Max(1, (int)Math.Round(m_width * dpi / 96));
             int h = Math.Max(1, (int)Math.Round(m_height * dpi / 96));
             Bitmap ret = new Bitmap(w, h, PixelFormat.Format32bppArgb);
@@ -449,6 +453,33 @@ namespace ChartDirector
         }
 
         /// <summary>
+        /// A WPF bitmap of the surface, with the dynamic layer, at the given dpi. The reuse bitmap
+        /// is written and returned when its size and dpi fit.
+        /// </summary>
+        public System.Windows.Media.Imaging.WriteableBitmap outWriteableBitmap(System.Windows.Media.Imaging.WriteableBitmap reuse, double dpi)
+        {
+            using (Bitmap img = render(dpi))
+            {
+                BitmapData data = img.LockBits(new Rectangle(0, 0, img.Width, img.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppPArgb);
+                try
+                {
+                    System.Windows.Media.Imaging.WriteableBitmap ret = reuse;
+                    if ((ret == null) || (ret.PixelWidth != img.Width) || (ret.PixelHeight != img.Height) ||
+                        (Math.Abs(ret.DpiX - dpi) > 0.01) || (Math.Abs(ret.DpiY - dpi) > 0.01))
+                        ret = new System.Windows.Media.Imaging.WriteableBitmap(img.Width, img.Height, dpi, dpi,
+                            System.Windows.Media.PixelFormats.Pbgra32, null);
+                    ret.WritePixels(new System.Windows.Int32Rect(0, 0, img.Width, img.Height), data.Scan0,
+                        data.Stride * img.Height, data.Stride);
+                    return ret;
+                }
+                finally
+                {
+                    img.UnlockBits(data);
+                }
+            }
+        }
+
+        /// <summary>
         /// The image of outImage() as PNG bytes.
         /// </summary>
         public byte[] outPNG2()
@@ -459,6 +490,132 @@ namespace ChartDirector
                 img.Save(s, ImageFormat.Png);
                 return s.ToArray();
             }
+        }
+
+        /// <summary>
+        /// The pixels as ARGB ints, row by row; with invertAlpha, in the colour form of this
+        /// library (alpha 0xFF is transparent).
+        /// </summary>
+        internal int[] colors(bool invertAlpha)
+        {
+            m_graphics.Flush();
+            int[] ret = new int[m_pixels.Length];
+            for (int i = 0; i < ret.Length; ++i)
+            {
+                int p = m_pixels[i];
+                int alpha = (p >> 24) & 0xff;
+                int c = alpha << 24;
+                if (alpha > 0)
+                    for (int shift = 0; shift < 24; shift += 8)
+                        c |= Math.Min(255, (((p >> shift) & 0xff) * 255 + alpha / 2) / alpha) << shift;
+                ret[i] = invertAlpha ? (c ^ Transparent) : c;
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// A surface holding a copy of the bitmap.
+        /// </summary>
+        internal static DrawArea a(Bitmap b)
+        {
+            DrawArea ret = new DrawArea();
+            ret.setSize(b.Width, b.Height);
+            ret.m_graphics.CompositingMode = CompositingMode.SourceCopy;
+            ret.m_graphics.DrawImage(b, new Rectangle(0, 0, b.Width, b.Height), 0, 0, b.Width, b.Height, GraphicsUnit.Pixel);
+            ret.m_graphics.CompositingMode = CompositingMode.SourceOver;
+            return ret;
+        }
+
+        /// <summary>
+        /// Renders tooltip markup into a new surface sized to it and transparent outside it. Plain
+        /// text and line breaks (a new line or &lt;*br*&gt;) are shown; &lt;*block,...*&gt; sets the box
+        /// (bgColor, edgeColor, margin, roundedCorners) and &lt;*font,...*&gt; the text (color, size).
+        /// Colours are hex RRGGBB or AARRGGBB with the alpha of this library (00 opaque).
+        /// </summary>
+        internal static DrawArea e(string markup)
+        {
+            int bgColor = Transparent, edgeColor = Transparent, textColor = 0x000000, margin = 0, corner = 0;
+            float size = 8;
+            System.Text.StringBuilder text = new System.Text.StringBuilder();
+            int pos = 0;
+            while (pos < markup.Length)
+            {
+                int start = markup.IndexOf("<*", pos);
+                int end = (start < 0) ? -1 : markup.IndexOf("*>", start + 2);
+                if (end < 0)
+                {
+                    text.Append(markup.Substring(pos));
+                    break;
+                }
+                text.Append(markup, pos, start - pos);
+                string[] parts = markup.Substring(start + 2, end - start - 2).Split(',');
+                string tag = parts[0].Trim().ToLowerInvariant();
+                if (tag == "br")
+                    text.Append('\n');
+                for (int i = 1; i < parts.Length; ++i)
+                {
+                    string[] pair = parts[i].Split(new char[] { '=' }, 2);
+                    string name = pair[0].Trim().ToLowerInvariant();
+                    string value = (pair.Length > 1) ? pair[1].Trim() : "";
+                    int number;
+                    bool isHex = int.TryParse(value, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out number);
+                    if ((tag == "block") && (name == "bgcolor") && isHex)
+                        bgColor = number;
+                    else if ((tag == "block") && (name == "edgecolor") && isHex)
+                        edgeColor = number;
+                    else if ((tag == "block") && (name == "margin"))
+                        margin = (int)ChartMath.f(value);
+                    else if ((tag == "block") && (name == "roundedcorners"))
+                        corner = (int)ChartMath.f(value);
+                    else if ((tag == "font") && (name == "color") && isHex)
+                        textColor = number;
+                    else if ((tag == "font") && (name == "size") && (ChartMath.f(value) > 0))
+                        size = (float)ChartMath.f(value);
+                }
+                pos = end + 2;
+            }
+            string content = text.ToString().Replace("\r\n", "\n");
+            using (Font font = new Font(FontFamily.GenericSansSerif, size))
+            {
+                SizeF extent;
+                using (Bitmap probe = new Bitmap(1, 1))
+                using (Graphics g = Graphics.FromImage(probe))
+                    extent = g.MeasureString(content, font);
+                int w = (int)Math.Ceiling(extent.Width) + 2 * margin + 1;
+                int h = (int)Math.Ceiling(extent.Height) + 2 * margin + 1;
+                DrawArea ret = new DrawArea();
+                ret.setSize(w, h);
+                using (GraphicsPath box = roundedBox(w - 1, h - 1, corner))
+                {
+                    if (bgColor != Transparent)
+                        using (SolidBrush b = new SolidBrush(toColor(bgColor)))
+                            ret.m_graphics.FillPath(b, box);
+                    if (edgeColor != Transparent)
+                        using (Pen p = new Pen(toColor(edgeColor)))
+                            ret.m_graphics.DrawPath(p, box);
+                }
+                using (SolidBrush b = new SolidBrush(toColor(textColor)))
+                    ret.m_graphics.DrawString(content, font, b, margin + 0.5f, margin + 0.5f);
+                return ret;
+            }
+        }
+
+        // A rectangle from (0, 0) to (right, bottom) with corners rounded by the radius.
+        private static GraphicsPath roundedBox(int right, int bottom, int radius)
+        {
+            GraphicsPath path = new GraphicsPath();
+            int d = Math.Min(2 * radius, Math.Min(right, bottom));
+            if (d <= 0)
+            {
+                path.AddRectangle(new Rectangle(0, 0, right, bottom));
+                return path;
+            }
+            path.AddArc(0, 0, d, d, 180, 90);
+            path.AddArc(right - d, 0, d, d, 270, 90);
+            path.AddArc(right - d, bottom - d, d, d, 0, 90);
+            path.AddArc(0, bottom - d, d, d, 90, 90);
+            path.CloseFigure();
+            return path;
         }
 
         //

@@ -216,8 +216,8 @@ namespace ChartDirector {
             return ImageStore.getURLOfChartImage(image, ImageStore.getHttpSession(Context.Session), varName);
         }
 
-        private static byte[] getChartImage(HttpRequest request, HttpSessionState session, string cacheId) {
-            return ImageStore.getChartImage(ImageStore.getHttpRequest(request), ImageStore.getHttpSession(session), cacheId);
+        private static byte[] getChartImage(HttpRequestBase request, HttpSessionStateBase session, string cacheId) {
+            return ImageStore.getChartImage(request, session, cacheId);
         }
 
         private enum ImageFormatKind
@@ -255,8 +255,8 @@ namespace ChartDirector {
             return ImageFormatKind.Unknown;
         }
 
-        private static void outputChartImage(HttpRequest request, HttpResponse response
-            , HttpSessionState session, string cacheId)
+        private static void outputChartImage(HttpRequestBase request, HttpResponseBase response
+            , HttpSessionStateBase session, string cacheId)
         {
             byte[] image = getChartImage(request, session, cacheId);
             // A missing or expired cache entry still gets a valid PNG reply: a 50x50 image with
@@ -275,8 +275,8 @@ namespace ChartDirector {
             outputChartImage(request, response, session, image, null, false);
         }
 
-        private static void outputChartImage(HttpRequest request, HttpResponse response
-            , HttpSessionState session, byte[] image, string filename, bool asAttachment) 
+        internal static void outputChartImage(HttpRequestBase request, HttpResponseBase response
+            , HttpSessionStateBase session, byte[] image, string filename, bool asAttachment) 
         {
             response.Clear();
             string imageExt = null;
@@ -400,8 +400,8 @@ namespace ChartDirector {
             return sb.ToString();
         }
 
-        private static void outputImageMap(HttpRequest request, HttpResponse response
-            , HttpSessionState session, string cacheId) 
+        private static void outputImageMap(HttpRequestBase request, HttpResponseBase response
+            , HttpSessionStateBase session, string cacheId) 
         {
             response.Clear();
 
@@ -448,11 +448,11 @@ namespace ChartDirector {
 
             // When the request was served as an image or map, the rest of the page lifecycle is
             // stopped.
-            if (TryHandleRequest(request, response, session))
+            if (TryHandleRequest(ImageStore.getHttpRequest(request), ImageStore.a(response), ImageStore.getHttpSession(session)))
                 p.Response.End();
         }
 
-        internal static bool TryHandleRequest(HttpRequest request, HttpResponse response, HttpSessionState session)
+        internal static bool TryHandleRequest(HttpRequestBase request, HttpResponseBase response, HttpSessionStateBase session)
         {
             try {
                 // Loopback (partial update) and stream requests are left for the page code to
@@ -498,10 +498,15 @@ namespace ChartDirector {
         // Create image URL.
         private string getChartUrl(string arguments)
         {
+            return getChartUrl(ImageStore.getHttpRequest(Page.Request), ImageStore.a(Page.Response), arguments, ExtraQueryParam);
+        }
+
+        internal static string getChartUrl(HttpRequestBase request, HttpResponseBase response, string arguments, string extraQueryParam)
+        {
             //
             // The chart URL is path + query. First obtain the query part.
             //
-            string query = Page.Request.Url.Query;
+            string query = request.Url.Query;
             if (ChartMath.b(query))
                 query = "?";  //Always has a '?' so we can "&" to it
 
@@ -542,19 +547,19 @@ namespace ChartDirector {
             //
             // Add in extra query parameters
             //
-            if (! ChartMath.b(ExtraQueryParam))
-                query = query + "&" + ExtraQueryParam;
+            if (! ChartMath.b(extraQueryParam))
+                query = query + "&" + extraQueryParam;
 
             //
             // The chart URL is the path + query.
             //
-            return Page.Response.ApplyAppPathModifier(Page.Request.Path + encodeHTMLAttr(query, "'", "%27"));
+            return response.ApplyAppPathModifier(request.Path + encodeHTMLAttr(query, "'", "%27"));
         }
 
         //
         // Checks if the image map is a URL (a delayed image map) rather than HTML area tags
         //
-        private bool isImageMapUrl(string imageMap)
+        private static bool isImageMapUrl(string imageMap)
         {
             // Leading spaces and tabs are skipped; the first other character decides: '<' means
             // area tags, anything else a URL. An empty or all-blank map counts as not a URL.
@@ -632,7 +637,7 @@ namespace ChartDirector {
             // Output the client side image map.
             //
             if (! ChartMath.b(imageMapStorage))
-                outputImageMap(output);
+                outputImageMap(output, ClientID, imageMapStorage);
 
             //
             // Set the chart image URL 
@@ -737,23 +742,23 @@ namespace ChartDirector {
             return MakeDelayedMap(imageMap, false);
         }
 
-        private void outputImageMap(HtmlTextWriter output)
+        internal static void outputImageMap(HtmlTextWriter output, string clientId, string imageMap)
         {
             // A delayed map, given as a URL, is loaded by client script, so no map element or
             // usemap attribute is written.
-            if (isImageMapUrl(imageMapStorage))
+            if (isImageMapUrl(imageMap))
                 return; //no image map
 
             //
             // The reference name of <map> and <img>'s usemap= attribute
             //
-            string mapId = "map_" + ClientID;
+            string mapId = "map_" + clientId;
 
             // This attribute is added to the next tag rendered, which is the img written by
             // base.Render after this method returns.
             output.AddAttribute("usemap", "#" + mapId);
             output.Write("<map id='" + mapId + "' name='" + mapId + "'>");
-            output.Write(imageMapStorage);
+            output.Write(imageMap);
             output.Write("</map>");
         }
 
@@ -808,7 +813,7 @@ namespace ChartDirector {
         {
             // With a null image nothing is written, but the response still ends.
             if (image != null)
-                outputChartImage(Page.Request, Page.Response, Page.Session, image, filename, asAttachment);
+                outputChartImage(ImageStore.getHttpRequest(Page.Request), ImageStore.a(Page.Response), ImageStore.getHttpSession(Page.Session), image, filename, asAttachment);
             // Response.End throws ThreadAbortException, so code after a call to this method does
             // not run.
             Page.Response.End();
@@ -830,7 +835,7 @@ namespace ChartDirector {
         public void StreamChart(string filename, bool asAttachment)
         {
             if (chartImage != null)
-                outputChartImage(Page.Request, Page.Response, Page.Session, chartImage.image, filename,
+                outputChartImage(ImageStore.getHttpRequest(Page.Request), ImageStore.a(Page.Response), ImageStore.getHttpSession(Page.Session), chartImage.image, filename,
                     asAttachment);
             Page.Response.End();
         }
@@ -862,7 +867,7 @@ namespace ChartDirector {
         /// <summary>
         /// HTML encode a string
         /// </summary>
-        private string encodeHTMLAttr(string s, string originalCode, string newCode)
+        private static string encodeHTMLAttr(string s, string originalCode, string newCode)
         {
             if (s == null)
                 return "";
@@ -1010,10 +1015,10 @@ namespace ChartDirector {
         /// <param name="p">The current page instance</param>
         public static bool IsStreamRequest(Page p)
         {
-            return isStreamRequest(p.Request);
+            return isStreamRequest(ImageStore.getHttpRequest(p.Request));
         }
 
-        private static bool isStreamRequest(HttpRequest request) {
+        internal static bool isStreamRequest(HttpRequestBase request) {
             return request[ChartUpdateStreamName] != null;
         }
 
@@ -1023,10 +1028,10 @@ namespace ChartDirector {
         /// <param name="p">The current page instance</param>
         public static bool IsPartialUpdateRequest(Page p)
         {
-            return isLoopBackRequest(p.Request);
+            return isLoopBackRequest(ImageStore.getHttpRequest(p.Request));
         }
 
-        private static bool isLoopBackRequest(HttpRequest request) {
+        internal static bool isLoopBackRequest(HttpRequestBase request) {
             return request[PartialUpdateChartName] != null;
         }
 

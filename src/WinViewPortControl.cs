@@ -68,15 +68,15 @@ public class WinViewPortControl : PictureBox
             // The viewer holds a single back reference, so the previously bound viewer is unlinked
             // before the new one is linked.
             if (m_cv != null)
-                m_cv.m_viewPortControl = null;
+                m_cv.viewPortControl = null;
 
             m_cv = value;
 
             if (m_cv != null)
-                m_cv.m_viewPortControl = this;
+                m_cv.viewPortControl = this;
             
             // The abstract control is given null when unbound, so it never keeps the old viewer.
-            m_avpv.setChartViewer((m_cv != null) ? m_cv.m_avcv : null);
+            m_avpv.setChartViewer((m_cv != null) ? m_cv.viewerCore : null);
         }
     }
 
@@ -151,9 +151,9 @@ public class WinViewPortControl : PictureBox
             g.Dispose();
         }
 
-        // The result of autoDPIAdjustment, not the raw m_dpi, is what rendering compares against
+        // The clamped result, not the raw m_dpi, is what rendering compares against
         // 96 and passes to the chart.
-        return ChartDirector.Internal.ChartMath.autoDPIAdjustment(24, m_dpi, 4 * 96);
+        return ChartDirector.Internal.ChartMath.c(24, m_dpi, 4 * 96);
     }
 
     /// <summary>
@@ -625,7 +625,7 @@ public class WinViewPortControl : PictureBox
     {
         base.OnMouseEnter(e);
         if (m_cv != null)
-            m_cv.setActiveViewPortControl(this);
+            m_cv.FocusForWheel(this);
     }
 
     /// <summary>
@@ -635,7 +635,7 @@ public class WinViewPortControl : PictureBox
     {
         base.OnMouseLeave(e);
         if (m_cv != null)
-            m_cv.clearActiveViewPortControl();
+            m_cv.RestoreActiveControl();
     }
 
     /// <summary>
@@ -646,7 +646,7 @@ public class WinViewPortControl : PictureBox
         base.OnMouseWheel(e);
         // Wheel events are forwarded to the viewer only when the pointer is inside the plot area.
         if ((m_cv != null) && m_avpv.inPlotArea(toXAxisPos(e.X), toYAxisPos(e.Y)))
-            m_cv.doMouseWheelOnViewPort(e); 
+            m_cv.ZoomAtPlotCenter(e); 
     }
 
     /// <summary>

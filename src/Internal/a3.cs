@@ -1,0 +1,40 @@
+namespace ChartDirector.Internal
+{
+    /// <summary>
+    /// Reads the pixels of a surface, row by row.
+    /// </summary>
+    internal class a3
+    {
+        private int[] m_pixels;
+        private int m_width;
+
+        /// <summary>
+        /// Loads the pixels of the surface, in the colour form of this library when invertAlpha
+        /// (alpha 0xFF is transparent). False when the surface has no pixels.
+        /// </summary>
+        internal bool a(DrawArea src, bool invertAlpha)
+        {
+            if (src == null)
+                return false;
+            m_pixels = src.colors(invertAlpha);
+            m_width = src.getWidth();
+            return m_pixels.Length > 0;
+        }
+
+        /// <summary>
+        /// The pixels loaded.
+        /// </summary>
+        internal int[] b()
+        {
+            return m_pixels;
+        }
+
+        /// <summary>
+        /// The width of the pixel rows.
+        /// </summary>
+        internal int c()
+        {
+            return m_width;
+        }
+    }
+}
