@@ -823,7 +823,7 @@ namespace ChartDirector
                     if (minValue < 1E+308 || maxValue > -1E+308) {
                         // Solves for the full range that puts the axis's shown span exactly at the
                         // view port span.
-                        minValue = (minValue * (vpStart + vpLength) + maxValue * vpStart) / vpLength;
+                        minValue = (minValue * (vpStart + vpLength) - maxValue * vpStart) / vpLength;
                         maxValue = (maxValue - (1 - vpStart - vpLength) * minValue) / (vpStart + vpLength);
                         setFullRange(pending.rangeId, minValue, maxValue);
                     }
@@ -939,7 +939,7 @@ namespace ChartDirector
                 string tip = (string)ret["title"];
                 // Plain tooltip text is marked so that renderEnhancedToolTip applies the CDML
                 // prefix to it.
-                if ((tip != null) && (!tip.StartsWith("<*")))
+                if (!ChartMath.b(tip) && (!tip.StartsWith("<*")))
                     ret["title"] = "<*cdml*>" + tip;
 
                 if (Chart != null)

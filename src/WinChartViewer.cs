@@ -600,7 +600,7 @@ namespace ChartDirector
         private int[] getHotSpotOffset(Cursor c)
         {
             int[] result = new int[] { 0, 18 };
-            if (null == c) return result;
+            if ((null == c) || c.Size.IsEmpty) return result;
             if (!cursorAdjustments.ContainsKey(c))
             {
                 Bitmap b = new Bitmap(c.Size.Width, c.Size.Height);

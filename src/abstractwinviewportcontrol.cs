@@ -872,7 +872,6 @@ namespace ChartDirector {
                                     vpy = ZoomXYResizeBorder(resizeBorder, vpy, adjOrgVPL, vpb);
                                 }
                             }
-                            break;
                         }
                     }
 
