@@ -1,3 +1,5 @@
+[assembly: System.Web.PreApplicationStartMethod(typeof(ChartDirector.ChartImageStream), "Register")]
+
 namespace ChartDirector
 {
 	using System;

@@ -372,6 +372,8 @@ public class RazorChartViewer
      * Stream the current image to the client through a HttpResponse.
      */
     public byte[] StreamChart() {
+        if (m_imageBean == null)
+            return null;
         if (m_context != null)
             ImageStore.a(m_context.Request, m_context.Response, m_imageBean.image, false, null);
         return m_imageBean.image;

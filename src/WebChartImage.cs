@@ -533,7 +533,7 @@ namespace ChartDirector {
                 // ridiculously long query strings when the query is already large.
                 //
                 if (query.Length > (256 + 2)) 
-                    query = query.Substring(0, 256) + "20";
+                    query = query.Substring(0, (query.LastIndexOf('%', 255, 2) >= 0) ? query.LastIndexOf('%', 255, 2) : 256);
                 // Only a query with real arguments gets a separator; a query that is just "?"
                 // takes the arguments directly.
                 query += "&";
@@ -943,9 +943,9 @@ namespace ChartDirector {
                     }
                     //only set the width or height if it is non-zero
                     if (!Width.IsEmpty)
-                        sb.Append("imgBuffer.width='").Append(Width.Value);
+                        sb.Append("imgBuffer.width='").Append(Width.Value).Append("';");
                     if (!Height.IsEmpty)
-                        sb.Append("';imgBuffer.height='").Append(Height.Value).Append("';");
+                        sb.Append("imgBuffer.height='").Append(Height.Value).Append("';");
                 }
 
                 //Assign the image URL to update the chart

@@ -33,7 +33,7 @@ namespace ChartDirector.Tests
             Assert.Equal("R&D <1>", a["title"]);
             Assert.Equal("50,50,10", a["coords"]);
             Hashtable p = h.getHotSpot(220, 10);
-            Assert.Equal("v\x1fw", p["k"]);
+            Assert.Equal("v\u001Fw", p["k"]);
             Assert.Equal("plain", p["title"]);
             Assert.Same(a, h.getHotSpot(49, 49));
         }

@@ -7,6 +7,9 @@ using System.Windows.Forms;
 using SurfaceViewerExample;
 using Xunit;
 
+// Windows Forms controls and the ASP.NET host share process-wide state, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ChartDirector.Tests
 {
     // The README's Windows Forms example, driven by mouse events sent to its controls.
