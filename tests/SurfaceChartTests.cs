@@ -51,6 +51,10 @@ namespace ChartDirector.Tests
                     if (v[2] < lowZ) { lowZ = v[2]; low = img.GetPixel(x, y); }
                     if (v[2] > highZ) { highZ = v[2]; high = img.GetPixel(x, y); }
                 }
+            // a raised border is lighter at the top left and darker at the bottom right
+            Bitmap raised = (Bitmap)new SurfaceChart(100, 80, 0x808080, Chart.Transparent, 3).makeImage();
+            Assert.Equal(0x80, raised.GetPixel(50, 40).R);
+            Assert.True(raised.GetPixel(1, 1).R > 0x90 && raised.GetPixel(98, 78).R < 0x70);
             Assert.InRange(lowZ, 0, 0.3);
             Assert.InRange(highZ, 9.7, 10);
             Assert.True(low.B > 200 && low.R < 40 && low.G < 60, "low end is blue: " + low);

@@ -16,11 +16,12 @@ namespace ChartDirector.Tests
     {
         internal readonly string Root;
         readonly HttpListener listener;
+        readonly string dir;
 
         public WebSite()
         {
             string repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
-            string dir = Path.Combine(Path.GetTempPath(), "netchartdir-site-" + Guid.NewGuid().ToString("N"));
+            dir = Path.Combine(Path.GetTempPath(), "netchartdir-site-" + Guid.NewGuid().ToString("N"));
             copy(Path.Combine(repo, "example/web/site"), dir);
             foreach (string page in Directory.GetFiles(Path.Combine(repo, "tests/web")))
                 File.Copy(page, Path.Combine(dir, Path.GetFileName(page)));
@@ -49,6 +50,7 @@ namespace ChartDirector.Tests
         public void Dispose()
         {
             listener.Stop();
+            Directory.Delete(dir, true);
         }
     }
 

@@ -54,6 +54,15 @@ namespace ChartDirector.Tests
 
         SurfaceChart Chart { get { return (SurfaceChart)viewer.Chart; } }
 
+        Rectangle Plot
+        {
+            get
+            {
+                AbstractWinChartViewer core = viewer.viewerCore;
+                return new Rectangle(core.PlotAreaLeft, core.PlotAreaTop, core.PlotAreaWidth, core.PlotAreaHeight);
+            }
+        }
+
         // A point on the surface near the middle of the viewer.
         Point OnSurface()
         {
@@ -125,9 +134,8 @@ namespace ChartDirector.Tests
         {
             List<WinViewPortEventArgs> changes = new List<WinViewPortEventArgs>();
             viewer.ViewPortChanged += (s, e) => changes.Add(e);
-            int left = viewer.viewerCore.PlotAreaLeft, top = viewer.viewerCore.PlotAreaTop;
-            int w = viewer.viewerCore.PlotAreaWidth, h = viewer.viewerCore.PlotAreaHeight;
-            Drag(viewer, new Point(left + w / 4, top + h / 4), new Point(left + w * 3 / 4, top + h * 3 / 4));
+            Rectangle p = Plot;
+            Drag(viewer, new Point(p.Left + p.Width / 4, p.Top + p.Height / 4), new Point(p.Left + p.Width * 3 / 4, p.Top + p.Height * 3 / 4));
             Assert.True(changes.Count > 0 && changes.Last().NeedUpdateChart);
             Assert.Equal(0.25, viewer.ViewPortLeft, 2);
             Assert.Equal(0.5, viewer.ViewPortWidth, 2);
@@ -142,7 +150,7 @@ namespace ChartDirector.Tests
         [Fact]
         public void WheelZoomsAtTheMouse()
         {
-            Point p = new Point(viewer.viewerCore.PlotAreaLeft + 100, viewer.viewerCore.PlotAreaTop + 100);
+            Point p = new Point(Plot.Left + 100, Plot.Top + 100);
             Cursor.Position = viewer.PointToScreen(p);
             Send(viewer, "OnMouseWheel", Mouse(p.X, p.Y, MouseButtons.None, 120));
             Assert.Equal(1 / 1.25, viewer.ViewPortWidth, 6);
@@ -155,15 +163,15 @@ namespace ChartDirector.Tests
         {
             List<WinSelectionEventArgs> events = new List<WinSelectionEventArgs>();
             viewer.SelectionChanged += (s, e) => events.Add(e);
-            int left = viewer.viewerCore.PlotAreaLeft, top = viewer.viewerCore.PlotAreaTop;
-            int w = viewer.viewerCore.PlotAreaWidth, h = viewer.viewerCore.PlotAreaHeight;
-            Send(viewer, "OnMouseDown", Mouse(left + w / 2, top + h / 2, MouseButtons.Left));
-            Send(viewer, "OnMouseMove", Mouse(left + w * 3 / 4, top + h * 3 / 4, MouseButtons.Left));
+            Rectangle p = Plot;
+            Point end = new Point(p.Left + p.Width * 3 / 4, p.Top + p.Height * 3 / 4);
+            Send(viewer, "OnMouseDown", Mouse(p.Left + p.Width / 2, p.Top + p.Height / 2, MouseButtons.Left));
+            Send(viewer, "OnMouseMove", Mouse(end.X, end.Y, MouseButtons.Left));
             WinSelectionEventArgs shown = events.Last();
             Assert.True(shown.Visible);
             Assert.Equal(0.5, shown.ViewPortLeft, 2);
             Assert.Equal(0.25, shown.ViewPortWidth, 2);
-            Send(viewer, "OnMouseUp", Mouse(left + w * 3 / 4, top + h * 3 / 4, MouseButtons.Left));
+            Send(viewer, "OnMouseUp", Mouse(end.X, end.Y, MouseButtons.Left));
             Assert.False(events.Last().Visible);
         }
 
@@ -173,7 +181,6 @@ namespace ChartDirector.Tests
             viewer.ViewPortWidth = viewer.ViewPortHeight = 0.5;
             viewer.updateViewPort(true, true);
             WinViewPortControl overview = form.Overview;
-            AbstractWinChartViewer core = viewer.viewerCore;
             BaseChart oc = overview.Chart;
             int left = (int)oc.getProperty(516), width = (int)oc.getProperty(518) - left;
             int top = (int)oc.getProperty(520), height = (int)oc.getProperty(514) - top;
@@ -182,6 +189,13 @@ namespace ChartDirector.Tests
             Assert.Equal(0.25, viewer.ViewPortLeft, 1);
             Assert.Equal(0.25, viewer.ViewPortTop, 1);
             Assert.Equal(-5, Chart.xAxis().getMinValue(), 0);
+            // the overview shows the viewport on its chart: lighter outside it, the same inside
+            int[] shown = SurfaceChartTests.Pixels(overview.Image);
+            oc.removeDynamicLayer();
+            int[] plain = SurfaceChartTests.Pixels(oc.makeImage());
+            int inside = (top + height / 2) * 200 + left + width / 2;
+            Assert.Equal(plain[inside], shown[inside]);
+            Assert.True(Enumerable.Range(0, plain.Length).Count(i => plain[i] != shown[i]) > 2000);
         }
 
         [Fact]
@@ -200,7 +214,7 @@ namespace ChartDirector.Tests
         {
             viewer.ZoomInWidthLimit = 0.3;
             viewer.ZoomInHeightLimit = 0.3;
-            Point p = new Point(viewer.viewerCore.PlotAreaLeft + 100, viewer.viewerCore.PlotAreaTop + 100);
+            Point p = new Point(Plot.Left + 100, Plot.Top + 100);
             Cursor.Position = viewer.PointToScreen(p);
             for (int i = 0; i < 10; i++)
                 Send(viewer, "OnMouseWheel", Mouse(p.X, p.Y, MouseButtons.None, 120));
