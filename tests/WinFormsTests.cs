@@ -259,6 +259,18 @@ namespace ChartDirector.Tests
         }
 
         [Fact]
+        public void ToolTipBoxGrowsWithItsLines()
+        {
+            AbstractWinChartViewer core = viewer.viewerCore;
+            DrawArea one = core.renderEnhancedToolTip("<*cdml*>x = 1");
+            DrawArea two = core.renderEnhancedToolTip("<*cdml*>x = 1\ny = 2");
+            DrawArea broken = core.renderEnhancedToolTip("<*cdml*>x = 1<*br*>y = 2");
+            Assert.True(two.getHeight() > one.getHeight() + 8);
+            Assert.Equal(two.getHeight(), broken.getHeight());
+            Assert.Null(core.renderEnhancedToolTip(""));
+        }
+
+        [Fact]
         public void AnEmptyToolTipShowsNothing()
         {
             viewer.ImageMap = Chart.getHTMLImageMap("clickable", "", "");
