@@ -19,8 +19,6 @@ namespace ChartDirector
         private double m_length = 1;
         private int m_scaleType = LinearScale;
         private bool m_userScale;
-        private double m_userMin;
-        private double m_userMax;
         private bool m_roundMin = true;
         private bool m_roundMax = true;
         private double m_min = NoValue;
@@ -109,12 +107,7 @@ namespace ChartDirector
         internal void a(double min, double max)
         {
             if (m_userScale)
-            {
-                m_min = m_userMin;
-                m_max = m_userMax;
-                m_majorStep = tickStep(m_max - m_min);
                 return;
-            }
             if (min > max)
             {
                 m_min = NoValue;
@@ -251,8 +244,8 @@ namespace ChartDirector
         {
             m_scaleType = scaleType;
             m_userScale = true;
-            m_userMin = m_min = lowerLimit;
-            m_userMax = m_max = upperLimit;
+            m_min = lowerLimit;
+            m_max = upperLimit;
             m_majorStep = tickStep(upperLimit - lowerLimit);
         }
 

@@ -364,10 +364,10 @@ namespace ChartDirector
                 if (effect < 0)
                     ChartMath.a(ref light, ref dark);
                 int n = Math.Min(Math.Abs(effect), Math.Min(w, h) / 2);
-                for (int i = 0; i < n; ++i)
+                using (Pen pl = new Pen(toColor(light)))
+                using (Pen pd = new Pen(toColor(dark)))
                 {
-                    using (Pen pl = new Pen(toColor(light)))
-                    using (Pen pd = new Pen(toColor(dark)))
+                    for (int i = 0; i < n; ++i)
                     {
                         m_graphics.DrawLine(pl, left + i, top + i, left + w - 1 - i, top + i);
                         m_graphics.DrawLine(pl, left + i, top + i, left + i, top + h - 1 - i);

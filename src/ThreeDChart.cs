@@ -37,7 +37,6 @@ namespace ChartDirector
             ad = new ThreeDView(r, s, t, Elevation, Azimuth);
             double[] b = ad.bounds();
             ad.place(width / 2.0 - (b[0] + b[1]) / 2, height / 2.0 + (b[2] + b[3]) / 2);
-            b = ad.bounds();
             m_plotLeft = (int)Math.Floor(ad.a(b[0]));
             m_plotRight = (int)Math.Ceiling(ad.a(b[1]));
             m_plotTop = (int)Math.Floor(ad.c(b[3]));
