@@ -196,10 +196,13 @@ public class RazorChartViewer
 
         set {
             m_chartMetrics = value;
-            m_imageBean = new WebImage();
-            m_imageBean.id = System.Guid.NewGuid().ToString().Replace("-", "");
-            // The timestamp is in seconds, 60 seconds ahead of now.
-            m_imageBean.timeStamp = System.DateTime.Now.Ticks / 10000000 + 60;
+            // An image assigned before keeps its bytes, id and timestamp and only takes the metrics.
+            if (m_imageBean == null) {
+                m_imageBean = new WebImage();
+                m_imageBean.id = System.Guid.NewGuid().ToString().Replace("-", "");
+                // The timestamp is in seconds, 60 seconds ahead of now.
+                m_imageBean.timeStamp = System.DateTime.Now.Ticks / 10000000 + 60;
+            }
             m_imageBean.a(value);
         }
     }
@@ -384,6 +387,9 @@ public class RazorChartViewer
      * JavaScript model will change.
      */
     internal virtual string RenderPartialUpdate(string msg, int timeout) {
+        // As in RenderChartViewer, ranges of pending axes are resolved before the state is encoded.
+        syncAxis();
+
         // Always update the cacheId if possible.
         if ((m_imageBean != null) && !ChartMath.b(m_context.Request[LOADING]))
             m_imageBean.id = m_context.Request[LOADING];
@@ -597,11 +603,12 @@ public class RazorChartViewer
      */
     public void SetCustomAttr(string a, double v) {
         // Whole numbers within the long range are stored without a fractional part, so 3.0 becomes
-        // "3". Others use the current culture's formatting.
+        // "3". Others use the invariant culture's formatting, as the client and GetCustomAttr readers
+        // expect.
         if (v == Math.Floor(v) && v <= 9223372036854775807.0 && v >= -9223372036854775807.0)
             CustomJsAttrs[a] = ((long)v).ToString();
         else
-            CustomJsAttrs[a] = v.ToString();
+            CustomJsAttrs[a] = v.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
     /*

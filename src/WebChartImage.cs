@@ -152,13 +152,15 @@ namespace ChartDirector {
             get { return chartImageMetrics; }
             set {
                 chartImageMetrics = value;
-                chartImage = new WebImage();
-                // A new id is made for every assignment, so each chart gets a fresh cache key
-                // without dashes.
-                chartImage.id = Guid.NewGuid().ToString().Replace("-", "");
-                // The timestamp is in whole seconds, since ticks are 100 ns and 10,000,000 ticks
-                // make a second, plus 60; for example, ticks of 5,000,000,000 give 500 + 60 = 560.
-                chartImage.timeStamp = DateTime.Now.Ticks/10000000 + 60; //expires after 1 minute
+                // An image assigned before keeps its bytes, id and timestamp and only takes the
+                // metrics. Otherwise a new one gets a fresh cache key without dashes.
+                if (chartImage == null) {
+                    chartImage = new WebImage();
+                    chartImage.id = Guid.NewGuid().ToString().Replace("-", "");
+                    // The timestamp is in whole seconds, since ticks are 100 ns and 10,000,000 ticks
+                    // make a second, plus 60; for example, ticks of 5,000,000,000 give 500 + 60 = 560.
+                    chartImage.timeStamp = DateTime.Now.Ticks/10000000 + 60; //expires after 1 minute
+                }
                 chartImage.decodeImageMap(chartImageMetrics);
             }
         }
@@ -1148,11 +1150,12 @@ namespace ChartDirector {
         public void SetCustomAttr(string a, double v) {
             // Whole numbers within the long range are written without a fraction, for example 3.0
             // becomes "3" instead of the double's own formatting; NaN fails the first test and
-            // infinities fail the range test, so they take the second branch.
+            // infinities fail the range test, so they take the second branch, which formats with
+            // the invariant culture that the client and GetCustomAttr readers expect.
             if (v == Math.Floor(v) && v <= long.MaxValue && v >= long.MinValue)
                 CustomJsAttrs[a] = ((long)v).ToString();
             else
-                CustomJsAttrs[a] = v.ToString();
+                CustomJsAttrs[a] = v.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -138,11 +138,12 @@ public class WebChartViewer : WebChartImage, IPostBackEventHandler
     }
 
     /// <summary>
-    /// Partial updates clear the same slot 25 as full rendering, but they do not resolve queued
-    /// axis syncs here.
+    /// Partial updates resolve queued axis syncs and clear the same slot 25 as full rendering.
     /// </summary>
     internal override string RenderPartialUpdate(string msg, int timeout)
     {
+        filterPendingSyncRequest();
+
         //
         // Default signature for post backs triggered by change of view port
         // 

@@ -232,6 +232,8 @@ namespace ChartDirector.Tests
         {
             string reply = browser.Text("/WidthOnly.aspx?cdPartialUpdate=Viewer");
             Assert.Contains("this.decodeState(", reply);
+            Assert.Contains("x_min**-10", reply);      // the synced axis gives the full range
+            Assert.Contains("x_max**10", reply);
             Assert.Contains("\");imgBuffer.width='500';imgBuffer.src=\"/WidthOnly.aspx?", reply);
         }
 
@@ -331,9 +333,34 @@ namespace ChartDirector.Tests
         }
 
         [Fact]
-        public void StreamChartWithoutAnImageGivesNothing()
+        public void StreamChartGivesTheAssignedImageOrNothing()
         {
             Assert.Null(new RazorChartViewer(null, "c").StreamChart());
+            SurfaceChart c = SurfaceChartTests.Plane(300, 250);
+            RazorChartViewer v = new RazorChartViewer(null, "d");
+            v.Image = c.makeWebImage(Chart.PNG);
+            v.ChartMetrics = c.getChartMetrics();
+            Assert.Equal(new Size(300, 250), Browser.ImageSize(v.StreamChart()));
+        }
+
+        [Fact]
+        public void FractionalCustomAttributesUseADecimalPointInAnyCulture()
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                RazorChartViewer r = new RazorChartViewer(null, "c");
+                WebChartViewer w = new WebChartViewer();
+                r.SetCustomAttr("a", 2.5);
+                w.SetCustomAttr("a", 2.5);
+                Assert.Equal("2.5", r.GetCustomAttr("a"));
+                Assert.Equal("2.5", w.GetCustomAttr("a"));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -348,12 +375,15 @@ namespace ChartDirector.Tests
             c.layout();
             Assert.Equal(20, c.xAxis().getMinValue(), 9);
             Assert.Equal(70, c.xAxis().getMaxValue(), 9);
-            RazorChartViewer w = new RazorChartViewer(null, "d");
+            RazorChartViewer w = new RazorChartViewer(new HttpContextWrapper(new HttpContext(
+                new HttpRequest("", "http://localhost/p.aspx", ""), new HttpResponse(new StringWriter()))), "d");
             w.ViewPortTop = 0.25;
             w.ViewPortHeight = 0.5;
             SurfaceChart d = SurfaceChartTests.Plane(300, 250);        // y from 0 to 10
             w.syncLinearAxisWithViewPort("y", d.yAxis());
             d.layout();
+            // a partial update sends the full range that the drawn chart gives
+            Assert.Contains("y_min**-5\u001Fy_max**15", w.PartialUpdateChart());
             Assert.Equal(-5, w.getValueAtViewPort("y", 0), 9);
             Assert.Equal(15, w.getValueAtViewPort("y", 1), 9);
         }

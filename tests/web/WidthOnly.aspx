@@ -2,10 +2,14 @@
 <%@ Import Namespace="ChartDirector" %>
 <%@ Register TagPrefix="chart" Namespace="ChartDirector" Assembly="netchartdir" %>
 <script runat="server">
-// A viewer stretched to a given width with no height, answering partial updates.
+// A viewer stretched to a given width with no height, answering partial updates; its x axis is
+// synced with no full range set, and its metrics are set after the image.
 protected void Page_Load(object sender, EventArgs e)
 {
-    Viewer.Image = SampleSurface.Create(300, 250).makeWebImage(Chart.PNG);
+    SurfaceChart c = SampleSurface.Create(300, 250);
+    Viewer.syncLinearAxisWithViewPort("x", c.xAxis());
+    Viewer.Image = c.makeWebImage(Chart.PNG);
+    Viewer.ChartMetrics = c.getChartMetrics();
     Viewer.Height = Unit.Empty;
     if (WebChartViewer.IsPartialUpdateRequest(Page))
         Viewer.PartialUpdateChart();
