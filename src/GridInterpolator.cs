@@ -199,6 +199,9 @@ namespace ChartDirector
             int maxX = (outputWidth - 1) * step;
             int firstCol = Math.Max(0, (xCoords[0] + step - 1) / step);
             int lastCol = Math.Min(outputWidth - 1, xCoords[xCoords.Length - 1] / step);
+            // A single x column is snapped to its nearest cell, as in LinearInterpolate.
+            if (xCoords.Length < 2)
+                firstCol = lastCol = (xCoords[0] + step / 2) / step;
             if (yCoords[0] < 0 || yCoords[yCoords.Length - 1] > maxY || xCoords[0] > maxX || xCoords[xCoords.Length - 1] < 0)
             {
                 return;

@@ -1652,7 +1652,7 @@ namespace ChartDirector
 			for (int i = 0; i < tickValues.Length; i++){
 				int color = isMinor[i] ? minorColor : majorColor;
 				int lineWidth = isMinor[i] ? minorWidth : majorWidth;
-				if ((color != Transparent) || (lineWidth > 0)){
+				if ((color != Transparent) && (lineWidth > 0)){
 					double pos = axis.g(tickValues[i]);
 					if (axis == yAxis())
 						pos = yAxis().ah() - pos;
@@ -1737,7 +1737,7 @@ namespace ChartDirector
 			for (int i = 0; i < tickValues.Length; i++){
 				int color = isMinor[i] ? minorColor : majorColor;
 				int lineWidth = isMinor[i] ? minorWidth : majorWidth;
-				if ((color != Transparent) || (lineWidth > 0)){
+				if ((color != Transparent) && (lineWidth > 0)){
 					double pos = axis.g(tickValues[i]);
 					if (axis == yAxis())
 						pos = yAxis().ah() - pos;
