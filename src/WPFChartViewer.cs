@@ -598,9 +598,9 @@ namespace ChartDirector
             }
             else
             {
-                // The chart's own bitmap is passed in, presumably as a reusable target. The actual
-                // size of the result then sets the tooltip image control size.
-                ImageSource source = toolTip.outWriteableBitmap(imageCtl.Source as WriteableBitmap, GetDPI());
+                // The tooltip's own bitmap is passed in as a reusable target. The actual size of
+                // the result then sets the tooltip image control size.
+                ImageSource source = toolTip.outWriteableBitmap(GetToolTipImage().Source as WriteableBitmap, GetDPI());
                 Image tip = GetToolTipImage();
                 tip.Width = source.Width;
                 tip.Height = source.Height;
@@ -2166,9 +2166,9 @@ namespace ChartDirector
                                 // Get mouse scroll distance
                                 //
                                 double dragX = (ScrollDirection != WinChartDirection.Vertical) ? 
-                                    chartViewerCore.getDragX(ToChartX(mousePos.X - dragStartH)) : 0;
+                                    chartViewerCore.getDragX(ToChartWidth(mousePos.X - dragStartH)) : 0;
                                 double dragY = (ScrollDirection != WinChartDirection.Horizontal) ?
-                                    chartViewerCore.getDragY(ToChartY(mousePos.Y - dragStartV)) : 0;
+                                    chartViewerCore.getDragY(ToChartHeight(mousePos.Y - dragStartV)) : 0;
 
                                 // ScrollOnDrop - show where the plot area will be moved to
                                 updateSelectionRect(e, ToViewerX(PlotAreaLeft) + ToViewerWidth(dragX),
@@ -2346,10 +2346,10 @@ namespace ChartDirector
             // recursing into another event.
             if (!inViewPortChangedEvent)
             {
-                // The chart flag is OR-ed, so a deferred "chart needed" request survives later
-                // requests that do not need it.
+                // The flags are OR-ed, so a deferred "chart needed" or "image map needed" request
+                // survives later requests that do not need it.
                 noPublicRef_needUpdateChart |= needUpdateChart;
-                noPublicRef_needUpdateImageMap = needUpdateImageMap;
+                noPublicRef_needUpdateImageMap |= needUpdateImageMap;
 
                 //
                 // If the update interval has not yet passed, the timer will raise the event later.
