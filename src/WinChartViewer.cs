@@ -2154,7 +2154,7 @@ namespace ChartDirector
             {
                 // Keep track of pending updates.
                 needUpdateChartWhenViewportReady = needUpdateChartWhenViewportReady || needUpdateChart;
-                needUpdateImageMapWhenViewportReady = needUpdateImageMap;
+                needUpdateImageMapWhenViewportReady = needUpdateImageMapWhenViewportReady || needUpdateImageMap;
 
                 // Delay update if it happens too soon after last update
                 if (viewportUpdatePending)

@@ -608,9 +608,9 @@ namespace ChartDirector {
                         getSelBoxWithRatio(viewer.ZoomXYRatio, out newX, out newY, out newWidth, out newHeight);
 
                         viewer.ViewPortWidth = System.Math.Max(viewer.minViewPortWidth(), newWidth);
-                        viewer.ViewPortLeft = System.Math.Min(1 - newWidth, newX);
+                        viewer.ViewPortLeft = System.Math.Min(1 - viewer.ViewPortWidth, newX);
                         viewer.ViewPortHeight = System.Math.Max(viewer.minViewPortHeight(), newHeight);
-                        viewer.ViewPortTop = System.Math.Min(1 - newHeight, newY);
+                        viewer.ViewPortTop = System.Math.Min(1 - viewer.ViewPortHeight, newY);
                     } else {
                         //
                         // Normal zoom in
