@@ -92,8 +92,8 @@ namespace ChartDirector
         public bool inPlotArea(double x, double y)
         {
             // The edges of the plot area count as inside.
-            return ChartMath.b((double)m_plotAreaLeft, x, (double)(m_plotAreaLeft + m_plotAreaWidth)) &&
-                ChartMath.b((double)m_plotAreaTop, y, (double)(m_plotAreaTop + m_plotAreaHeight));
+            return ChartMath.inRange((double)m_plotAreaLeft, x, (double)(m_plotAreaLeft + m_plotAreaWidth)) &&
+                ChartMath.inRange((double)m_plotAreaTop, y, (double)(m_plotAreaTop + m_plotAreaHeight));
         }
 
         //
@@ -210,7 +210,7 @@ namespace ChartDirector
             get { return m_zoomOutWidthLimit; }
             // The limit is kept within 1e-30 to 1, so it is never zero and never larger than the
             // full range.
-            set { m_zoomOutWidthLimit = ChartMath.c(1e-30, value, 1.0); }
+            set { m_zoomOutWidthLimit = ChartMath.clamp(1e-30, value, 1.0); }
         }
 
         internal double maxViewPortWidth()
@@ -233,7 +233,7 @@ namespace ChartDirector
         public double ZoomInWidthLimit
         {
             get { return m_zoomInWidthLimit; }
-            set { m_zoomInWidthLimit = ChartMath.c(1e-30, value, 1.0); }
+            set { m_zoomInWidthLimit = ChartMath.clamp(1e-30, value, 1.0); }
         }
 
         internal double minViewPortWidth()
@@ -254,7 +254,7 @@ namespace ChartDirector
         public double ZoomOutHeightLimit
         {
             get { return m_zoomOutHeightLimit; }
-            set { m_zoomOutHeightLimit = ChartMath.c(1e-30, value, 1.0); }
+            set { m_zoomOutHeightLimit = ChartMath.clamp(1e-30, value, 1.0); }
         }
 
         internal double maxViewPortHeight()
@@ -275,7 +275,7 @@ namespace ChartDirector
         public double ZoomInHeightLimit
         {
             get { return m_zoomInHeightLimit; }
-            set { m_zoomInHeightLimit = ChartMath.c(1e-30, value, 1.0); }
+            set { m_zoomInHeightLimit = ChartMath.clamp(1e-30, value, 1.0); }
         }
 
         internal double minViewPortHeight()
@@ -317,10 +317,10 @@ namespace ChartDirector
         {
             // Width and height are clamped before left and top, because the upper bound for left
             // and top depends on them.
-            m_vpWidth = ChartMath.c(0, m_vpWidth, 1);
-            m_vpHeight = ChartMath.c(0, m_vpHeight, 1);
-            m_vpLeft = ChartMath.c(0, m_vpLeft, 1 - m_vpWidth);
-            m_vpTop = ChartMath.c(0, m_vpTop, 1 - m_vpHeight);
+            m_vpWidth = ChartMath.clamp(0, m_vpWidth, 1);
+            m_vpHeight = ChartMath.clamp(0, m_vpHeight, 1);
+            m_vpLeft = ChartMath.clamp(0, m_vpLeft, 1 - m_vpWidth);
+            m_vpTop = ChartMath.clamp(0, m_vpTop, 1 - m_vpHeight);
         }
 
         private bool moveViewPort(WinChartDirection direction1, double vpLeft1, double vpWidth1, double vpTop1, double vpHeight1)
@@ -349,7 +349,7 @@ namespace ChartDirector
                 if (vpWidth1 != m_vpWidth)
                 {
                     vpHeight1 = vpWidth1 / ZoomXYRatio;
-                    vpWidth0 = ChartMath.c(minViewPortWidth(), vpWidth1, maxViewPortWidth());
+                    vpWidth0 = ChartMath.clamp(minViewPortWidth(), vpWidth1, maxViewPortWidth());
                     // Clamping the width moves the centre, so the left edge is shifted by half the
                     // change to keep the same centre.
                     vpLeft1 = vpLeft1 - (vpWidth0 - vpWidth1) / 2;
@@ -359,8 +359,8 @@ namespace ChartDirector
 
                 // The left edge is clamped so the view port stays inside 0 to 1 for its final
                 // width.
-                vpLeft0 = ChartMath.c(0, vpLeft1, 1 - vpWidth0);
-                vpTop0 = ChartMath.c(0, vpTop1, 1 - vpHeight0);
+                vpLeft0 = ChartMath.clamp(0, vpLeft1, 1 - vpWidth0);
+                vpTop0 = ChartMath.clamp(0, vpTop1, 1 - vpHeight0);
             }
             else
             {
@@ -369,22 +369,22 @@ namespace ChartDirector
                 {
                     if (vpWidth1 != m_vpWidth)
                     {
-                        vpWidth0 = ChartMath.c(minViewPortWidth(), vpWidth1, maxViewPortWidth());
+                        vpWidth0 = ChartMath.clamp(minViewPortWidth(), vpWidth1, maxViewPortWidth());
                         vpLeft1 = vpLeft1 - (vpWidth0 - vpWidth1) / 2;
                     }
                     // Each axis is changed only when the direction allows it; otherwise the old
                     // left or top value stays.
-                    vpLeft0 = ChartMath.c(0, vpLeft1, 1 - vpWidth0);
+                    vpLeft0 = ChartMath.clamp(0, vpLeft1, 1 - vpWidth0);
                 }
 
                 if (direction1 != WinChartDirection.Horizontal)
                 {
                     if (vpHeight1 != m_vpHeight)
                     {
-                        vpHeight0 = ChartMath.c(minViewPortHeight(), vpHeight1, maxViewPortHeight());
+                        vpHeight0 = ChartMath.clamp(minViewPortHeight(), vpHeight1, maxViewPortHeight());
                         vpTop1 = vpTop1 - (vpHeight0 - vpHeight1) / 2;
                     }
-                    vpTop0 = ChartMath.c(0, vpTop1, 1 - vpHeight0);
+                    vpTop0 = ChartMath.clamp(0, vpTop1, 1 - vpHeight0);
                 }
             }
 
@@ -507,8 +507,8 @@ namespace ChartDirector
 
             // Width and height are clamped first, so a zoom that is already at its limit returns
             // false without moving anything.
-            double newVpWidth = ChartMath.c(minViewPortWidth(), m_vpWidth * r, maxViewPortWidth());
-            double newVpHeight = ChartMath.c(minViewPortHeight(), m_vpHeight * r, maxViewPortHeight());
+            double newVpWidth = ChartMath.clamp(minViewPortWidth(), m_vpWidth * r, maxViewPortWidth());
+            double newVpHeight = ChartMath.clamp(minViewPortHeight(), m_vpHeight * r, maxViewPortHeight());
             if ((newVpWidth == m_vpWidth) && (newVpHeight == m_vpHeight))
             {
                 return false;
@@ -563,7 +563,7 @@ namespace ChartDirector
         Dictionary<string, double> m_fullRanges = new Dictionary<string, double>();
 
         double getRange(string key) {
-            return ChartMath.a<string, double>(m_fullRanges, key, 0);
+            return ChartMath.getOrDefault<string, double>(m_fullRanges, key, 0);
         }
         
         void setRange(string key, double value) {
@@ -645,7 +645,7 @@ namespace ChartDirector
                 double startRatio = getViewPortAtValue(id, startValue);
                 double endRatio = getViewPortAtValue(id, endValue);
                 if (startRatio > endRatio) {
-                    ChartMath.a(ref startRatio, ref endRatio);
+                    ChartMath.swap(ref startRatio, ref endRatio);
                 }
                 
                 //view port must be within the range
@@ -881,7 +881,7 @@ namespace ChartDirector
         {
             // The "<*cdml*>" marker is replaced by CDMLToolTipPrefix, so a tip without the marker
             // is rendered unstyled.
-            return ChartMath.b(text) ? null : DrawArea.e(text.Replace("<*cdml*>",
+            return ChartMath.isNullOrEmpty(text) ? null : DrawArea.e(text.Replace("<*cdml*>",
                 CDMLToolTipPrefix));
         }
 
@@ -939,7 +939,7 @@ namespace ChartDirector
                 string tip = (string)ret["title"];
                 // Plain tooltip text is marked so that renderEnhancedToolTip applies the CDML
                 // prefix to it.
-                if (!ChartMath.b(tip) && (!tip.StartsWith("<*")))
+                if (!ChartMath.isNullOrEmpty(tip) && (!tip.StartsWith("<*")))
                     ret["title"] = "<*cdml*>" + tip;
 
                 if (Chart != null)
@@ -947,7 +947,7 @@ namespace ChartDirector
                     // The entry is cloned before getDynaMap fills it, so the cached image map
                     // entry stays unchanged.
                     ret = (Hashtable)ret.Clone();
-                    if (Chart.getDynaMap(ChartMath.d((string)ret["dynamic"]),
+                    if (Chart.getDynaMap(ChartMath.parseInt((string)ret["dynamic"]),
                         ret, x, y) > 0)
                     {
                         break;

@@ -294,7 +294,7 @@ namespace ChartDirector
             double pos = (max > min) ? (g(value) / ah()) : 0.5;
             if (double.IsNaN(pos))
                 pos = 0.5;
-            pos = ChartMath.c(0.0, pos, 1.0) * (s_colors.Length - 1);
+            pos = ChartMath.clamp(0.0, pos, 1.0) * (s_colors.Length - 1);
             int i = Math.Min((int)pos, s_colors.Length - 2);
             double f = pos - i;
             int c0 = s_colors[i];
@@ -350,7 +350,7 @@ namespace ChartDirector
         /// </summary>
         internal bool d()
         {
-            return ChartMath.b(m_axis.getMinValue(), pu, m_axis.getMaxValue());
+            return ChartMath.inRange(m_axis.getMinValue(), pu, m_axis.getMaxValue());
         }
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace ChartDirector
                 return 0;
             if (v >= asc[n - 1])
                 return n - 1;
-            int i = Internal.ChartMath.b(asc, v);
+            int i = Internal.ChartMath.lowerBound(asc, v);
             double gap = asc[i] - asc[i - 1];
             return (gap == 0) ? i : (i - 1 + (v - asc[i - 1]) / gap);
         }
@@ -77,7 +77,7 @@ namespace ChartDirector
         /// <summary>
         /// The smallest value; +1.7E+308 when there is none.
         /// </summary>
-        internal static double b(double[] v)
+        internal static double min(double[] v)
         {
             double ret = NoValue;
             if (v != null)
@@ -90,7 +90,7 @@ namespace ChartDirector
         /// <summary>
         /// The largest value; -1.7E+308 when there is none.
         /// </summary>
-        internal static double c(double[] v)
+        internal static double max(double[] v)
         {
             double ret = -NoValue;
             if (v != null)

@@ -161,7 +161,7 @@ namespace ChartDirector
         public int adjustBrightness(int color, double factor)
         {
             if (!f(color))
-                return a(getARGBColor(color), (int)ChartMath.g(factor * 1024));
+                return a(getARGBColor(color), (int)ChartMath.round(factor * 1024));
             if (m_adjustedBrush == 0)
                 m_adjustedBrush = add(null);
             else if (color == m_adjustedBrush)
@@ -362,7 +362,7 @@ namespace ChartDirector
                 int light = a(baseColor, 1024 + 512);
                 int dark = a(baseColor, 512);
                 if (effect < 0)
-                    ChartMath.a(ref light, ref dark);
+                    ChartMath.swap(ref light, ref dark);
                 int n = Math.Min(Math.Abs(effect), Math.Min(w, h) / 2);
                 using (Pen pl = new Pen(toColor(light)))
                 using (Pen pd = new Pen(toColor(dark)))
@@ -423,7 +423,7 @@ namespace ChartDirector
         /// </summary>
         public Image outImage()
         {
-            double dpi = ChartMath.f(ChartMath.a<string, string>(m_options, "dpi", "96"));
+            double dpi = ChartMath.parseNumber(ChartMath.getOrDefault<string, string>(m_options, "dpi", "96"));
             return render((dpi <= 0) ? 96 : dpi);
         }
 
@@ -564,13 +564,13 @@ namespace ChartDirector
                     else if ((tag == "block") && (name == "edgecolor") && isHex)
                         edgeColor = number;
                     else if ((tag == "block") && (name == "margin"))
-                        margin = (int)ChartMath.f(value);
+                        margin = (int)ChartMath.parseNumber(value);
                     else if ((tag == "block") && (name == "roundedcorners"))
-                        corner = (int)ChartMath.f(value);
+                        corner = (int)ChartMath.parseNumber(value);
                     else if ((tag == "font") && (name == "color") && isHex)
                         textColor = number;
-                    else if ((tag == "font") && (name == "size") && (ChartMath.f(value) > 0))
-                        size = (float)ChartMath.f(value);
+                    else if ((tag == "font") && (name == "size") && (ChartMath.parseNumber(value) > 0))
+                        size = (float)ChartMath.parseNumber(value);
                 }
                 pos = end + 2;
             }
@@ -773,7 +773,7 @@ namespace ChartDirector
                         m_table[i] = m_source.a(m_low + ((m_scale == 0) ? 0 : i / m_scale));
                 }
                 if (m_table != null)
-                    c = m_table[(int)ChartMath.c(0.0, (v - m_low) * m_scale + 0.5, 1023.0)];
+                    c = m_table[(int)ChartMath.clamp(0.0, (v - m_low) * m_scale + 0.5, 1023.0)];
                 else
                     c = m_source.a(v);
                 return (brightness == 1) ? c : a(c, (int)(brightness * 1024 + 0.5));

@@ -251,7 +251,7 @@ public class RazorChartViewer
     private string GetImageSessionIdInternal() {
         // An explicit id wins. Otherwise "chart_" plus the viewer id is used, so viewers on one
         // page need distinct ids.
-        if (!ChartMath.b(m_imageSessionId))
+        if (!ChartMath.isNullOrEmpty(m_imageSessionId))
             return m_imageSessionId;
         return "chart_" + GetViewerId();
     }
@@ -308,7 +308,7 @@ public class RazorChartViewer
         }
 
         // output image map
-        if (! ChartMath.b(m_ChartMap)) {
+        if (! ChartMath.isNullOrEmpty(m_ChartMap)) {
             ImageStore.a(output, GetViewerId(), m_ChartMap);
         }
 
@@ -316,7 +316,7 @@ public class RazorChartViewer
         AllocateCacheId();
 
         // if no image, use a transparent pixel to trigger the img's onload
-        if (ChartMath.b(m_ImageURL))
+        if (ChartMath.isNullOrEmpty(m_ImageURL))
             m_ImageURL = "data:image/gif;base64,R0lGODlhAQABAID/AMDAwAAAACH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==";
     }
 
@@ -356,7 +356,7 @@ public class RazorChartViewer
         output.Write("<input type='hidden' id='" + JsCallBackURLId + "' " +
             "name='" + JsCallBackURLId + "' value='" + GetURLWithParam("cdLoopBack=1") + "' />");
 
-        if (!ChartMath.b(m_ChartModel))
+        if (!ChartMath.isNullOrEmpty(m_ChartModel))
         {
             String jsModelName = GetViewerId() + "_chartModel";
             output.Write("<script type='text/javascript'>window." + jsModelName + "=" +
@@ -391,7 +391,7 @@ public class RazorChartViewer
         syncAxis();
 
         // Always update the cacheId if possible.
-        if ((m_imageBean != null) && !ChartMath.b(m_context.Request[LOADING]))
+        if ((m_imageBean != null) && !ChartMath.isNullOrEmpty(m_context.Request[LOADING]))
             m_imageBean.id = m_context.Request[LOADING];
 
         // allocate a new cache id if necessary
@@ -404,7 +404,7 @@ public class RazorChartViewer
             .Append(CBEncodeForJS(CBEncodeForJS(CBEncodeForJS(encodeJsAttributes(), "\\", "\\\\"),
             "\"", "\\\""), ">", "\\x3E")).Append("\");");
 
-        if (!ChartMath.b(msg)) {
+        if (!ChartMath.isNullOrEmpty(msg)) {
             stream.Append("imgObj.onUpdateCompleted=function() {this._jcv.msgBox(\"");
             int len = msg.Length;
             // Escapes msg for a double-quoted JavaScript string literal.
@@ -433,12 +433,12 @@ public class RazorChartViewer
 
         // A map that starts with '<' (after leading blanks) is markup rather than a URL. It is
         // sent raw in a CD_MAP comment further down instead of being loaded by URL.
-        bool hasMap = (!ChartMath.b(m_ChartMap)) && CBIsNormalURL(m_ChartMap);
+        bool hasMap = (!ChartMath.isNullOrEmpty(m_ChartMap)) && CBIsNormalURL(m_ChartMap);
         if (hasMap)
             stream.Append("imgObj.loadImageMap=function(){JsChartViewer.loadMap(this, '")
                 .Append(CBEncodeForJS(m_ChartMap, "'", "%27")).Append("');};");
 
-        if (!ChartMath.b(m_ImageURL)) {
+        if (!ChartMath.isNullOrEmpty(m_ImageURL)) {
             if (m_imageBean != null)
                 stream.Append("imgBuffer.width='").Append(m_imageBean.width).Append("';imgBuffer.height='")
                     .Append(m_imageBean.height).Append("';");
@@ -453,11 +453,11 @@ public class RazorChartViewer
         // An empty model is still written as "{}", so the pending model always replaces the
         // previous one.
         stream.Append("window.").Append(jsModelName).Append("=").Append(
-            ChartMath.b(m_ChartModel) ? "{}" : m_ChartModel).Append(";");
+            ChartMath.isNullOrEmpty(m_ChartModel) ? "{}" : m_ChartModel).Append(";");
 
         stream.Append(" CD_SCRIPT-->");
 
-        if (!hasMap && !ChartMath.b(m_ChartMap))
+        if (!hasMap && !ChartMath.isNullOrEmpty(m_ChartMap))
             stream.Append("<!--CD_MAP ").Append(m_ChartMap).Append(" CD_MAP-->");
 
         stream.Append("</body>");
@@ -628,7 +628,7 @@ public class RazorChartViewer
             v = (double)(Single)v;
         if (v is double) {
             // The format is key, one '*', then the number. A double '*' marks a string value.
-            return k.ToString() + '*' + ChartMath.b((double)v);
+            return k.ToString() + '*' + ChartMath.formatNumber((double)v);
         } else {
             // Integer types get a single '*' and are read back as numbers. Everything else gets
             // "**" and comes back as a string.
@@ -665,7 +665,7 @@ public class RazorChartViewer
         if ('*' == s[p + 1])
             v = (s.Length > (p - 2)) ? s.Substring(p + 2) : "";
         else
-            v = ChartMath.f(s.Substring(p + 1));
+            v = ChartMath.parseNumber(s.Substring(p + 1));
         return s.Substring(0, p);
     }
 
@@ -678,7 +678,7 @@ public class RazorChartViewer
         if (customJsAttrs != null)
             customJsAttrs.Clear();
 
-        if (ChartMath.b(s))
+        if (ChartMath.isNullOrEmpty(s))
             return;
         // Entries are separated by U+001E. Custom attributes inside CustomAttrsKey are separated
         // by U+001F, so neither character may appear in names or values.
@@ -727,8 +727,8 @@ public class RazorChartViewer
         string custom = EncodeJsAttrs(customJsAttrs, "\u001F");
         // Custom attributes are appended as one "**" string entry under CustomAttrsKey, after the
         // other entries. The U+001E separator is added only when there are other entries.
-        return ChartMath.b(custom) ? ret :
-		(ChartMath.b(ret) ? "" : ret + '\u001E') + CustomAttrsKey.ToString() + "**" + custom;
+        return ChartMath.isNullOrEmpty(custom) ? ret :
+		(ChartMath.isNullOrEmpty(ret) ? "" : ret + '\u001E') + CustomAttrsKey.ToString() + "**" + custom;
     }
 
     internal object GetAttr(int id) {
@@ -745,7 +745,7 @@ public class RazorChartViewer
         try {
             // Values from the request arrive as strings and are parsed. Values set in this request
             // are already doubles.
-            return (v is string) ? ChartMath.f((string)v) : (double)v;
+            return (v is string) ? ChartMath.parseNumber((string)v) : (double)v;
         } catch {
             return def;
         }
@@ -984,8 +984,8 @@ public class RazorChartViewer
      * @param maxValue the maximum value of the X or Y axis.
      */
     public void setFullRange(string id, double minValue, double maxValue) {
-        SetCustomAttr(id + "_min", ChartMath.b(minValue));
-        SetCustomAttr(id + "_max", ChartMath.b(maxValue));
+        SetCustomAttr(id + "_min", ChartMath.formatNumber(minValue));
+        SetCustomAttr(id + "_max", ChartMath.formatNumber(maxValue));
     }
 
     /*
@@ -1015,8 +1015,8 @@ public class RazorChartViewer
         // Pending axes are resolved first so their full range is present when it is read below.
         syncAxis();
 
-        double Min = ChartMath.f(GetCustomAttr(id + "_min"));
-        double Max = ChartMath.f(GetCustomAttr(id + "_max"));
+        double Min = ChartMath.parseNumber(GetCustomAttr(id + "_min"));
+        double Max = ChartMath.parseNumber(GetCustomAttr(id + "_max"));
         // A zero-width or missing range returns Min for every ratio, which also avoids dividing by
         // zero.
         if (Min == Max)
@@ -1050,8 +1050,8 @@ public class RazorChartViewer
     public double getViewPortAtValue(string id, double value, bool isLogScale) {
         syncAxis();
 
-        double Min = ChartMath.f(GetCustomAttr(id + "_min"));
-        double Max = ChartMath.f(GetCustomAttr(id + "_max"));
+        double Min = ChartMath.parseNumber(GetCustomAttr(id + "_min"));
+        double Max = ChartMath.parseNumber(GetCustomAttr(id + "_max"));
         // Example: Min 0, Max 200, value 50 gives 0.25. Results can fall outside 0..1.
         return isLogScale ? Math.Log(value / Min) / Math.Log(Max / Min) : (value - Min) / (Max - Min);
     }
@@ -1108,8 +1108,8 @@ public class RazorChartViewer
     /// Sets the axis scale to the part of the stored full range that the viewport covers.
     /// </summary>
     private void syncAxisWithViewPort(Axis axis, string id, int type) {
-        double Min = ChartMath.f(GetCustomAttr(id + "_min"));
-        double Max = ChartMath.f(GetCustomAttr(id + "_max"));
+        double Min = ChartMath.parseNumber(GetCustomAttr(id + "_min"));
+        double Max = ChartMath.parseNumber(GetCustomAttr(id + "_max"));
         // With no stored full range, or one of zero width, the axis keeps its own scale and is
         // queued for syncAxis to record its range.
         if (Min != Max) {
@@ -1152,8 +1152,8 @@ public class RazorChartViewer
     private void syncAxis() {
         for (int i = 0; i < pendingAxis.Count; ++i) {
             AxisSyncEntry p = pendingAxis[i];
-            double Min = ChartMath.f(GetCustomAttr(p.id + "_min"));
-            double Max = ChartMath.f(GetCustomAttr(p.id + "_max"));
+            double Min = ChartMath.parseNumber(GetCustomAttr(p.id + "_min"));
+            double Max = ChartMath.parseNumber(GetCustomAttr(p.id + "_max"));
             if (Min == Max) {
                 bool isX = !p.axis.af();
                 double p1 = isX ? ViewPortLeft : 1 - ViewPortTop - ViewPortHeight;

@@ -634,13 +634,13 @@ namespace ChartDirector
 		/// <param name="wData">The colour coordinates of the data points.</param>
 		public virtual void setData(double[] xData, double[] yData, double[] zData, double[] wData)
 		{
-			m_xData = ChartMath.c(ChartMath.a<double>(xData), NoValue);
-			m_yData = ChartMath.c(ChartMath.a<double>(yData), NoValue);
-			m_zData = ChartMath.c(ChartMath.a<double>(zData), NoValue);
+			m_xData = ChartMath.replaceInvalid(ChartMath.copy<double>(xData), NoValue);
+			m_yData = ChartMath.replaceInvalid(ChartMath.copy<double>(yData), NoValue);
+			m_zData = ChartMath.replaceInvalid(ChartMath.copy<double>(zData), NoValue);
 			m_wData = null;
 			if (sizeof_array(wData) > 0){
-				m_wData = ChartMath.a<double>(wData, sizeof_array(zData), true);
-				m_wData = ChartMath.c(m_wData, NoValue);
+				m_wData = ChartMath.resize<double>(wData, sizeof_array(zData), true);
+				m_wData = ChartMath.replaceInvalid(m_wData, NoValue);
 				for (int i = 0; i < m_wData.Length; i++)
 				{
 					if ((m_wData[i] == NoValue) && (m_zData[i] != NoValue))
@@ -735,28 +735,28 @@ namespace ChartDirector
 				for (int j = 0; j < yCount; ++j)
 					m_yData[j] = j;
 			}
-			double minXData = ArrayMath.b(m_xData);
-			double maxXData = ArrayMath.c(m_xData);
-			double minYData = ArrayMath.b(m_yData);
-			double maxYData = ArrayMath.c(m_yData);
+			double minXData = ArrayMath.min(m_xData);
+			double maxXData = ArrayMath.max(m_xData);
+			double minYData = ArrayMath.min(m_yData);
+			double maxYData = ArrayMath.max(m_yData);
 			xAxis().a(minXData, maxXData);
 			yAxis().a(minYData, maxYData);
 			double minXCor = xAxis().getMinValue();
 			double maxXCor = xAxis().getMaxValue();
 			double minYCor = yAxis().getMinValue();
 			double maxYCor = yAxis().getMaxValue();
-			if (!ChartMath.a(minXCor, minXData, maxXCor, 0.0001) || !ChartMath.a(minXCor, maxXData, maxXCor, 0.0001)){
+			if (!ChartMath.inRange(minXCor, minXData, maxXCor, 0.0001) || !ChartMath.inRange(minXCor, maxXData, maxXCor, 0.0001)){
 				for (int i = 0; i < m_xData.Length; ++i)
 				{
-					if ((m_xData[i] != NoValue) && !ChartMath.a(minXCor, m_xData[i], maxXCor, 0.0001))
+					if ((m_xData[i] != NoValue) && !ChartMath.inRange(minXCor, m_xData[i], maxXCor, 0.0001))
 						m_xData[i] = NoValue;
 				}
 
 			}
-			if (!ChartMath.a(minYCor, minYData, maxYCor, 0.0001) || !ChartMath.a(minYCor, maxYData, maxYCor, 0.0001)){
+			if (!ChartMath.inRange(minYCor, minYData, maxYCor, 0.0001) || !ChartMath.inRange(minYCor, maxYData, maxYCor, 0.0001)){
 				for (int i = 0; i < m_yData.Length; ++i)
 				{
-					if ((m_yData[i] != NoValue) && !ChartMath.a(minYCor, m_yData[i], maxYCor, 0.0001))
+					if ((m_yData[i] != NoValue) && !ChartMath.inRange(minYCor, m_yData[i], maxYCor, 0.0001))
 						m_yData[i] = NoValue;
 				}
 
@@ -765,12 +765,12 @@ namespace ChartDirector
 			bool needsInterpolation = isScattered;
 			if (!needsInterpolation){
 				for (int j = 0; j < m_xData.Length; j++){
-					if (!ChartMath.a(minXCor, m_xData[j], maxXCor, 0.0001))
+					if (!ChartMath.inRange(minXCor, m_xData[j], maxXCor, 0.0001))
 						m_xData[j] = NoValue;
 				}
 
 				for (int j = 0; j < m_yData.Length; j++){
-					if (!ChartMath.a(minYCor, m_yData[j], maxYCor, 0.0001))
+					if (!ChartMath.inRange(minYCor, m_yData[j], maxYCor, 0.0001))
 						m_yData[j] = NoValue;
 				}
 
@@ -786,11 +786,11 @@ namespace ChartDirector
 				if (m_xInterpolation > 1)
 					xCount = m_xInterpolation;
 				else if (isScattered)
-					xCount = ChartMath.c(2, base.r / PixelsPerSample, MaxAutoSamples);
+					xCount = ChartMath.clamp(2, base.r / PixelsPerSample, MaxAutoSamples);
 				if (m_yInterpolation > 1)
 					yCount = m_yInterpolation;
 				else if (isScattered)
-					yCount = ChartMath.c(2, base.t / PixelsPerSample, MaxAutoSamples);
+					yCount = ChartMath.clamp(2, base.t / PixelsPerSample, MaxAutoSamples);
 				double[] grid = new double[xCount * yCount];
 				if (!interpolate(grid, xCount, 256))
 					return;
@@ -807,13 +807,13 @@ namespace ChartDirector
 			m_cachedYImgCoor = new Vector3[xCount][];
 			for (int j = 0; j < m_cachedYImgCoor.Length; j++)
 				m_cachedYImgCoor[j] = new Vector3[yCount];
-			double minZData = ArrayMath.b(m_zData);
-			double maxZData = ArrayMath.c(m_zData);
+			double minZData = ArrayMath.min(m_zData);
+			double maxZData = ArrayMath.max(m_zData);
 			zAxis().a(minZData, maxZData);
 			bool hasWData = (sizeof_array(m_wData) > 0);
 			if (hasWData){
-				double minWData = ArrayMath.b(m_wData);
-				double maxWData = ArrayMath.c(m_wData);
+				double minWData = ArrayMath.min(m_wData);
+				double maxWData = ArrayMath.max(m_wData);
 				colorAxis().a(minWData, maxWData);
 			} else {
 				colorAxis().a(minZData, maxZData);
@@ -827,11 +827,11 @@ namespace ChartDirector
 
 			double minZCor = zAxis().getMinValue();
 			double maxZCor = zAxis().getMaxValue();
-			if (!ChartMath.a(minZCor, minZData, maxZCor, 0.0001) || !ChartMath.a(minZCor, maxZData, maxZCor, 0.0001)){
+			if (!ChartMath.inRange(minZCor, minZData, maxZCor, 0.0001) || !ChartMath.inRange(minZCor, maxZData, maxZCor, 0.0001)){
 				for (int j = 0; j < m_zData.Length; j++){
 					double curZ = m_zData[j];
 					if (curZ != NoValue)
-						m_zData[j] = ChartMath.c(minZCor, curZ, maxZCor);
+						m_zData[j] = ChartMath.clamp(minZCor, curZ, maxZCor);
 				}
 
 			}
@@ -845,8 +845,8 @@ namespace ChartDirector
 					int bottom = (yCount - i - 1) * xCount;
 					for (int j = 0; j < xCount; j++){
 						if (hasWData)
-							ChartMath.a<double>(ref m_wData[top], ref m_wData[bottom]);
-						ChartMath.a<double>(ref m_zData[top++], ref m_zData[bottom++]);
+							ChartMath.swap<double>(ref m_wData[top], ref m_wData[bottom]);
+						ChartMath.swap<double>(ref m_zData[top++], ref m_zData[bottom++]);
 					}
 
 				}
@@ -881,8 +881,8 @@ namespace ChartDirector
 			new Transform3(transform).a().a(eye);
 			m_eyeX = eye.qe + base.r / 2.0;
 			m_eyeZ = eye.qg + base.t / 2.0;
-			double eyeX = ChartMath.c(0.0, m_eyeX, (double)base.r);
-			double eyeZ = ChartMath.c(0.0, m_eyeZ, (double)base.t);
+			double eyeX = ChartMath.clamp(0.0, m_eyeX, (double)base.r);
+			double eyeZ = ChartMath.clamp(0.0, m_eyeZ, (double)base.t);
 			int xOffset = nearestOffset(m_cachedContentSurface, eyeX);
 			int yOffset = nearestOffset(m_cachedSurfaceCoor, eyeZ);
 			m_valuesAtPixel = new long[cellsX * cellsY];
@@ -895,7 +895,7 @@ namespace ChartDirector
 					if ((p00 != null) && (p01 != null) && (p10 != null) && (p11 != null)){
 						double dx = eyeX - m_cachedContentSurface[i + xOffset];
 						double dy = eyeZ - m_cachedSurfaceCoor[j + yOffset];
-						long dist = (long) ChartMath.g(dx * dx + dy * dy);
+						long dist = (long) ChartMath.round(dx * dx + dy * dy);
 						m_valuesAtPixel[j * cellsX + i] = (dist << 32) | (uint) (i << 16) | (uint) j;
 					} else
 						m_valuesAtPixel[j * cellsX + i] = EmptyCell;
@@ -925,7 +925,7 @@ namespace ChartDirector
 				frontBuffer = new int[bufferWidth * bufferHeight];
 				backBuffer = new int[bufferWidth * bufferHeight];
 				cellIds = new int[cellsX * cellsY];
-				ChartMath.a<int>(cellIds, 2);
+				ChartMath.fill<int>(cellIds, 2);
 			}
 			int xGridColor = kz.getARGBColor(m_xDataGridColor);
 			int yGridColor = kz.getARGBColor(m_yDataGridColor);
@@ -1241,7 +1241,7 @@ namespace ChartDirector
 
 		private static int sizeof_array(Array array)
 		{
-			return ChartMath.a(array);
+			return ChartMath.length(array);
 		}
 
 		/// <summary>
@@ -1479,27 +1479,27 @@ namespace ChartDirector
 		private void fillTriangleIds(double x0, double y0, double x1, double y1, double x2, double y2, int[] idBuffer, int bufferWidth, int id)
 		{
 			if (y0 > y1){
-				ChartMath.a<double>(ref x1, ref x0);
-				ChartMath.a<double>(ref y1, ref y0);
+				ChartMath.swap<double>(ref x1, ref x0);
+				ChartMath.swap<double>(ref y1, ref y0);
 			}
 
 			if (y1 > y2){
-				ChartMath.a<double>(ref x2, ref x1);
-				ChartMath.a<double>(ref y2, ref y1);
+				ChartMath.swap<double>(ref x2, ref x1);
+				ChartMath.swap<double>(ref y2, ref y1);
 			}
 
 			if (y0 > y1){
-				ChartMath.a<double>(ref x1, ref x0);
-				ChartMath.a<double>(ref y1, ref y0);
+				ChartMath.swap<double>(ref x1, ref x0);
+				ChartMath.swap<double>(ref y1, ref y0);
 			}
 
 			bool isShortEdgeLeft = ((y1 - y0) * (x2 - x0)) >= ((x1 - x0) * (y2 - y0));
 			double leftSlope = (y1 == y0) ? ((x1 - x0) * 1000) : ((x1 - x0) / (y1 - y0));
 			double rightSlope = (y2 == y0) ? ((x2 - x0) * 1000) : ((x2 - x0) / (y2 - y0));
-			leftSlope = ChartMath.c(-10000000.0, leftSlope, 10000000.0);
-			rightSlope = ChartMath.c(-10000000.0, rightSlope, 10000000.0);
+			leftSlope = ChartMath.clamp(-10000000.0, leftSlope, 10000000.0);
+			rightSlope = ChartMath.clamp(-10000000.0, rightSlope, 10000000.0);
 			if (!isShortEdgeLeft)
-				ChartMath.a<double>(ref leftSlope, ref rightSlope);
+				ChartMath.swap<double>(ref leftSlope, ref rightSlope);
 			int startRow = Math.Max(0, (int) Math.Floor(y0));
 			int midRow = Math.Max(0, (int) Math.Ceiling(y1));
 			int endRow = Math.Min(idBuffer.Length / bufferWidth, (int) Math.Ceiling(y2));
@@ -1509,18 +1509,18 @@ namespace ChartDirector
 				if (row == midRow){
 					if (isShortEdgeLeft){
 						leftSlope = (y2 == y1) ? ((x2 - x1) * 1000) : ((x2 - x1) / (y2 - y1));
-						leftSlope = ChartMath.c(-10000000.0, leftSlope, 10000000.0);
+						leftSlope = ChartMath.clamp(-10000000.0, leftSlope, 10000000.0);
 						left = x1 + 0.5 + ((row - y1) * leftSlope);
 					} else{
 						rightSlope = (y2 == y1) ? ((x2 - x1) * 1000) : ((x2 - x1) / (y2 - y1));
-						rightSlope = ChartMath.c(-10000000.0, rightSlope, 10000000.0);
+						rightSlope = ChartMath.clamp(-10000000.0, rightSlope, 10000000.0);
 						right = x1 + 0.5 + ((row - y1) * rightSlope);
 					}
 				}
 
 				int rowStart = bufferWidth * row;
-				int from = rowStart + Math.Max(0, (int) ChartMath.e(left, 1000000));
-				int to = rowStart + Math.Min(bufferWidth, (int) ChartMath.e(right, 1000000));
+				int from = rowStart + Math.Max(0, (int) ChartMath.snap(left, 1000000));
+				int to = rowStart + Math.Min(bufferWidth, (int) ChartMath.snap(right, 1000000));
 				for (int k = from; k < to; k++)
 					idBuffer[k] = id;
 
@@ -1532,8 +1532,8 @@ namespace ChartDirector
 
 		private bool isOccluded(int[] idBuffer, int bufferWidth, int bufferHeight, double x, double y, int id)
 		{
-			int px = (int) ChartMath.g(x);
-			int py = (int) ChartMath.g(y);
+			int px = (int) ChartMath.round(x);
+			int py = (int) ChartMath.round(y);
 			if ((px < 0) || (py < 0) || (px >= bufferWidth) || (py >= bufferHeight))
 				return true;
 			int index = py * bufferWidth + px;
@@ -1581,14 +1581,14 @@ namespace ChartDirector
 
 			bool isSteep = (Math.Abs(dx) < Math.Abs(dy));
 			if (isSteep){
-				ChartMath.a<double>(ref x0, ref y0);
-				ChartMath.a<double>(ref x1, ref y1);
-				ChartMath.a<double>(ref dx, ref dy);
+				ChartMath.swap<double>(ref x0, ref y0);
+				ChartMath.swap<double>(ref x1, ref y1);
+				ChartMath.swap<double>(ref dx, ref dy);
 			}
 
 			if (dx < 0){
-				ChartMath.a<double>(ref x0, ref x1);
-				ChartMath.a<double>(ref y0, ref y1);
+				ChartMath.swap<double>(ref x0, ref x1);
+				ChartMath.swap<double>(ref y0, ref y1);
 			}
 
 			double slope = dy / dx;
@@ -1616,13 +1616,13 @@ namespace ChartDirector
 					double segY0 = (segStart == x0) ? y0 : (intercept + slope * segStart);
 					double segY1 = (segEnd == x1) ? y1 : (intercept + slope * segEnd);
 					if (dx < 0){
-						ChartMath.a<double>(ref segStart, ref segEnd);
-						ChartMath.a<double>(ref segY0, ref segY1);
+						ChartMath.swap<double>(ref segStart, ref segEnd);
+						ChartMath.swap<double>(ref segY0, ref segY1);
 					}
 
 					if (isSteep){
-						ChartMath.a<double>(ref segStart, ref segY0);
-						ChartMath.a<double>(ref segEnd, ref segY1);
+						ChartMath.swap<double>(ref segStart, ref segY0);
+						ChartMath.swap<double>(ref segEnd, ref segY1);
 					}
 
 					if (batch == null)
@@ -1669,7 +1669,7 @@ namespace ChartDirector
 		/// </summary>
 		private void drawGridLine(bool isYAxis, double pos, double[] coor, double[] otherCoor, int[] cellIds, int color, int backColor, int lineWidth, int[] frontBuffer, int[] backBuffer, int bufferWidth)
 		{
-			int index = ChartMath.b(coor, pos);
+			int index = ChartMath.lowerBound(coor, pos);
 			if (index >= coor.Length)
 				return;
 			if (index == 0){
@@ -1694,9 +1694,9 @@ namespace ChartDirector
 					int id1 = cellIds[i + (j * (m_cachedYImgCoor.Length - 1))];
 					int id2 = id1 + (((id1 & 1) == 0) ? -1 : 1);
 					if (isYAxis){
-						ChartMath.a<int>(ref id1, ref id2);
-						ChartMath.a<int[]>(ref buffer1, ref buffer2);
-						ChartMath.a<Vector3>(ref p01, ref p10);
+						ChartMath.swap<int>(ref id1, ref id2);
+						ChartMath.swap<int[]>(ref buffer1, ref buffer2);
+						ChartMath.swap<Vector3>(ref p01, ref p10);
 					}
 
 					if (buffer2 != null){
@@ -1771,7 +1771,7 @@ namespace ChartDirector
 		/// </summary>
 		private void drawProjectedLine(bool isYAxis, double pos, double[] coor, Vector3[][] plane, int color, int lineWidth)
 		{
-			int index = ChartMath.b(coor, pos);
+			int index = ChartMath.lowerBound(coor, pos);
 			if (index >= coor.Length)
 				return;
 			if (index == 0){
@@ -1879,7 +1879,7 @@ namespace ChartDirector
 				object[] ticks = axis.aj();
 				double[] tickValues = (double[]) ticks[0];
 				bool[] isMinor = (bool[]) ticks[1];
-				if (ChartMath.b((Array)tickValues))
+				if (ChartMath.isEmpty((Array)tickValues))
 					return;
 
 				double maxLevel = Math.Max(tickValues[0], tickValues[tickValues.Length - 1]);
@@ -2066,10 +2066,10 @@ namespace ChartDirector
 								double xEnd = (spanY == 0) ? xAtMaxY : (xAtMinY + ((spanX / spanY) * (rowEnd - minY)));
 								double cellWidth = xCoor[i + 1] - xCoor[i];
 								double cellHeight = yCoor[j + 1] - yCoor[j];
-								double u0 = ChartMath.e((xStart - xCoor[i]) / cellWidth, 1000000);
-								double v0 = ChartMath.e((rowStart - yCoor[j]) / cellHeight, 1000000);
-								double u1 = ChartMath.e((xEnd - xCoor[i]) / cellWidth, 1000000);
-								double v1 = ChartMath.e((rowEnd - yCoor[j]) / cellHeight, 1000000);
+								double u0 = ChartMath.snap((xStart - xCoor[i]) / cellWidth, 1000000);
+								double v0 = ChartMath.snap((rowStart - yCoor[j]) / cellHeight, 1000000);
+								double u1 = ChartMath.snap((xEnd - xCoor[i]) / cellWidth, 1000000);
+								double v1 = ChartMath.snap((rowEnd - yCoor[j]) / cellHeight, 1000000);
 								bool startInUpper = (v0 > u0) || ((v0 == u0) && (v1 > u1));
 								bool endInUpper = (v1 > u1) || ((v1 == u1) && startInUpper);
 								double uMid = u1;
@@ -2077,7 +2077,7 @@ namespace ChartDirector
 								if (startInUpper != endInUpper){
 									double denom = (u1 + v0) - u0 - v1;
 									if (denom != 0)
-										uMid = vMid = ChartMath.e(((u1 * v0) - (u0 * v1)) / denom, 1000000);
+										uMid = vMid = ChartMath.snap(((u1 * v0) - (u0 * v1)) / denom, 1000000);
 								}
 
 								Vector3 first = startInUpper ? barycentric(p00, p01, p11, 1 - v0, (v0 - u0)) : barycentric(p00, p11, p10, 1 - u0, v0);
@@ -2208,23 +2208,23 @@ namespace ChartDirector
 			if ((sizeof_array(m_xData) == 0) || (sizeof_array(m_yData) == 0) || (sizeof_array(m_zData) == 0) || (sizeof_array(output) == 0) || (xSamples == 0))
 				return false;
 			int ySamples = output.Length / xSamples;
-			double minX = ArrayMath.b(m_xData);
-			double maxX = ArrayMath.c(m_xData);
+			double minX = ArrayMath.min(m_xData);
+			double maxX = ArrayMath.max(m_xData);
 			if (minX > maxX)
 				return false;
 			minX = xAxis().g(minX);
 			maxX = xAxis().g(maxX);
 			double xScale = (minX == maxX) ? 1 : ((xSamples - 1) * resolution / Math.Abs(maxX - minX));
 			double xOrigin = Math.Min(minX, maxX);
-			double minY = ArrayMath.b(m_yData);
-			double maxY = ArrayMath.c(m_yData);
+			double minY = ArrayMath.min(m_yData);
+			double maxY = ArrayMath.max(m_yData);
 			if (minY > maxY)
 				return false;
 			minY = yAxis().g(minY);
 			maxY = yAxis().g(maxY);
 			double yScale = (minY == maxY) ? 1 : ((ySamples - 1) * resolution / Math.Abs(maxY - minY));
 			double yOrigin = Math.Min(minY, maxY);
-			ChartMath.a<double>(output, NoValue);
+			ChartMath.fill<double>(output, NoValue);
 			bool hasWData = sizeof_array(m_wData) > 0;
 			if (((long) sizeof_array(m_xData) * m_yData.Length) > m_zData.Length){
 				int pointCount = Math.Min(m_xData.Length, Math.Min(m_yData.Length, m_zData.Length));
@@ -2234,8 +2234,8 @@ namespace ChartDirector
 				int validCount = 0;
 				for (int i = 0; i < pointCount; i++){
 					if ((m_xData[i] != NoValue) && (m_yData[i] != NoValue) && (m_zData[i] != NoValue)){
-						xs[validCount] = (int) ChartMath.g(xScale * (xAxis().g(m_xData[i]) - xOrigin));
-						ys[validCount] = (int) ChartMath.g(yScale * (yAxis().g(m_yData[i]) - yOrigin));
+						xs[validCount] = (int) ChartMath.round(xScale * (xAxis().g(m_xData[i]) - xOrigin));
+						ys[validCount] = (int) ChartMath.round(yScale * (yAxis().g(m_yData[i]) - yOrigin));
 						zs[validCount] = m_zData[i];
 						if (hasWData)
 							m_wData[validCount] = m_wData[i];
@@ -2256,9 +2256,9 @@ namespace ChartDirector
 				int[] xPos = new int[xCount];
 				int[] yPos = new int[yCount];
 				for (int i = 0; i < xCount; ++i)
-					xPos[i] = (int) ChartMath.g(xScale * (xAxis().g(m_xData[i]) - xOrigin));
+					xPos[i] = (int) ChartMath.round(xScale * (xAxis().g(m_xData[i]) - xOrigin));
 				for (int i = 0; i < yCount; i++)
-					yPos[i] = (int) ChartMath.g(yScale * (yAxis().g(m_yData[i]) - yOrigin));
+					yPos[i] = (int) ChartMath.round(yScale * (yAxis().g(m_yData[i]) - yOrigin));
 				int missingCount = countNoValue(m_zData);
 				if (missingCount > 0){
 					int pointCount = (xCount * yCount) - missingCount;
@@ -2333,9 +2333,9 @@ namespace ChartDirector
 								zone.right = xAxis().g(zone.x2);
 								zone.bottom = base.t - yAxis().g(zone.y2);
 								if (zone.left > zone.right)
-									ChartMath.a<double>(ref zone.left, ref zone.right);
+									ChartMath.swap<double>(ref zone.left, ref zone.right);
 								if (zone.top > zone.bottom)
-									ChartMath.a<double>(ref zone.top, ref zone.bottom);
+									ChartMath.swap<double>(ref zone.top, ref zone.bottom);
 								zone.fillBrush = kz.rectColor(zone.left, zone.top, zone.right, zone.bottom, zone.fillColor);
 							}
 
@@ -2406,7 +2406,7 @@ namespace ChartDirector
 			if (isSolid){
 				if (brightness == 1)
 					return minColor;
-				return DrawArea.a(minColor, (int) ChartMath.g(brightness * 1024));
+				return DrawArea.a(minColor, (int) ChartMath.round(brightness * 1024));
 			}
 
 			if (absDx >= absDy){
@@ -2449,11 +2449,11 @@ namespace ChartDirector
 			double det = (dx1 * dy2) - (dx2 * dy1);
 			if (Math.Abs(det) < 0.000000001){
 				if ((Math.Abs(dx1) + Math.Abs(dx2)) > (Math.Abs(dy1) + Math.Abs(dy2))){
-					dy1 += ChartMath.d(dx2) * 0.2;
-					dy2 -= ChartMath.d(dx1) * 0.2;
+					dy1 += ChartMath.sign(dx2) * 0.2;
+					dy2 -= ChartMath.sign(dx1) * 0.2;
 				} else{
-					dx1 += ChartMath.d(dy2) * 0.2;
-					dx2 -= ChartMath.d(dy1) * 0.2;
+					dx1 += ChartMath.sign(dy2) * 0.2;
+					dx2 -= ChartMath.sign(dy1) * 0.2;
 				}
 
 				det = (dx1 * dy2) - (dx2 * dy1);
@@ -2538,13 +2538,13 @@ namespace ChartDirector
 			if ((sum == 3) || (sum == -3))
 				return;
 			if (s1 != sum){
-				ChartMath.a<double>(ref x0, ref x1);
-				ChartMath.a<double>(ref y0, ref y1);
-				ChartMath.a<double>(ref d0, ref d1);
+				ChartMath.swap<double>(ref x0, ref x1);
+				ChartMath.swap<double>(ref y0, ref y1);
+				ChartMath.swap<double>(ref d0, ref d1);
 			} else if (s2 != sum){
-				ChartMath.a<double>(ref x0, ref x2);
-				ChartMath.a<double>(ref y0, ref y2);
-				ChartMath.a<double>(ref d0, ref d2);
+				ChartMath.swap<double>(ref x0, ref x2);
+				ChartMath.swap<double>(ref y0, ref y2);
+				ChartMath.swap<double>(ref d0, ref d2);
 			}
 
 			double t1 = d0 / (d0 - d1);
@@ -2588,7 +2588,7 @@ namespace ChartDirector
 			queryFormat = ImageMapHelper.b(queryFormat, "");
 			url = ImageMapHelper.c(url, queryFormat);
 			int[] areaCoor = new int[] { 0, 0, kx - 1, ky - 1 };
-			m_dynamicMapId = (int) (ChartMath.a());
+			m_dynamicMapId = (int) (ChartMath.newId());
 
 			StringBuilder htmlTag = new StringBuilder();
 			ImageMapHelper.a(htmlTag, areaCoor, offsetX, offsetY, url,
@@ -2616,7 +2616,7 @@ namespace ChartDirector
 			TemplateFormatter formatter = new TemplateFormatter("", 0);
 			foreach (System.Collections.DictionaryEntry entry in attributes){
 				string value = (string) entry.Value;
-				if (!ChartMath.b(value) && (value.IndexOf('{') >= 0)){
+				if (!ChartMath.isNullOrEmpty(value) && (value.IndexOf('{') >= 0)){
 					changes.Add(entry.Key);
 					formatter.a(value, 0);
 					changes.Add(formatTemplate(formatter, values));

@@ -269,7 +269,7 @@ namespace ChartDirector
                         dpi = tempSource.CompositionTarget.TransformToDevice.M11 * 96;
                 }
             }
-            return ChartMath.c(28, dpi, 384);
+            return ChartMath.clamp(28, dpi, 384);
         }
 
         //
@@ -531,7 +531,7 @@ namespace ChartDirector
             // Text starting with "<*" is treated as CDML and rendered as an image. Null or empty
             // text is also routed there, which hides the rich tooltip, and then the text tooltip
             // is hidden as well.
-            if (ChartMath.b(text) || text.StartsWith("<*"))
+            if (ChartMath.isNullOrEmpty(text) || text.StartsWith("<*"))
             {
                 // CDML tool tip or no tool tip
                 ShowCDMLToolTip(text);
@@ -655,7 +655,7 @@ namespace ChartDirector
                 Point mousePos = Mouse.GetPosition(this);
                 // Keeps the tooltip inside the viewer's width. It relies on Width being set, as it
                 // is in AutoSize mode.
-                mousePos.X = ChartMath.c(0, mousePos.X, Width - tip.Source.Width);
+                mousePos.X = ChartMath.clamp(0, mousePos.X, Width - tip.Source.Width);
 
                 // Make the tooltip appear just below the mouse cursor
                 double cursorSize = getMouseCursorHeight();
@@ -1466,8 +1466,8 @@ namespace ChartDirector
                 if ((c == null) || (c.getWidth() <= 0) || (c.getHeight() <= 0))
                     return false;
                 else
-                    return ChartMath.b(0, ChartMouseX, c.getWidth() - 1) &&
-                        ChartMath.b(0, ChartMouseY, c.getHeight() - 1);
+                    return ChartMath.inRange(0, ChartMouseX, c.getWidth() - 1) &&
+                        ChartMath.inRange(0, ChartMouseY, c.getHeight() - 1);
             }
         }
 
@@ -1563,8 +1563,8 @@ namespace ChartDirector
             mouseOnPlotArea = true;
             // The last mouse position is kept inside the plot area, so track lines stay on the
             // plot edge when the mouse is in the margin.
-            mouseCursorX = ChartMath.c(PlotAreaLeft, ChartMouseX, PlotAreaLeft + PlotAreaWidth);
-            mouseCursorY = ChartMath.c(PlotAreaTop, ChartMouseY, PlotAreaTop + PlotAreaHeight);
+            mouseCursorX = ChartMath.clamp(PlotAreaLeft, ChartMouseX, PlotAreaLeft + PlotAreaWidth);
+            mouseCursorY = ChartMath.clamp(PlotAreaTop, ChartMouseY, PlotAreaTop + PlotAreaHeight);
             OnMouseMovePlotArea(e);
         }
 

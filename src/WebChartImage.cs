@@ -330,14 +330,14 @@ namespace ChartDirector {
             String contentDisposition = filename;
             // An explicit filename argument takes precedence over the cdFilename request
             // parameter.
-            if (ChartMath.b(contentDisposition))
+            if (ChartMath.isNullOrEmpty(contentDisposition))
                 contentDisposition = request[FileNameParam];
 
             //Automatic file name
             if (contentDisposition == "[auto]") {
                 contentDisposition = null;
 
-                if (! ChartMath.b(imageExt)) {
+                if (! ChartMath.isNullOrEmpty(imageExt)) {
                     //
                     // If the Content-Disposition header is not specified, we will automatically generate a
                     // file name for the simplicity of the file saving/retrieval process.
@@ -345,7 +345,7 @@ namespace ChartDirector {
 
                     // Get the web page name as the basis of the file name.
                     string pageName = request.FilePath;
-                    if (! ChartMath.b(pageName)) {
+                    if (! ChartMath.isNullOrEmpty(pageName)) {
                         // Strip off the path
                         int slashPos = pageName.LastIndexOf('/');
                         if (slashPos != -1)
@@ -354,7 +354,7 @@ namespace ChartDirector {
 
                     // If the path ends in '/', the page name becomes empty here and the name stays
                     // empty, so no file name is sent.
-                    if (! ChartMath.b(pageName)) {
+                    if (! ChartMath.isNullOrEmpty(pageName)) {
                         // Strip off the existing file extension
                         int dotPos = pageName.LastIndexOf('.');
                         if (dotPos != -1)
@@ -374,7 +374,7 @@ namespace ChartDirector {
             //
             // Specify the Content-Disposition header
             //
-            if (!ChartMath.b(contentDisposition))
+            if (!ChartMath.isNullOrEmpty(contentDisposition))
                 response.AppendHeader("Content-Disposition", (asAttachment ? "attachment" : "inline") +
                     ";filename=" + quoteFileName(contentDisposition));
             else if (asAttachment)
@@ -509,7 +509,7 @@ namespace ChartDirector {
             // The chart URL is path + query. First obtain the query part.
             //
             string query = request.Url.Query;
-            if (ChartMath.b(query))
+            if (ChartMath.isNullOrEmpty(query))
                 query = "?";  //Always has a '?' so we can "&" to it
 
             //
@@ -549,7 +549,7 @@ namespace ChartDirector {
             //
             // Add in extra query parameters
             //
-            if (! ChartMath.b(extraQueryParam))
+            if (! ChartMath.isNullOrEmpty(extraQueryParam))
                 query = query + "&" + extraQueryParam;
 
             //
@@ -638,7 +638,7 @@ namespace ChartDirector {
             //
             // Output the client side image map.
             //
-            if (! ChartMath.b(imageMapStorage))
+            if (! ChartMath.isNullOrEmpty(imageMapStorage))
                 outputImageMap(output, ClientID, imageMapStorage);
 
             //
@@ -649,7 +649,7 @@ namespace ChartDirector {
             //
             // Use a blank image if there is no chart image
             //
-            if (ChartMath.b(ImageUrl))
+            if (ChartMath.isNullOrEmpty(ImageUrl))
                 ImageUrl = "data:image/gif;base64,R0lGODlhAQABAID/AMDAwAAAACH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==";
 
             //
@@ -715,7 +715,7 @@ namespace ChartDirector {
             if (chartImage != null && chartImage.image != null) {
                 // The session key defaults to "chart_" plus the ClientID, so several viewers on
                 // one page do not overwrite each other's images.
-                string url = locationUrl(chartImage, (ChartMath.b(imageSessionId) ? imgKey + ClientID :
+                string url = locationUrl(chartImage, (ChartMath.isNullOrEmpty(imageSessionId) ? imgKey + ClientID :
                     imageSessionId));
                 // An empty, non-null ContentDisposition still adds an empty cdFilename parameter;
                 // null adds nothing.
@@ -767,7 +767,7 @@ namespace ChartDirector {
         internal virtual void RenderChartViewer(HtmlTextWriter output) {
             // An id is written only when the control has no ID of its own; otherwise Image renders
             // its own id.
-            if (ChartMath.b(ID))
+            if (ChartMath.isNullOrEmpty(ID))
                 output.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
 
             //State
@@ -784,7 +784,7 @@ namespace ChartDirector {
             output.Write("<input type='hidden' id='" + callBackURLField + "' name='" + callBackURLField +
                 "' value='" + getChartUrl(SimulateLoopBackParam + "=1") + "' />");
 
-            if (! ChartMath.b(chartModelJsonCode))
+            if (! ChartMath.isNullOrEmpty(chartModelJsonCode))
             {
                 //JSON model
                 string jsonModelField = ClientID + "_chartModel";
@@ -879,7 +879,7 @@ namespace ChartDirector {
         internal virtual string RenderPartialUpdate(string msg, int timeout)
         {
             //Override cache id with one from html request (which may have been regenerated)
-            if (chartImage != null && ! ChartMath.b(Page.Request[CacheIdParam]))
+            if (chartImage != null && ! ChartMath.isNullOrEmpty(Page.Request[CacheIdParam]))
                 chartImage.id = Page.Request[CacheIdParam];
 
             setupImageUrl();
@@ -897,7 +897,7 @@ namespace ChartDirector {
                     "\\", "\\\\"), "\"", "\\\""), ">", "\\x3E")).Append("\");");
 
             //Show any message
-            if (! ChartMath.b(msg)) {
+            if (! ChartMath.isNullOrEmpty(msg)) {
                 sb.Append("imgObj.onUpdateCompleted=function() {this._jcv.msgBox(\"");
                 // Only quote, backslash, CR and LF are escaped; other characters are copied into
                 // the script string unchanged.
@@ -920,14 +920,14 @@ namespace ChartDirector {
             }
 
             //note: image map may be a delayed image map in the form of a url
-            bool isUrlMap = !ChartMath.b(imageMapStorage) && isImageMapUrl(imageMapStorage);
+            bool isUrlMap = !ChartMath.isNullOrEmpty(imageMapStorage) && isImageMapUrl(imageMapStorage);
             if (isUrlMap) {
                 sb.Append("imgObj.loadImageMap=function(){JsChartViewer.loadMap(this, '")
                     .Append(encodeHTMLAttr(imageMapStorage, "'", "%27")).Append("');};");
             }
             
             //Handle chart image url (must do onload and onerror before automatically sizing image)
-            if (ChartMath.b(ImageUrl)) {
+            if (ChartMath.isNullOrEmpty(ImageUrl)) {
                 //This is a special case for handling non-image responses. This can happen if the headers
                 //has been flushed already, such as if the response has already been streamed in the form
                 //of an attachment. In this case, the original response body is being streamed back.
@@ -959,13 +959,13 @@ namespace ChartDirector {
             // The chart model is always assigned, as {} when there is none, so a model from an
             // earlier update is replaced.
             sb.Append("window.").Append(pendingChartModel).Append("=").Append(
-                ChartMath.b(chartModelJsonCode) ? "{}" : chartModelJsonCode).Append(";");
+                ChartMath.isNullOrEmpty(chartModelJsonCode) ? "{}" : chartModelJsonCode).Append(";");
 
             //Generate unsolicited response
             sb.Append(" CD_SCRIPT-->");
             // An inline map travels in its own comment block outside the script, and a URL map was
             // already handled in the script.
-            if (! isUrlMap && !ChartMath.b(imageMapStorage))
+            if (! isUrlMap && !ChartMath.isNullOrEmpty(imageMapStorage))
                 sb.Append("<!--CD_MAP ").Append(imageMapStorage).Append(" CD_MAP-->");
 
             sb.Append("</body>");
@@ -1093,7 +1093,7 @@ namespace ChartDirector {
             // In a partial update the state field is named after the sending viewer's client id,
             // which may differ from this control's ClientID.
             string clientId = Page.Request[PartialUpdateChartName];
-            if (ChartMath.b(clientId))
+            if (ChartMath.isNullOrEmpty(clientId))
                 clientId = ClientID;
             string currentValue = Page.Request[clientId + "_JsChartViewerState"];
             // Returns false without touching the current state when the field was not posted; an
@@ -1173,7 +1173,7 @@ namespace ChartDirector {
             // A float is widened to double so it takes the numeric "*" path below instead of being
             // written as a string.
             if (v is float) v = (double)(float)v;
-            if (v is double) return n.ToString() + "*" + ChartMath.b((double)v);
+            if (v is double) return n.ToString() + "*" + ChartMath.formatNumber((double)v);
             // Only int, short and byte are marked numeric; long, decimal and every other type are
             // sent as strings with "**".
             return n.ToString() + ((v is int || v is short || v is byte) ? "*" : "**") + v.ToString();
@@ -1211,7 +1211,7 @@ namespace ChartDirector {
                 // string returns "".
                 decodedValue = (v.Length > i - 2) ? (object)v.Substring(i + 2) : "";
             } else
-                decodedValue = ChartMath.f(v.Substring(i + 1));
+                decodedValue = ChartMath.parseNumber(v.Substring(i + 1));
             return v.Substring(0, i);
         }
         
@@ -1220,7 +1220,7 @@ namespace ChartDirector {
             stateAttrsStorage = new Hashtable();
             if (customAttrsStorage != null)
                 customAttrsStorage.Clear();
-            if (ChartMath.b(state))
+            if (ChartMath.isNullOrEmpty(state))
                 return;
             // Entries are separated by U+001E and custom attributes inside entry 24 by U+001F, the
             // same separators encodeState writes; a value containing either character would split
@@ -1267,8 +1267,8 @@ namespace ChartDirector {
             // The custom attributes are appended as entry 24 only when there are any, and a
             // leading separator is added only if other entries exist, so an empty state stays an
             // empty string.
-            if (!ChartMath.b(customJsParams))
-                ret = ret + (ChartMath.b(ret) ? "" : "\u001E") + (StateKeySlot24.ToString() + "**" +
+            if (!ChartMath.isNullOrEmpty(customJsParams))
+                ret = ret + (ChartMath.isNullOrEmpty(ret) ? "" : "\u001E") + (StateKeySlot24.ToString() + "**" +
                     customJsParams);
             return ret;
         }
@@ -1285,7 +1285,7 @@ namespace ChartDirector {
                 // A posted value is still a string and is parsed here; a value set on the server
                 // is a boxed double. Any other boxed type makes the cast fail, and the default is
                 // returned.
-                return (a is string) ? ChartMath.f((string)a) : (double)a;
+                return (a is string) ? ChartMath.parseNumber((string)a) : (double)a;
             } catch {
                 return defaultValue;
             }

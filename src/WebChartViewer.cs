@@ -524,8 +524,8 @@ public class WebChartViewer : WebChartImage, IPostBackEventHandler
     {
         // The range is kept as custom attributes keyed id + "_min" and id + "_max". A later call
         // with the same id replaces both. The lookups and axis syncs below read these same keys.
-        SetCustomAttr(id + "_min", ChartMath.b(minValue));
-        SetCustomAttr(id + "_max", ChartMath.b(maxValue));
+        SetCustomAttr(id + "_min", ChartMath.formatNumber(minValue));
+        SetCustomAttr(id + "_max", ChartMath.formatNumber(maxValue));
     }
 
     /// <summary>
@@ -555,8 +555,8 @@ public class WebChartViewer : WebChartImage, IPostBackEventHandler
         // Resolve queued syncs first, so a range that was waiting on the drawn chart is available
         // to this lookup.
         filterPendingSyncRequest();
-        double minValue = ChartMath.f(GetCustomAttr(id + "_min"));
-        double maxValue = ChartMath.f(GetCustomAttr(id + "_max"));
+        double minValue = ChartMath.parseNumber(GetCustomAttr(id + "_min"));
+        double maxValue = ChartMath.parseNumber(GetCustomAttr(id + "_max"));
 
         // Equal bounds mean there is no usable range, so min is returned for any ratio. Linear:
         // min 0, max 200, ratio 0.25 gives 50. Log: min 10, max 1000, ratio 0.5 gives 10 * 100^0.5
@@ -584,8 +584,8 @@ public class WebChartViewer : WebChartImage, IPostBackEventHandler
     public double getViewPortAtValue(string id, double value, bool isLogScale)
     {
         filterPendingSyncRequest();
-        double minValue = ChartMath.f(GetCustomAttr(id + "_min"));
-        double maxValue = ChartMath.f(GetCustomAttr(id + "_max"));
+        double minValue = ChartMath.parseNumber(GetCustomAttr(id + "_min"));
+        double maxValue = ChartMath.parseNumber(GetCustomAttr(id + "_max"));
         // This is the inverse of getValueAtViewPort. Linear: 50 in 0 to 200 gives 0.25. Log: 100
         // in 10 to 1000 gives ln 10 / ln 100 = 0.5.
         if (!isLogScale) 
@@ -653,8 +653,8 @@ public class WebChartViewer : WebChartImage, IPostBackEventHandler
     /// </summary>
     private void SyncAxis(Axis axis, string id, int scaleType)
     {
-        double minValue = ChartMath.f(GetCustomAttr(id + "_min"));
-        double maxValue = ChartMath.f(GetCustomAttr(id + "_max"));
+        double minValue = ChartMath.parseNumber(GetCustomAttr(id + "_min"));
+        double maxValue = ChartMath.parseNumber(GetCustomAttr(id + "_max"));
 
         // Equal bounds mean no full range has been set for this id yet.
         if (minValue != maxValue)
@@ -709,8 +709,8 @@ public class WebChartViewer : WebChartImage, IPostBackEventHandler
         for (int i = 0; i < pendingSyncList.Count; ++i)
         {
             AxisSyncEntry dummy = (AxisSyncEntry)pendingSyncList[i];
-            double minValue = ChartMath.f(GetCustomAttr(dummy.AxisId + "_min"));
-            double maxValue = ChartMath.f(GetCustomAttr(dummy.AxisId + "_max"));
+            double minValue = ChartMath.parseNumber(GetCustomAttr(dummy.AxisId + "_min"));
+            double maxValue = ChartMath.parseNumber(GetCustomAttr(dummy.AxisId + "_max"));
 
             if (minValue == maxValue)
             {

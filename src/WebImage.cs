@@ -55,7 +55,7 @@ namespace ChartDirector
             foreach (string item in metrics.Split(';'))
             {
                 string[] pair = item.Split(new char[] { '=' }, 2);
-                double v = (pair.Length > 1) ? Internal.ChartMath.f(pair[1]) : 0;
+                double v = (pair.Length > 1) ? Internal.ChartMath.parseNumber(pair[1]) : 0;
                 switch (pair[0].Trim())
                 {
                     case "w": width = (int)v; break;

@@ -104,7 +104,7 @@ namespace ChartDirector
         {
             if (dpi <= 0)
             using (Graphics g = CreateGraphics()) { dpi = g.DpiX; }
-            return Internal.ChartMath.c(24, dpi, 384);
+            return Internal.ChartMath.clamp(24, dpi, 384);
         }
 
         private void createChart(BaseChart c)
@@ -421,7 +421,7 @@ namespace ChartDirector
                 hideDynamicToolTip();
 
                 viewerCore.ImageMap = value;
-                if ((!Internal.ChartMath.b(value)) && IsMouseOnChart)
+                if ((!Internal.ChartMath.isNullOrEmpty(value)) && IsMouseOnChart)
                 {
                     Hashtable newHotSpot = GetHotSpot(DisplayMouseX, DisplayMouseY);
                     if (newHotSpot != null)
@@ -557,7 +557,7 @@ namespace ChartDirector
         public void ShowToolTip(string text)
         {
             toolTip.SetToolTip(this, null);
-            if (Internal.ChartMath.b(text) || text.StartsWith("<*"))
+            if (Internal.ChartMath.isNullOrEmpty(text) || text.StartsWith("<*"))
                 // Need to render enhanced tool tip
                 showDynamicToolTip(text);
             else
@@ -624,7 +624,7 @@ namespace ChartDirector
             if ((null != dynamicToolTip) && dynamicToolTip.Visible && (null != dynamicToolTip.Image))
             {
                 Point loc = PointToClient(Cursor.Position);
-                loc.X = Internal.ChartMath.c(0, loc.X, Width - dynamicToolTip.Image.Width);
+                loc.X = Internal.ChartMath.clamp(0, loc.X, Width - dynamicToolTip.Image.Width);
                 int[] offset = getHotSpotOffset(this.Cursor);
                 Point hotSpot = this.Cursor.HotSpot;
                 if (loc.Y + offset[1] - hotSpot.Y + dynamicToolTip.Image.Height > this.Height)
@@ -1522,8 +1522,8 @@ namespace ChartDirector
                 if ((c == null) || (c.getWidth() <= 0) || (c.getHeight() <= 0))
                     return false;
                 else
-                    return Internal.ChartMath.b(0, ChartMouseX, c.getWidth() - 1) &&
-                        Internal.ChartMath.b(0, ChartMouseY, c.getHeight() - 1);
+                    return Internal.ChartMath.inRange(0, ChartMouseX, c.getWidth() - 1) &&
+                        Internal.ChartMath.inRange(0, ChartMouseY, c.getHeight() - 1);
             }
         }
 
@@ -1589,8 +1589,8 @@ namespace ChartDirector
         private void handleMouseMovePlotArea(MouseEventArgs e)
         {
             isMouseOnPlotArea = true;
-            mouseLastInPlotAreaX = Internal.ChartMath.c(plotAreaLeft, ChartMouseX, plotAreaLeft + plotAreaWidth);
-            mouseLastInPlotAreaY = Internal.ChartMath.c(plotAreaTop, ChartMouseY, plotAreaTop + plotAreaHeight);
+            mouseLastInPlotAreaX = Internal.ChartMath.clamp(plotAreaLeft, ChartMouseX, plotAreaLeft + plotAreaWidth);
+            mouseLastInPlotAreaY = Internal.ChartMath.clamp(plotAreaTop, ChartMouseY, plotAreaTop + plotAreaHeight);
             OnMouseMovePlotArea(e);
         }
 

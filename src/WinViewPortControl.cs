@@ -153,7 +153,7 @@ public class WinViewPortControl : PictureBox
 
         // The clamped result, not the raw m_dpi, is what rendering compares against
         // 96 and passes to the chart.
-        return ChartDirector.Internal.ChartMath.c(24, m_dpi, 4 * 96);
+        return ChartDirector.Internal.ChartMath.clamp(24, m_dpi, 4 * 96);
     }
 
     /// <summary>

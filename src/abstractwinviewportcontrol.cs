@@ -134,8 +134,8 @@ namespace ChartDirector {
         /// <returns>True if the point is inside the plot area. False otherwise.
         /// </returns>
         public bool inPlotArea(double x, double y) {
-            return ChartMath.b(plotAreaLeft, x, plotAreaLeft + plotAreaWidth)
-                && ChartMath.b(plotAreaTop, y, plotAreaTop + plotAreaHeight);
+            return ChartMath.inRange(plotAreaLeft, x, plotAreaLeft + plotAreaWidth)
+                && ChartMath.inRange(plotAreaTop, y, plotAreaTop + plotAreaHeight);
         }
 
         /// <summary>
@@ -327,14 +327,14 @@ namespace ChartDirector {
         //
         private int xImgCoor(double chartX) {
             // Maps a 0..1 view port fraction onto the plot area. For example, with a left of 50
-            // and a width of 400, a fraction of 0.25 gives 50 plus ChartMath.g(100). Max(0, ...)
+            // and a width of 400, a fraction of 0.25 gives 50 plus ChartMath.round(100). Max(0, ...)
             // stops the -1 width held before any chart is bound from flipping the direction.
-            return plotAreaLeft + (int)ChartMath.g(chartX
+            return plotAreaLeft + (int)ChartMath.round(chartX
                 * System.Math.Max(0, plotAreaWidth));
         }
 
         private int yImgCoor(double chartY) {
-            return plotAreaTop + (int)ChartMath.g(chartY
+            return plotAreaTop + (int)ChartMath.round(chartY
                 * System.Math.Max(0, plotAreaHeight));
         }
 
@@ -344,7 +344,7 @@ namespace ChartDirector {
         private double xChartCoor(double imgX) {
             // Inverse of xImgCoor. With a left of 50 and a width of 400, pixel 150 gives 0.25.
             // Points outside the plot area give values below 0 or above 1, so callers pass the
-            // result through ChartMath.c. A width of 1 or less, including the unset -1, returns 0
+            // result through ChartMath.clamp. A width of 1 or less, including the unset -1, returns 0
             // and so never divides by zero.
             if (plotAreaWidth > 1)
                 return (imgX - plotAreaLeft) / plotAreaWidth;
@@ -392,13 +392,13 @@ namespace ChartDirector {
             // Draw the new viewport that the user is selecting.
             //
             if (inDrag) {
-                int selX1 = ChartMath.f(
+                int selX1 = ChartMath.roundToInt(
                     System.Math.Min(this.imgCoorX1, imgCoorX2));
-                int selX2 = ChartMath.f(
+                int selX2 = ChartMath.roundToInt(
                     System.Math.Max(this.imgCoorX1, imgCoorX2));
-                int selY1 = ChartMath.f(
+                int selY1 = ChartMath.roundToInt(
                     System.Math.Min(this.imgCoorY1, imgCoorY2));
-                int selY2 = ChartMath.f(
+                int selY2 = ChartMath.roundToInt(
                     System.Math.Max(this.imgCoorY1, imgCoorY2));
 
                 //
@@ -435,10 +435,10 @@ namespace ChartDirector {
                 if (isValidSel) {
                     // In a direction that cannot be zoomed, the selection takes the current view
                     // port edges, so the preview spans exactly what will remain unchanged.
-                    selX1 = isHorizontalZoomAllowed ? ChartMath.c(leftBound, selX1, rightBound) : imgX1;
-                    selX2 = isHorizontalZoomAllowed ? ChartMath.c(leftBound, selX2, rightBound) : imgX2;
-                    selY1 = isVerticalZoomAllowed ? ChartMath.c(topBound, selY1, bottomBound) : imgY1;
-                    selY2 = isVerticalZoomAllowed ? ChartMath.c(topBound, selY2, bottomBound) : imgY2;
+                    selX1 = isHorizontalZoomAllowed ? ChartMath.clamp(leftBound, selX1, rightBound) : imgX1;
+                    selX2 = isHorizontalZoomAllowed ? ChartMath.clamp(leftBound, selX2, rightBound) : imgX2;
+                    selY1 = isVerticalZoomAllowed ? ChartMath.clamp(topBound, selY1, bottomBound) : imgY1;
+                    selY2 = isVerticalZoomAllowed ? ChartMath.clamp(topBound, selY2, bottomBound) : imgY2;
 
                     d.rect(selX1, selY1, selX2, selY2, ChartDirector.Chart.CColor(selectionBorderColor),
                         unchecked((int)0xff000000), ChartDirector.Chart.flatBorder(selectionBorderWidth));
@@ -520,8 +520,8 @@ namespace ChartDirector {
             int x2 = xImgCoor(viewer.ViewPortLeft + viewer.ViewPortWidth);
             int y1 = yImgCoor(viewer.ViewPortTop);
             int y2 = yImgCoor(viewer.ViewPortTop + viewer.ViewPortHeight);
-            int x = ChartMath.f(imgX);
-            int y = ChartMath.f(imgY);
+            int x = ChartMath.roundToInt(imgX);
+            int y = ChartMath.roundToInt(imgY);
 
             // At most 9 entries are needed: the move code plus 8 borders and corners.
             int [] vertexCode = new int[9];
@@ -618,15 +618,15 @@ namespace ChartDirector {
                         if (viewer.ZoomDirection != WinChartDirection.Vertical) {
                             // The mouse-down and mouse-up points may be in either order. Min gives
                             // the left edge and Abs gives the width.
-                            double chartX1 = ChartMath.c(0, xChartCoor(imgCoorX1), 1);
-                            double chartX2 = ChartMath.c(0, xChartCoor(imgCoorX2), 1);
+                            double chartX1 = ChartMath.clamp(0, xChartCoor(imgCoorX1), 1);
+                            double chartX2 = ChartMath.clamp(0, xChartCoor(imgCoorX2), 1);
                             viewer.ViewPortLeft = System.Math.Min(chartX1, chartX2);
                             viewer.ViewPortWidth = System.Math.Max(viewer.minViewPortWidth(),
                                 System.Math.Abs(chartX1 - chartX2));
                         }
                         if (viewer.ZoomDirection != WinChartDirection.Horizontal) {
-                            double chartY1 = ChartMath.c(0, yChartCoor(imgCoorY1), 1);
-                            double chartY2 = ChartMath.c(0, yChartCoor(imgCoorY2), 1);
+                            double chartY1 = ChartMath.clamp(0, yChartCoor(imgCoorY1), 1);
+                            double chartY2 = ChartMath.clamp(0, yChartCoor(imgCoorY2), 1);
                             viewer.ViewPortTop = System.Math.Min(chartY1, chartY2);
                             viewer.ViewPortHeight = System.Math.Max(viewer.minViewPortHeight(),
                                 System.Math.Abs(chartY1 - chartY2));
@@ -732,9 +732,9 @@ namespace ChartDirector {
                     // Move the entire viewport
                     //
                     if (viewer.ScrollDirection != WinChartDirection.Vertical)
-                        vpx = System.Math.Min(1 - viewer.ViewPortWidth, ChartMath.c(0, deltaX + orgVPL, 1));
+                        vpx = System.Math.Min(1 - viewer.ViewPortWidth, ChartMath.clamp(0, deltaX + orgVPL, 1));
                     if (viewer.ScrollDirection != WinChartDirection.Horizontal)
-                        vpy = System.Math.Min(1 - viewer.ViewPortHeight, ChartMath.c(0, deltaY + orgVPT, 1));
+                        vpy = System.Math.Min(1 - viewer.ViewPortHeight, ChartMath.clamp(0, deltaY + orgVPT, 1));
 
                     // isMoved = true will trigger an image map update on mouse up
                     isMoved = true;
@@ -752,12 +752,12 @@ namespace ChartDirector {
                                 //
                                 if (deltaX <= orgVPW || orgVPL + orgVPW + viewer.minViewPortWidth() > 1) {
                                     newSel = C_RightSel;
-                                    vpx = ChartMath.c(0, orgVPL + deltaX, orgVPL + orgVPW - viewer.minViewPortWidth());
+                                    vpx = ChartMath.clamp(0, orgVPL + deltaX, orgVPL + orgVPW - viewer.minViewPortWidth());
                                     vpr = orgVPL + orgVPW - vpx;
                                 } else {
                                     newSel = C_LeftSel;
                                     vpx = orgVPL + orgVPW;
-                                    vpr = ChartMath.c(viewer.minViewPortWidth(), deltaX - orgVPW, 1 - vpx);
+                                    vpr = ChartMath.clamp(viewer.minViewPortWidth(), deltaX - orgVPW, 1 - vpx);
                                 }
                                 break;
                             }
@@ -771,10 +771,10 @@ namespace ChartDirector {
                                 if ((orgVPW + deltaX >= 0) || (orgVPL < viewer.minViewPortWidth())) {
                                     newSel = C_LeftSel;
                                     vpx = orgVPL;
-                                    vpr = ChartMath.c(viewer.minViewPortWidth(), orgVPW + deltaX, 1 - vpx);
+                                    vpr = ChartMath.clamp(viewer.minViewPortWidth(), orgVPW + deltaX, 1 - vpx);
                                 } else {
                                     newSel = C_RightSel;
-                                    vpx = ChartMath.c(0, orgVPL + orgVPW + deltaX, orgVPL - viewer.minViewPortWidth());
+                                    vpx = ChartMath.clamp(0, orgVPL + orgVPW + deltaX, orgVPL - viewer.minViewPortWidth());
                                     vpr = orgVPL - vpx;
                                 }
                                 break;
@@ -793,12 +793,12 @@ namespace ChartDirector {
                                 //
                                 if (deltaY <= orgVPH || orgVPT + orgVPH + viewer.minViewPortHeight() > 1) {
                                     resizeBorder = C_BottomSel;
-                                    vpy = ChartMath.c(0, orgVPT + deltaY, orgVPT + orgVPH - viewer.minViewPortHeight());
+                                    vpy = ChartMath.clamp(0, orgVPT + deltaY, orgVPT + orgVPH - viewer.minViewPortHeight());
                                     vpb = orgVPT + orgVPH - vpy;
                                 } else {
                                     resizeBorder = C_TopSel;
                                     vpy = orgVPT + orgVPH;
-                                    vpb = ChartMath.c(viewer.minViewPortHeight(), deltaY - orgVPH, 1 - vpy);
+                                    vpb = ChartMath.clamp(viewer.minViewPortHeight(), deltaY - orgVPH, 1 - vpy);
                                 }
                                 break;
                             }
@@ -812,10 +812,10 @@ namespace ChartDirector {
                                 if ((orgVPH + deltaY >= 0) || (orgVPT < viewer.minViewPortHeight())) {
                                     resizeBorder = C_TopSel;
                                     vpy = orgVPT;
-                                    vpb = ChartMath.c(viewer.minViewPortHeight(), orgVPH + deltaY, 1 - vpy);
+                                    vpb = ChartMath.clamp(viewer.minViewPortHeight(), orgVPH + deltaY, 1 - vpy);
                                 } else {
                                     resizeBorder = C_BottomSel;
-                                    vpy = ChartMath.c(0, orgVPT + orgVPH + deltaY, orgVPT - viewer.minViewPortHeight());
+                                    vpy = ChartMath.clamp(0, orgVPT + orgVPH + deltaY, orgVPT - viewer.minViewPortHeight());
                                     vpb = orgVPT - vpy;
                                 }
                                 break;
@@ -838,12 +838,12 @@ namespace ChartDirector {
                                 // Specified width is taken as specified
                                 //
                                 adjOrgVPL = vpb;
-                                vpb = ChartMath.c(viewer.minViewPortHeight(), vpr / viewer.ZoomXYRatio, 1);
+                                vpb = ChartMath.clamp(viewer.minViewPortHeight(), vpr / viewer.ZoomXYRatio, 1);
                                 // Repositions the top so that the anchored edge stays in place
                                 // after the height change.
                                 vpy = ZoomXYResizeBorder(resizeBorder, vpy, adjOrgVPL, vpb);
 
-                                // The derived height was limited by ChartMath.c, so the width is
+                                // The derived height was limited by ChartMath.clamp, so the width is
                                 // derived back from the limited height to keep the ratio.
                                 if (vpb != vpr / viewer.ZoomXYRatio)
                                 {
@@ -859,7 +859,7 @@ namespace ChartDirector {
                                 // Specified height is taken as specified
                                 //
                                 adjOrgVPW = vpr;
-                                vpr = ChartMath.c(viewer.minViewPortWidth(), vpb * viewer.ZoomXYRatio, 1);
+                                vpr = ChartMath.clamp(viewer.minViewPortWidth(), vpb * viewer.ZoomXYRatio, 1);
                                 vpx = ZoomXYNewSelBorder(newSel, vpx, adjOrgVPW, vpr);
 
                                 if (vpr != vpb * viewer.ZoomXYRatio)
@@ -919,7 +919,7 @@ namespace ChartDirector {
                 //
                 // Resize in/out
                 //
-                vpy = ChartMath.c(0, vpy - (adjVPH - adjOrgVPL) / 2, 1 - adjVPH);
+                vpy = ChartMath.clamp(0, vpy - (adjVPH - adjOrgVPL) / 2, 1 - adjVPH);
                 break;
             }
 
@@ -950,7 +950,7 @@ namespace ChartDirector {
                 //
                 // Resize in/out
                 //
-                vpx = ChartMath.c(0, vpx - (adjVPW - adjOrgVPW) / 2, 1 - adjVPW);
+                vpx = ChartMath.clamp(0, vpx - (adjVPW - adjOrgVPW) / 2, 1 - adjVPW);
                 break;
             }
 
@@ -964,10 +964,10 @@ namespace ChartDirector {
         {
             // Each corner is limited to 0..1 before the ratio is applied, so the parts of a drag
             // outside the plot area count as the plot area edge.
-            double chartX1 = ChartMath.c(0, xChartCoor(imgCoorX1), 1);
-            double chartX2 = ChartMath.c(0, xChartCoor(imgCoorX2), 1);
-            double chartY1 = ChartMath.c(0, yChartCoor(imgCoorY1), 1);
-            double chartY2 = ChartMath.c(0, yChartCoor(imgCoorY2), 1);
+            double chartX1 = ChartMath.clamp(0, xChartCoor(imgCoorX1), 1);
+            double chartX2 = ChartMath.clamp(0, xChartCoor(imgCoorX2), 1);
+            double chartY1 = ChartMath.clamp(0, yChartCoor(imgCoorY1), 1);
+            double chartY2 = ChartMath.clamp(0, yChartCoor(imgCoorY2), 1);
 
             x1 = System.Math.Min(chartX1, chartX2);
             w1 = System.Math.Abs(chartX2 - chartX1);
@@ -977,7 +977,7 @@ namespace ChartDirector {
             // Grows the shorter side to match the ratio and never shrinks the longer one. For
             // example, with a ratio of 2, a width of 0.3 and a height of 0.1, the height becomes
             // 0.15.
-            switch (ChartMath.d(w1 - h1 * ratio))
+            switch (ChartMath.sign(w1 - h1 * ratio))
             {
             case 1: // w > h * ratio
                 //
@@ -1063,8 +1063,8 @@ namespace ChartDirector {
         //
         private int eval1(int x, int y, int vertexX, int vertexY, int x2, int y2) {
             // Returns -1 outside the box, which pointInView treats as no match.
-            if (ChartMath.b(vertexX, x, x2)
-                && ChartMath.b(vertexY, y, y2))
+            if (ChartMath.inRange(vertexX, x, x2)
+                && ChartMath.inRange(vertexY, y, y2))
                 return dist2(x, y, vertexX, vertexY, x2, y2);
 
             return -1;
@@ -1077,8 +1077,8 @@ namespace ChartDirector {
             // Tests a strip of half-width margin around a line that extends lineUp pixels from the
             // vertex. The margin is added on the side away from the arm, so the hit area extends
             // slightly outside the corner.
-            return ChartMath.b(lineX - margin, x, lineX + margin)
-                && ChartMath.b(lineY - margin * ChartMath.d((double)lineUp),
+            return ChartMath.inRange(lineX - margin, x, lineX + margin)
+                && ChartMath.inRange(lineY - margin * ChartMath.sign((double)lineUp),
                 y, lineY + lineUp);
         }
 
@@ -1094,8 +1094,8 @@ namespace ChartDirector {
             else {
                 // The arms point toward the opposite corner, so they lie along the two borders
                 // that meet at this vertex.
-                int curveAdjX = cornerWidth * ChartMath.d((double)(x2 - vertexX));
-                int curveAdjY = cornerWidth * ChartMath.d((double)(y2 - vertexY));
+                int curveAdjX = cornerWidth * ChartMath.sign((double)(x2 - vertexX));
+                int curveAdjY = cornerWidth * ChartMath.sign((double)(y2 - vertexY));
                 if (eval2(x, y, vertexX, vertexY, curveAdjY, curveRadius) || eval2(y, x, vertexY, vertexX, curveAdjX, curveRadius))
                     return dist2(x, y, vertexX, vertexY, vertexX, vertexY);
                 else

@@ -217,10 +217,9 @@ namespace ChartDirector
                         dpi = s.CompositionTarget.TransformToDevice.M11 * 96;
                 }
             }
-            // ChartMath.c is not shown; the result is whatever it returns for the bounds 28 and
-            // 384 and the cached DPI, so callers should not assume the raw display DPI comes back
-            // unchanged.
-            return ChartMath.c(28, dpi, 384);
+            // ChartMath.clamp keeps the cached DPI within the bounds 28 and 384, so callers should
+            // not assume the raw display DPI comes back unchanged.
+            return ChartMath.clamp(28, dpi, 384);
         }
 
         // Set a new BaseChart into the ChartViewer

@@ -16,7 +16,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// A copy of the array, or null for null.
         /// </summary>
-        internal static T[] a<T>(T[] src)
+        internal static T[] copy<T>(T[] src)
         {
             return (src == null) ? null : (T[])src.Clone();
         }
@@ -25,7 +25,7 @@ namespace ChartDirector.Internal
         /// A new array of the given length with the start of the source copied into it. Without
         /// truncate, a longer source keeps its length.
         /// </summary>
-        internal static T[] a<T>(T[] src, int len, bool truncate)
+        internal static T[] resize<T>(T[] src, int len, bool truncate)
         {
             int n = (src == null) ? 0 : src.Length;
             T[] ret = new T[truncate ? len : Math.Max(len, n)];
@@ -37,7 +37,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// Replaces NaN and infinite entries by noValue, in place; returns the array.
         /// </summary>
-        internal static double[] c(double[] v, double noValue)
+        internal static double[] replaceInvalid(double[] v, double noValue)
         {
             if (v != null)
             {
@@ -52,7 +52,7 @@ namespace ChartDirector.Internal
         /// Tests if v is within [lo, hi] (either order), allowing tol as a fraction of the range.
         /// NoValue is never within.
         /// </summary>
-        internal static bool a(double lo, double v, double hi, double tol)
+        internal static bool inRange(double lo, double v, double hi, double tol)
         {
             if (v == NoValue)
                 return false;
@@ -63,17 +63,17 @@ namespace ChartDirector.Internal
         /// <summary>
         /// Tests if v is within [lo, hi], edges included; the bounds may come in either order.
         /// </summary>
-        internal static bool b(double lo, double v, double hi)
+        internal static bool inRange(double lo, double v, double hi)
         {
             return (lo <= hi) ? ((v >= lo) && (v <= hi)) : ((v >= hi) && (v <= lo));
         }
 
-        internal static int c(int lo, int v, int hi)
+        internal static int clamp(int lo, int v, int hi)
         {
             return (v < lo) ? lo : ((v > hi) ? hi : v);
         }
 
-        internal static double c(double lo, double v, double hi)
+        internal static double clamp(double lo, double v, double hi)
         {
             return (v < lo) ? lo : ((v > hi) ? hi : v);
         }
@@ -81,7 +81,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// Swaps two values.
         /// </summary>
-        internal static void a<T>(ref T x, ref T y)
+        internal static void swap<T>(ref T x, ref T y)
         {
             T t = x;
             x = y;
@@ -91,7 +91,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// Fills the array with a value.
         /// </summary>
-        internal static void a<T>(T[] arr, T v)
+        internal static void fill<T>(T[] arr, T v)
         {
             for (int i = 0; i < arr.Length; ++i)
                 arr[i] = v;
@@ -100,40 +100,40 @@ namespace ChartDirector.Internal
         /// <summary>
         /// Rounds to the nearest integer (halves go up).
         /// </summary>
-        internal static double g(double v)
+        internal static double round(double v)
         {
             return Math.Floor(v + 0.5);
         }
 
-        internal static int f(double v)
+        internal static int roundToInt(double v)
         {
-            return (int)g(v);
+            return (int)round(v);
         }
 
         /// <summary>
         /// Snaps v to a multiple of 1 / scale, so that nearly equal values compare equal.
         /// </summary>
-        internal static double e(double v, double scale)
+        internal static double snap(double v, double scale)
         {
             return Math.Round(v * scale) / scale;
         }
 
-        internal static int d(double v)
+        internal static int sign(double v)
         {
             return (v > 0) ? 1 : ((v < 0) ? -1 : 0);
         }
 
-        internal static int a(Array arr)
+        internal static int length(Array arr)
         {
             return (arr == null) ? 0 : arr.Length;
         }
 
-        internal static bool b(Array arr)
+        internal static bool isEmpty(Array arr)
         {
             return (arr == null) || (arr.Length == 0);
         }
 
-        internal static bool b(string s)
+        internal static bool isNullOrEmpty(string s)
         {
             return string.IsNullOrEmpty(s);
         }
@@ -141,7 +141,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// The first index of an ascending array whose value is at least v, or its length.
         /// </summary>
-        internal static int b(double[] asc, double v)
+        internal static int lowerBound(double[] asc, double v)
         {
             int lo = 0;
             int hi = asc.Length;
@@ -159,7 +159,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// A new id, different from all earlier ones in this process.
         /// </summary>
-        internal static long a()
+        internal static long newId()
         {
             return Interlocked.Increment(ref s_lastId) & 0x7fffffff;
         }
@@ -167,7 +167,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// Parses an integer written in invariant culture; bad text gives 0.
         /// </summary>
-        internal static int d(string s)
+        internal static int parseInt(string s)
         {
             int ret;
             return int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out ret) ? ret : 0;
@@ -176,7 +176,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// The number as culture-invariant text that parses back to the same value.
         /// </summary>
-        internal static string b(double v)
+        internal static string formatNumber(double v)
         {
             return v.ToString("R", CultureInfo.InvariantCulture);
         }
@@ -184,7 +184,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// Parses a culture-invariant number; null, bad text and NaN give 0.
         /// </summary>
-        internal static double f(string s)
+        internal static double parseNumber(string s)
         {
             double ret;
             if (!double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out ret) || double.IsNaN(ret))
@@ -195,7 +195,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// The value of the key, or dflt if the key is absent.
         /// </summary>
-        internal static V a<K, V>(IDictionary<K, V> map, K key, V dflt)
+        internal static V getOrDefault<K, V>(IDictionary<K, V> map, K key, V dflt)
         {
             V ret;
             return map.TryGetValue(key, out ret) ? ret : dflt;
