@@ -12,12 +12,12 @@ namespace ChartDirector
     public abstract class BaseChart
     {
         // The chart surface and the chart size.
-        internal DrawArea kz;
-        internal int kx;
-        internal int ky;
+        internal DrawArea m_drawArea;
+        internal int m_width;
+        internal int m_height;
 
         // Formats the numbers in hot spot templates.
-        internal NumberFormatter d = new NumberFormatter();
+        internal NumberFormatter m_formatter = new NumberFormatter();
 
         // The plot area edges in chart pixels, set by the chart type.
         internal int m_plotLeft;
@@ -32,13 +32,13 @@ namespace ChartDirector
 
         internal BaseChart(int width, int height, int bgColor, int edgeColor, int raisedEffect)
         {
-            kx = width;
-            ky = height;
+            m_width = width;
+            m_height = height;
             m_bgColor = bgColor;
             m_edgeColor = edgeColor;
             m_raisedEffect = raisedEffect;
-            kz = new DrawArea();
-            kz.setSize(width, height);
+            m_drawArea = new DrawArea();
+            m_drawArea.setSize(width, height);
             m_plotRight = width;
             m_plotBottom = height;
         }
@@ -61,7 +61,7 @@ namespace ChartDirector
         /// </summary>
         public void setOutputOptions(string options)
         {
-            kz.setOutputOptions(options);
+            m_drawArea.setOutputOptions(options);
         }
 
         /// <summary>
@@ -78,29 +78,29 @@ namespace ChartDirector
         public DrawArea makeChart3()
         {
             layout();
-            if (!kz.m_painted)
+            if (!m_drawArea.m_painted)
             {
-                kz.clear();
-                kz.rect(0, 0, kx - 1, ky - 1, m_edgeColor, m_bgColor, m_raisedEffect);
+                m_drawArea.clear();
+                m_drawArea.rect(0, 0, m_width - 1, m_height - 1, m_edgeColor, m_bgColor, m_raisedEffect);
                 onPaintContents(0);
-                kz.m_painted = true;
+                m_drawArea.m_painted = true;
             }
-            return kz;
+            return m_drawArea;
         }
 
         public DrawArea getDrawArea()
         {
-            return kz;
+            return m_drawArea;
         }
 
         public int getWidth()
         {
-            return kx;
+            return m_width;
         }
 
         public int getHeight()
         {
-            return ky;
+            return m_height;
         }
 
         /// <summary>
@@ -130,12 +130,12 @@ namespace ChartDirector
         /// </summary>
         public DrawArea initDynamicLayer()
         {
-            DrawArea layer = kz.m_overlay;
+            DrawArea layer = m_drawArea.m_overlay;
             if (layer == null)
             {
                 layer = new DrawArea();
-                layer.setSize(kx, ky);
-                kz.m_overlay = layer;
+                layer.setSize(m_width, m_height);
+                m_drawArea.m_overlay = layer;
             }
             else
                 layer.clear();
@@ -144,7 +144,7 @@ namespace ChartDirector
 
         public void removeDynamicLayer()
         {
-            kz.m_overlay = null;
+            m_drawArea.m_overlay = null;
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace ChartDirector
         {
             layout();
             return string.Format(System.Globalization.CultureInfo.InvariantCulture, "w={0};h={1};l={2};t={3};r={4};b={5}",
-                kx, ky, m_plotLeft, m_plotTop, kx - m_plotRight, ky - m_plotBottom);
+                m_width, m_height, m_plotLeft, m_plotTop, m_width - m_plotRight, m_height - m_plotBottom);
         }
 
         internal virtual void onLayoutContents()

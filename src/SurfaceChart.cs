@@ -786,11 +786,11 @@ namespace ChartDirector
 				if (m_xInterpolation > 1)
 					xCount = m_xInterpolation;
 				else if (isScattered)
-					xCount = ChartMath.clamp(2, base.r / PixelsPerSample, MaxAutoSamples);
+					xCount = ChartMath.clamp(2, base.m_boxWidth / PixelsPerSample, MaxAutoSamples);
 				if (m_yInterpolation > 1)
 					yCount = m_yInterpolation;
 				else if (isScattered)
-					yCount = ChartMath.clamp(2, base.t / PixelsPerSample, MaxAutoSamples);
+					yCount = ChartMath.clamp(2, base.m_boxDepth / PixelsPerSample, MaxAutoSamples);
 				double[] grid = new double[xCount * yCount];
 				if (!interpolate(grid, xCount, 256))
 					return;
@@ -836,7 +836,7 @@ namespace ChartDirector
 
 			}
 			for (int j = 0; j < yCount; ++j)
-				m_cachedSurfaceCoor[j] = base.t - m_cachedSurfaceCoor[j];
+				m_cachedSurfaceCoor[j] = base.m_boxDepth - m_cachedSurfaceCoor[j];
 			if ((m_cachedSurfaceCoor[0] > m_cachedSurfaceCoor[yCount - 1]) ^ (m_cachedContentSurface[0] > m_cachedContentSurface[xCount - 1])){
 				Array.Reverse(m_cachedSurfaceCoor);
 				Array.Reverse(m_yData);
@@ -857,7 +857,7 @@ namespace ChartDirector
 				for (int j = 0; j < xCount; j++){
 					double z = m_zData[rowStart + j];
 					if (z != NoValue)
-						m_cachedYImgCoor[j][i] = base.ad.qd(m_cachedContentSurface[j], zAxis().g(z), m_cachedSurfaceCoor[i]);
+						m_cachedYImgCoor[j][i] = base.m_view.project(m_cachedContentSurface[j], zAxis().g(z), m_cachedSurfaceCoor[i]);
 				}
 
 			}
@@ -871,18 +871,18 @@ namespace ChartDirector
 
 			int cellsX = m_cachedYImgCoor.Length - 1;
 			int cellsY = m_cachedYImgCoor[0].Length - 1;
-			Transform3 transform = base.ad.qd();
-			Vector3 up = transform.a(new Vector3(0, 1, 0));
-			double distance = base.ad.c();
+			Transform3 transform = base.m_view.getRotation();
+			Vector3 up = transform.transform(new Vector3(0, 1, 0));
+			double distance = base.m_view.getEyeDistance();
 			if (0 == distance)
-				distance = base.t * 100;
-			double depth = distance * up.qg;
-			Vector3 eye = new Vector3(-depth * up.qe, -depth * up.qf, distance - depth * up.qg);
-			new Transform3(transform).a().a(eye);
-			m_eyeX = eye.qe + base.r / 2.0;
-			m_eyeZ = eye.qg + base.t / 2.0;
-			double eyeX = ChartMath.clamp(0.0, m_eyeX, (double)base.r);
-			double eyeZ = ChartMath.clamp(0.0, m_eyeZ, (double)base.t);
+				distance = base.m_boxDepth * 100;
+			double depth = distance * up.z;
+			Vector3 eye = new Vector3(-depth * up.x, -depth * up.y, distance - depth * up.z);
+			new Transform3(transform).invert().transform(eye);
+			m_eyeX = eye.x + base.m_boxWidth / 2.0;
+			m_eyeZ = eye.z + base.m_boxDepth / 2.0;
+			double eyeX = ChartMath.clamp(0.0, m_eyeX, (double)base.m_boxWidth);
+			double eyeZ = ChartMath.clamp(0.0, m_eyeZ, (double)base.m_boxDepth);
 			int xOffset = nearestOffset(m_cachedContentSurface, eyeX);
 			int yOffset = nearestOffset(m_cachedSurfaceCoor, eyeZ);
 			m_valuesAtPixel = new long[cellsX * cellsY];
@@ -905,12 +905,12 @@ namespace ChartDirector
 			Array.Sort(m_valuesAtPixel);
 			Array.Reverse(m_valuesAtPixel);
 
-			kz.o();
+			m_drawArea.o();
 			m_isPainting = true;
 			if (Math.Abs(m_zPos) <= 268435455)
-				drawProjection(m_valuesAtPixel, m_zData, (m_wData == null) ? m_zData : m_wData, (origin & 0x1) == 0 ? m_zPos : base.s - m_zPos, 1);
-			int bufferWidth = kz.getWidth();
-			int bufferHeight = kz.getHeight();
+				drawProjection(m_valuesAtPixel, m_zData, (m_wData == null) ? m_zData : m_wData, (origin & 0x1) == 0 ? m_zPos : base.m_boxHeight - m_zPos, 1);
+			int bufferWidth = m_drawArea.getWidth();
+			int bufferHeight = m_drawArea.getHeight();
 			int[] frontBuffer = null;
 			int[] backBuffer = null;
 			int[] cellIds = null;
@@ -927,8 +927,8 @@ namespace ChartDirector
 				cellIds = new int[cellsX * cellsY];
 				ChartMath.fill<int>(cellIds, 2);
 			}
-			int xGridColor = kz.getARGBColor(m_xDataGridColor);
-			int yGridColor = kz.getARGBColor(m_yDataGridColor);
+			int xGridColor = m_drawArea.getARGBColor(m_xDataGridColor);
+			int yGridColor = m_drawArea.getARGBColor(m_yDataGridColor);
 			bool[] yGridEdges = null;
 			if (yGridColor != Transparent){
 				yGridEdges = new bool[cellsX * (cellsY + 1)];
@@ -997,14 +997,14 @@ namespace ChartDirector
 					Vector3 p01 = m_cachedYImgCoor[i][j + 1];
 					Vector3 p10 = m_cachedYImgCoor[i + 1][j];
 					Vector3 p11 = m_cachedYImgCoor[i + 1][j + 1];
-					double x00 = base.ad.a(p00.qe);
-					double y00 = base.ad.c(p00.qf);
-					double x01 = base.ad.a(p01.qe);
-					double y01 = base.ad.c(p01.qf);
-					double x10 = base.ad.a(p10.qe);
-					double y10 = base.ad.c(p10.qf);
-					double x11 = base.ad.a(p11.qe);
-					double y11 = base.ad.c(p11.qf);
+					double x00 = base.m_view.toImageX(p00.x);
+					double y00 = base.m_view.toImageY(p00.y);
+					double x01 = base.m_view.toImageX(p01.x);
+					double y01 = base.m_view.toImageY(p01.y);
+					double x10 = base.m_view.toImageX(p10.x);
+					double y10 = base.m_view.toImageY(p10.y);
+					double x11 = base.m_view.toImageX(p11.x);
+					double y11 = base.m_view.toImageY(p11.y);
 					double v00 = colorValues[j * (cellsX + 1) + i];
 					double v10 = colorValues[j * (cellsX + 1) + i + 1];
 					double v01 = colorValues[(j + 1) * (cellsX + 1) + i];
@@ -1030,8 +1030,8 @@ namespace ChartDirector
 					}
 					Vector3 normal1 = triangleNormal(p00, p01, p11);
 					Vector3 normal2 = triangleNormal(p00, p11, p10);
-					bool isBack1 = normal1.qg < 0;
-					bool isBack2 = normal2.qg < 0;
+					bool isBack1 = normal1.z < 0;
+					bool isBack2 = normal2.z < 0;
 					double b1p00;
 					double b2p00;
 					double b1p01;
@@ -1150,7 +1150,7 @@ namespace ChartDirector
 				drawSurfaceLines(xCoor, yCoor, m_cachedYImgCoor, cellIds, frontBuffer, backBuffer, bufferWidth, m_pendingSurfaceLines);
 			}
 			if (m_isPainting){
-				kz.m();
+				m_drawArea.m();
 				m_isPainting = false;
 			}
 
@@ -1176,8 +1176,8 @@ namespace ChartDirector
 					Vector3 p01 = m_cachedYImgCoor[i][j + 1];
 					Vector3 p10 = m_cachedYImgCoor[i + 1][j];
 					Vector3 p11 = m_cachedYImgCoor[i + 1][j + 1];
-					double[] x1 = new double[] { base.ad.a(p00.qe), base.ad.a(p01.qe), base.ad.a(p10.qe), base.ad.a(p11.qe) };
-					double[] y1 = new double[] { base.ad.c(p00.qf), base.ad.c(p01.qf), base.ad.c(p10.qf), base.ad.c(p11.qf) };
+					double[] x1 = new double[] { base.m_view.toImageX(p00.x), base.m_view.toImageX(p01.x), base.m_view.toImageX(p10.x), base.m_view.toImageX(p11.x) };
+					double[] y1 = new double[] { base.m_view.toImageY(p00.y), base.m_view.toImageY(p01.y), base.m_view.toImageY(p10.y), base.m_view.toImageY(p11.y) };
 					bool allLeft = true;
 					bool allRight = true;
 					bool allAbove = true;
@@ -1219,7 +1219,7 @@ namespace ChartDirector
 									int ib = cornerIndex[triangle[1]];
 									int ic = cornerIndex[triangle[2]];
 									double xValue = xAxis().d(wa * cornerX[triangle[0]] + wb * cornerX[triangle[1]] + wc * cornerX[triangle[2]]);
-									double yValue = yAxis().d(base.t - (wa * cornerY[triangle[0]] + wb * cornerY[triangle[1]] + wc * cornerY[triangle[2]]));
+									double yValue = yAxis().d(base.m_boxDepth - (wa * cornerY[triangle[0]] + wb * cornerY[triangle[1]] + wc * cornerY[triangle[2]]));
 									double zValue = wa * m_zData[ia] + wb * m_zData[ib] + wc * m_zData[ic];
 									double wValue = (sizeof_array(m_wData) <= 0) ? zValue : wa * m_wData[ia] + wb * m_wData[ib] + wc * m_wData[ic];
 									return new double[] { xValue, yValue, zValue, wValue };
@@ -1259,7 +1259,7 @@ namespace ChartDirector
 				int rowStart = j * xCount;
 				for (int i = 0; i < xCount; i++)
 					if (zData[rowStart + i] != NoValue)
-						plane[i][j] = base.ad.qd(new Vector3(m_cachedContentSurface[i], planeY, m_cachedSurfaceCoor[j]));
+						plane[i][j] = base.m_view.project(new Vector3(m_cachedContentSurface[i], planeY, m_cachedSurfaceCoor[j]));
 			}
 
 			for (int k = 0; k < cellOrder.Length; ++k){
@@ -1271,14 +1271,14 @@ namespace ChartDirector
 					Vector3 p01 = plane[i][j + 1];
 					Vector3 p10 = plane[i + 1][j];
 					Vector3 p11 = plane[i + 1][j + 1];
-					double x00 = base.ad.a(p00.qe);
-					double y00 = base.ad.c(p00.qf);
-					double x01 = base.ad.a(p01.qe);
-					double y01 = base.ad.c(p01.qf);
-					double x10 = base.ad.a(p10.qe);
-					double y10 = base.ad.c(p10.qf);
-					double x11 = base.ad.a(p11.qe);
-					double y11 = base.ad.c(p11.qf);
+					double x00 = base.m_view.toImageX(p00.x);
+					double y00 = base.m_view.toImageY(p00.y);
+					double x01 = base.m_view.toImageX(p01.x);
+					double y01 = base.m_view.toImageY(p01.y);
+					double x10 = base.m_view.toImageX(p10.x);
+					double y10 = base.m_view.toImageY(p10.y);
+					double x11 = base.m_view.toImageX(p11.x);
+					double y11 = base.m_view.toImageY(p11.y);
 					int index = j * xCount + i;
 					double v00 = colorData[index];
 					double v10 = colorData[index + 1];
@@ -1351,7 +1351,7 @@ namespace ChartDirector
 					for (int i = 0; i <= m_cachedYImgCoor.Length; i++){
 						if ((i == m_cachedYImgCoor.Length) || (m_cachedYImgCoor[i][j] == null)){
 							if ((runStart >= 0) && (i > (runStart + 1)))
-								base.ad.a(kz, plane[runStart][j], plane[i - 1][j], m_yDataGridColor, 1);
+								base.m_view.drawLine(m_drawArea, plane[runStart][j], plane[i - 1][j], m_yDataGridColor, 1);
 
 							runStart = -1;
 
@@ -1371,7 +1371,7 @@ namespace ChartDirector
 					for (int j = 0; j <= m_cachedYImgCoor[0].Length; j++){
 						if ((j == m_cachedYImgCoor[0].Length) || (m_cachedYImgCoor[i][j] == null)){
 							if ((runStart >= 0) && (j > (runStart + 1)))
-								base.ad.a(kz, plane[i][runStart], plane[i][j - 1], m_xDataGridColor, 1);
+								base.m_view.drawLine(m_drawArea, plane[i][runStart], plane[i][j - 1], m_xDataGridColor, 1);
 
 							runStart = -1;
 
@@ -1414,7 +1414,7 @@ namespace ChartDirector
 		private void drawEdgeOnce(bool[] edgeFlags, int index, double x0, double y0, double x1, double y1, int color)
 		{
 			if (edgeFlags[index])
-				kz.line(x0, y0, x1, y1, color, 1);
+				m_drawArea.line(x0, y0, x1, y1, color, 1);
 			else
 				edgeFlags[index] = true;
 		}
@@ -1452,25 +1452,25 @@ namespace ChartDirector
 				below = m_cachedYImgCoor[i][j];
 			if (above == null)
 				above = m_cachedYImgCoor[i][j];
-			return new Vector3(prev.qe - next.qe, prev.qf - next.qf, prev.qg - next.qg).d(above.qe - below.qe, above.qf - below.qf, above.qg - below.qg).d();
+			return new Vector3(prev.x - next.x, prev.y - next.y, prev.z - next.z).cross(above.x - below.x, above.y - below.y, above.z - below.z).normalize();
 		}
 
 		private Vector3 triangleNormal(Vector3 p0, Vector3 p1, Vector3 p2)
 		{
-			return new Vector3(p1.qe - p0.qe, p1.qf - p0.qf, p1.qg - p0.qg).d(p2.qe - p1.qe, p2.qf - p1.qf, p2.qg - p1.qg).d();
+			return new Vector3(p1.x - p0.x, p1.y - p0.y, p1.z - p0.z).cross(p2.x - p1.x, p2.y - p1.y, p2.z - p1.z).normalize();
 		}
 
 		private Vector3 quadNormal(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3)
 		{
-			double nx = ((p0.qf - p1.qf) * (p0.qg + p1.qg)) + ((p1.qf - p2.qf) * (p1.qg + p2.qg)) + ((p2.qf - p3.qf) * (p2.qg + p3.qg)) + ((p3.qf - p0.qf) * (p3.qg + p0.qg));
-			double ny = ((p0.qg - p1.qg) * (p0.qe + p1.qe)) + ((p1.qg - p2.qg) * (p1.qe + p2.qe)) + ((p2.qg - p3.qg) * (p2.qe + p3.qe)) + ((p3.qg - p0.qg) * (p3.qe + p0.qe));
-			double nz = ((p0.qe - p1.qe) * (p0.qf + p1.qf)) + ((p1.qe - p2.qe) * (p1.qf + p2.qf)) + ((p2.qe - p3.qe) * (p2.qf + p3.qf)) + ((p3.qe - p0.qe) * (p3.qf + p0.qf));
-			return new Vector3(nx, ny, nz).d();
+			double nx = ((p0.y - p1.y) * (p0.z + p1.z)) + ((p1.y - p2.y) * (p1.z + p2.z)) + ((p2.y - p3.y) * (p2.z + p3.z)) + ((p3.y - p0.y) * (p3.z + p0.z));
+			double ny = ((p0.z - p1.z) * (p0.x + p1.x)) + ((p1.z - p2.z) * (p1.x + p2.x)) + ((p2.z - p3.z) * (p2.x + p3.x)) + ((p3.z - p0.z) * (p3.x + p0.x));
+			double nz = ((p0.x - p1.x) * (p0.y + p1.y)) + ((p1.x - p2.x) * (p1.y + p2.y)) + ((p2.x - p3.x) * (p2.y + p3.y)) + ((p3.x - p0.x) * (p3.y + p0.y));
+			return new Vector3(nx, ny, nz).normalize();
 		}
 
 		private bool isFrontFacing(Vector3 p0, Vector3 p1, Vector3 p2)
 		{
-			return (((p1.qe - p0.qe) * (p2.qf - p1.qf)) - ((p1.qf - p0.qf) * (p2.qe - p1.qe))) >= 0;
+			return (((p1.x - p0.x) * (p2.y - p1.y)) - ((p1.y - p0.y) * (p2.x - p1.x))) >= 0;
 		}
 
 		/// <summary>
@@ -1555,15 +1555,15 @@ namespace ChartDirector
 		/// </summary>
 		private void drawVisibleLine(double x0, double y0, double x1, double y1, int[] idBuffer, int bufferWidth, int id, int color, int lineWidth, TriangleBatch batch)
 		{
-			x0 = base.ad.a(x0);
-			y0 = base.ad.c(y0);
-			x1 = base.ad.a(x1);
-			y1 = base.ad.c(y1);
+			x0 = base.m_view.toImageX(x0);
+			y0 = base.m_view.toImageY(y0);
+			x1 = base.m_view.toImageX(x1);
+			y1 = base.m_view.toImageY(y1);
 			if (idBuffer == null){
 				if (batch == null)
-					kz.a(x0, y0, x1, y1, color, lineWidth);
+					m_drawArea.a(x0, y0, x1, y1, color, lineWidth);
 				else
-					batch.a(x0, y0, x1, y1);
+					batch.addLine(x0, y0, x1, y1);
 
 				return;
 			}
@@ -1626,9 +1626,9 @@ namespace ChartDirector
 					}
 
 					if (batch == null)
-						kz.a(segStart, segY0, segEnd, segY1, color, lineWidth);
+						m_drawArea.a(segStart, segY0, segEnd, segY1, color, lineWidth);
 					else
-						batch.a(segStart, segY0, segEnd, segY1);
+						batch.addLine(segStart, segY0, segEnd, segY1);
 				}
 
 				start = stop + 1;
@@ -1700,19 +1700,19 @@ namespace ChartDirector
 					}
 
 					if (buffer2 != null){
-						double ax = (rest * p00.qe) + (frac * p10.qe);
-						double ay = (rest * p00.qf) + (frac * p10.qf);
-						double bx = (rest * p00.qe) + (frac * p11.qe);
-						double by = (rest * p00.qf) + (frac * p11.qf);
+						double ax = (rest * p00.x) + (frac * p10.x);
+						double ay = (rest * p00.y) + (frac * p10.y);
+						double bx = (rest * p00.x) + (frac * p11.x);
+						double by = (rest * p00.y) + (frac * p11.y);
 						int lineColor = buffer2 == backBuffer ? backColor : color;
 						drawVisibleLine(ax, ay, bx, by, buffer2, bufferWidth, id2, lineColor, lineWidth, null);
 					}
 
 					if (buffer1 != null){
-						double ax = (rest * p00.qe) + (frac * p11.qe);
-						double ay = (rest * p00.qf) + (frac * p11.qf);
-						double bx = (rest * p01.qe) + (frac * p11.qe);
-						double by = (rest * p01.qf) + (frac * p11.qf);
+						double ax = (rest * p00.x) + (frac * p11.x);
+						double ay = (rest * p00.y) + (frac * p11.y);
+						double bx = (rest * p01.x) + (frac * p11.x);
+						double by = (rest * p01.y) + (frac * p11.y);
 						int lineColor = buffer1 == backBuffer ? backColor : color;
 						drawVisibleLine(ax, ay, bx, by, buffer1, bufferWidth, id1, lineColor, lineWidth, null);
 					}
@@ -1787,11 +1787,11 @@ namespace ChartDirector
 				for (int i = 0; i <= plane.Length; i++){
 					if ((i == plane.Length) || (plane[i][index] == null) || (plane[i][index + 1] == null)){
 						if ((runStart >= 0) && (i > (runStart + 1))){
-							double x0 = base.ad.a((rest * plane[runStart][index].qe) + (frac * plane[runStart][index + 1].qe));
-							double y0 = base.ad.c((rest * plane[runStart][index].qf) + (frac * plane[runStart][index + 1].qf));
-							double x1 = base.ad.a((rest * plane[i - 1][index].qe) + (frac * plane[i - 1][index + 1].qe));
-							double y1 = base.ad.c((rest * plane[i - 1][index].qf) + (frac * plane[i - 1][index + 1].qf));
-							kz.line(x0, y0, x1, y1, color, lineWidth);
+							double x0 = base.m_view.toImageX((rest * plane[runStart][index].x) + (frac * plane[runStart][index + 1].x));
+							double y0 = base.m_view.toImageY((rest * plane[runStart][index].y) + (frac * plane[runStart][index + 1].y));
+							double x1 = base.m_view.toImageX((rest * plane[i - 1][index].x) + (frac * plane[i - 1][index + 1].x));
+							double y1 = base.m_view.toImageY((rest * plane[i - 1][index].y) + (frac * plane[i - 1][index + 1].y));
+							m_drawArea.line(x0, y0, x1, y1, color, lineWidth);
 						}
 
 						runStart = -1;
@@ -1810,11 +1810,11 @@ namespace ChartDirector
 			for (int i = 0; i <= (plane[0].Length); i++){
 				if ((i == (plane[0].Length)) || (plane[index][i] == null) || (plane[index + 1][i] == null)){
 					if ((start >= 0) && (i > (start + 1))){
-						double x0 = base.ad.a((rest * plane[index][start].qe) + (frac * plane[index + 1][start].qe));
-						double y0 = base.ad.c((rest * plane[index][start].qf) + (frac * plane[index + 1][start].qf));
-						double x1 = base.ad.a((rest * plane[index][i - 1].qe) + (frac * plane[index + 1][i - 1].qe));
-						double y1 = base.ad.c((rest * plane[index][i - 1].qf) + (frac * plane[index + 1][i - 1].qf));
-						kz.line(x0, y0, x1, y1, color, lineWidth);
+						double x0 = base.m_view.toImageX((rest * plane[index][start].x) + (frac * plane[index + 1][start].x));
+						double y0 = base.m_view.toImageY((rest * plane[index][start].y) + (frac * plane[index + 1][start].y));
+						double x1 = base.m_view.toImageX((rest * plane[index][i - 1].x) + (frac * plane[index + 1][i - 1].x));
+						double y1 = base.m_view.toImageY((rest * plane[index][i - 1].y) + (frac * plane[index + 1][i - 1].y));
+						m_drawArea.line(x0, y0, x1, y1, color, lineWidth);
 					}
 
 					start = -1;
@@ -1857,14 +1857,14 @@ namespace ChartDirector
 			}
 
 			if (m_backSideDiffuseLight == NoValue)
-				return kz.adjustBrightness(color, m_backSideAmbientLight);
+				return m_drawArea.adjustBrightness(color, m_backSideAmbientLight);
 			double frontLight = m_ambientIntensity + (m_diffuseIntensity * 0.7);
 			double backLight = m_backSideAmbientLight + (m_backSideDiffuseLight * 0.7);
 			if (backLight == 0)
 				return 0;
 			if ((frontLight == 0) || (frontLight == backLight))
 				return color;
-			return kz.adjustBrightness(color, backLight / frontLight);
+			return m_drawArea.adjustBrightness(color, backLight / frontLight);
 		}
 
 		/// <summary>
@@ -1892,8 +1892,8 @@ namespace ChartDirector
 					int lineWidth = minor ? minorWidth : majorWidth;
 					if ((color != Transparent) && (lineWidth > 0)){
 						traceContour(frontBatch, backBatch, level, maxLevel, values, points, cellIds, frontBuffer, backBuffer, bufferWidth);
-						frontBatch.a(kz, 0, 0, color, lineWidth, 0, false, false);
-						backBatch.a(kz, 0, 0, backSideColor(color), lineWidth, 0, false, false);
+						frontBatch.draw(m_drawArea, 0, 0, color, lineWidth, 0, false, false);
+						backBatch.draw(m_drawArea, 0, 0, backSideColor(color), lineWidth, 0, false, false);
 					}
 
 				}
@@ -1905,8 +1905,8 @@ namespace ChartDirector
 				for (int i = 0; (mark = axis.b(i)) != null; i++){
 					if (mark.f && mark.d() && mark.c()){
 						traceContour(frontBatch, backBatch, mark.pu, NoValue, values, points, cellIds, frontBuffer, backBuffer, bufferWidth);
-						frontBatch.a(kz, 0, 0, mark.pv, mark.e, 0, false, false);
-						backBatch.a(kz, 0, 0, backSideColor(mark.pv), mark.e, 0, false, false);
+						frontBatch.draw(m_drawArea, 0, 0, mark.pv, mark.e, 0, false, false);
+						backBatch.draw(m_drawArea, 0, 0, backSideColor(mark.pv), mark.e, 0, false, false);
 					}
 
 				}
@@ -1920,8 +1920,8 @@ namespace ChartDirector
 		/// </summary>
 		private void traceContour(TriangleBatch frontBatch, TriangleBatch backBatch, double level, double maxLevel, double[] values, Vector3[][] points, int[] cellIds, int[] frontBuffer, int[] backBuffer, int bufferWidth)
 		{
-			frontBatch.a();
-			backBatch.a();
+			frontBatch.clear();
+			backBatch.clear();
 			int xCount = sizeof_array(points);
 			int yCount = (xCount <= 0) ? 0 : sizeof_array(points[0]);
 			for (int i = 0; i < (xCount - 1); ++i){
@@ -1955,7 +1955,7 @@ namespace ChartDirector
 							if ((d01 != 0) || (d00 != 0) || ((i != 0) && (points[i - 1][j] != null))){
 								if ((d01 != 0) || (d11 != 0) || (((j + 2) < yCount) && (points[i][j + 2] != null))){
 									bool isFront = (cellIds == null) || (isFrontFacing(p00, p01, p11));
-									traceTriangleContour(isFront ? frontBatch : backBatch, p00.qe, p00.qf, d00, p01.qe, p01.qf, d01, p11.qe, p11.qf, d11, isFront ? frontBuffer : backBuffer, bufferWidth, id1);
+									traceTriangleContour(isFront ? frontBatch : backBatch, p00.x, p00.y, d00, p01.x, p01.y, d01, p11.x, p11.y, d11, isFront ? frontBuffer : backBuffer, bufferWidth, id1);
 								}
 
 							}
@@ -1966,7 +1966,7 @@ namespace ChartDirector
 							if ((d10 != 0) || (d00 != 0) || ((j != 0) && (points[i][j - 1] != null))){
 								if ((d10 != 0) || (d11 != 0) || (((i + 2) < xCount) && (points[i + 2][j] != null))){
 									bool isFront = (cellIds == null) || (isFrontFacing(p00, p11, p10));
-									traceTriangleContour(isFront ? frontBatch : backBatch, p00.qe, p00.qf, d00, p11.qe, p11.qf, d11, p10.qe, p10.qf, d10, isFront ? frontBuffer : backBuffer, bufferWidth, id2);
+									traceTriangleContour(isFront ? frontBatch : backBatch, p00.x, p00.y, d00, p11.x, p11.y, d11, p10.x, p10.y, d10, isFront ? frontBuffer : backBuffer, bufferWidth, id2);
 								}
 
 							}
@@ -1996,13 +1996,13 @@ namespace ChartDirector
 				for (int j = 3; j < coor.Length; j += 2)
 					traceSurfaceSegment(front, back, coor[j - 3], coor[j - 2], coor[j - 1], coor[j], xCoor, yCoor, points, cellIds, frontBuffer, backBuffer, bufferWidth);
 				if (front != null){
-					front.a(kz, 0, 0, line.color, line.lineWidth, 0, false, false);
-					front.a();
+					front.draw(m_drawArea, 0, 0, line.color, line.lineWidth, 0, false, false);
+					front.clear();
 				}
 
 				if (back != null){
-					back.a(kz, 0, 0, backSideColor(line.color), line.lineWidth, 0, false, false);
-					back.a();
+					back.draw(m_drawArea, 0, 0, backSideColor(line.color), line.lineWidth, 0, false, false);
+					back.clear();
 				}
 
 			}
@@ -2015,9 +2015,9 @@ namespace ChartDirector
 		private void traceSurfaceSegment(TriangleBatch frontBatch, TriangleBatch backBatch, double x0, double y0, double x1, double y1, double[] xCoor, double[] yCoor, Vector3[][] points, int[] cellIds, int[] frontBuffer, int[] backBuffer, int bufferWidth)
 		{
 			x0 = xAxis().g(x0);
-			y0 = base.t - yAxis().g(y0);
+			y0 = base.m_boxDepth - yAxis().g(y0);
 			x1 = xAxis().g(x1);
-			y1 = base.t - yAxis().g(y1);
+			y1 = base.m_boxDepth - yAxis().g(y1);
 			double minX = Math.Min(x0, x1);
 			double maxX = Math.Max(x0, x1);
 			double yAtMinX = (minX == x0) ? y0 : y1;
@@ -2087,13 +2087,13 @@ namespace ChartDirector
 								bool isFront = (cellIds == null) || (startInUpper && isFrontFacing(p00, p01, p11)) || ((!startInUpper) && (isFrontFacing(p00, p11, p10)));
 								TriangleBatch batch = (isFront) ? frontBatch : backBatch;
 								if (batch != null)
-									drawVisibleLine(first.qe, first.qf, middle.qe, middle.qf, isFront ? frontBuffer : backBuffer, bufferWidth, startInUpper ? id1 : id2, 0, 1, batch);
+									drawVisibleLine(first.x, first.y, middle.x, middle.y, isFront ? frontBuffer : backBuffer, bufferWidth, startInUpper ? id1 : id2, 0, 1, batch);
 								if ((uMid != u1) || (vMid != v1)){
 									Vector3 last = endInUpper ? barycentric(p00, p01, p11, 1 - v1, (v1 - u1)) : barycentric(p00, p11, p10, 1 - u1, v1);
 									bool isEndFront = (cellIds == null) || (endInUpper && isFrontFacing(p00, p01, p11)) || ((!endInUpper) && (isFrontFacing(p00, p11, p10)));
 									batch = (isEndFront) ? frontBatch : backBatch;
 									if (batch != null)
-										drawVisibleLine(middle.qe, middle.qf, last.qe, last.qf, isEndFront ? frontBuffer : backBuffer, bufferWidth, endInUpper ? id1 : id2, 0, 1, batch);
+										drawVisibleLine(middle.x, middle.y, last.x, last.y, isEndFront ? frontBuffer : backBuffer, bufferWidth, endInUpper ? id1 : id2, 0, 1, batch);
 								}
 							}
 						}
@@ -2104,8 +2104,8 @@ namespace ChartDirector
 
 		private Vector3 barycentric(Vector3 p0, Vector3 p1, Vector3 p2, double w0, double w1)
 		{
-			double x = (p0.qe * w0) + (p1.qe * w1) + (p2.qe * (1 - w0 - w1));
-			double y = (p0.qf * w0) + (p1.qf * w1) + (p2.qf * (1 - w0 - w1));
+			double x = (p0.x * w0) + (p1.x * w1) + (p2.x * (1 - w0 - w1));
+			double y = (p0.y * w0) + (p1.y * w1) + (p2.y * (1 - w0 - w1));
 			return new Vector3(x, y, 0);
 		}
 
@@ -2309,7 +2309,7 @@ namespace ChartDirector
 		private int colorGradient()
 		{
 			if (m_colorGradient == 0)
-				m_colorGradient = kz.a(new ColorAxisSource(colorAxis()));
+				m_colorGradient = m_drawArea.a(new ColorAxisSource(colorAxis()));
 			return m_colorGradient;
 		}
 
@@ -2329,14 +2329,14 @@ namespace ChartDirector
 						if (zone.fillColor != Transparent){
 							if (zone.fillBrush == Transparent){
 								zone.left = xAxis().g(zone.x1);
-								zone.top = base.t - yAxis().g(zone.y1);
+								zone.top = base.m_boxDepth - yAxis().g(zone.y1);
 								zone.right = xAxis().g(zone.x2);
-								zone.bottom = base.t - yAxis().g(zone.y2);
+								zone.bottom = base.m_boxDepth - yAxis().g(zone.y2);
 								if (zone.left > zone.right)
 									ChartMath.swap<double>(ref zone.left, ref zone.right);
 								if (zone.top > zone.bottom)
 									ChartMath.swap<double>(ref zone.top, ref zone.bottom);
-								zone.fillBrush = kz.rectColor(zone.left, zone.top, zone.right, zone.bottom, zone.fillColor);
+								zone.fillBrush = m_drawArea.rectColor(zone.left, zone.top, zone.right, zone.bottom, zone.fillColor);
 							}
 
 							if ((zone.left <= maxCx) && (zone.right >= minCx) && (zone.top <= maxCy) && (zone.bottom >= minCy)){
@@ -2360,13 +2360,13 @@ namespace ChartDirector
 				}
 
 				if (textures != null){
-					kz.reuseBrush(m_zoneBrush);
-					texture = m_zoneBrush = kz.b(textures.ToArray());
+					m_drawArea.reuseBrush(m_zoneBrush);
+					texture = m_zoneBrush = m_drawArea.b(textures.ToArray());
 				}
 				if (texture != Transparent){
 					int textureFill = textureColor(x0, y0, cx0, cy0, x1, y1, cx1, cy1, x2, y2, cx2, cy2, texture);
-					kz.reuseBrush(m_combinedBrush);
-					color = m_combinedBrush = kz.b(new int[] { color, textureFill });
+					m_drawArea.reuseBrush(m_combinedBrush);
+					color = m_combinedBrush = m_drawArea.b(new int[] { color, textureFill });
 				}
 
 			}
@@ -2382,7 +2382,7 @@ namespace ChartDirector
 			planeCoefficients(x0, y0, v0, x1, y1, v1, x2, y2, v2, out a, out b, out c);
 			if ((0 == a) && (0 == b))
 				return colorAxis().getColor(c);
-			kz.a(colorGradient(), a, b, c, 1);
+			m_drawArea.a(colorGradient(), a, b, c, 1);
 			return m_colorGradient;
 		}
 
@@ -2411,19 +2411,19 @@ namespace ChartDirector
 
 			if (absDx >= absDy){
 				double slope = dv / dx;
-				kz.a(colorGradient(), slope, 0, v0 - (slope * x0), brightness);
+				m_drawArea.a(colorGradient(), slope, 0, v0 - (slope * x0), brightness);
 				return m_colorGradient;
 			}
 
 			double ySlope = dv / dy;
-			kz.a(colorGradient(), 0, ySlope, v0 - (ySlope * y0), brightness);
+			m_drawArea.a(colorGradient(), 0, ySlope, v0 - (ySlope * y0), brightness);
 			return m_colorGradient;
 		}
 
 		private int textureColor(double x0, double y0, double cx0, double cy0, double x1, double y1, double cx1, double cy1, double x2, double y2, double cx2, double cy2, int texture)
 		{
-			texture = kz.getARGBColor(texture);
-			if (!kz.f(texture))
+			texture = m_drawArea.getARGBColor(texture);
+			if (!m_drawArea.f(texture))
 				return texture;
 
 			double ua, ub, uc, va, vb, vc;
@@ -2435,8 +2435,8 @@ namespace ChartDirector
 				planeCoefficients(x0, y0, cy0, x1, y1, cy1, x2, y2, cy2, out va, out vb, out vc);
 			}
 
-			kz.reuseBrush(m_textureBrush);
-			m_textureBrush = kz.a(texture, ua * 4096, ub * 4096, uc * 4096, va * 4096, vb * 4096, vc * 4096);
+			m_drawArea.reuseBrush(m_textureBrush);
+			m_textureBrush = m_drawArea.a(texture, ua * 4096, ub * 4096, uc * 4096, va * 4096, vb * 4096, vc * 4096);
 			return m_textureBrush;
 		}
 
@@ -2515,15 +2515,15 @@ namespace ChartDirector
 				b0 = flat;
 			} else
 				color = surfaceColor(x0, y0, cx0, cy0, v0, x1, y1, cx1, cy1, v1, x2, y2, cx2, cy2, v2);
-			kz.a(x0, y0, b0, x1, y1, b1, x2, y2, b2, color);
+			m_drawArea.a(x0, y0, b0, x1, y1, b1, x2, y2, b2, color);
 		}
 
 		private void drawWireLine(double x0, double y0, double cx0, double cy0, double v0, double x1, double y1, double cx1, double cy1, double v1, double brightness, int lineWidth)
 		{
 			int color = surfaceColor(x0, y0, cx0, cy0, v0, x1, y1, cx1, cy1, v1, NoValue, NoValue, cx1, cy1, v1);
 			if (Math.Abs(brightness - 1) > 0.01)
-				color = kz.adjustBrightness(color, brightness);
-			kz.line(x0, y0, x1, y1, color, lineWidth);
+				color = m_drawArea.adjustBrightness(color, brightness);
+			m_drawArea.line(x0, y0, x1, y1, color, lineWidth);
 		}
 
 		/// <summary>
@@ -2562,13 +2562,13 @@ namespace ChartDirector
 					return NoValue;
 				if (m_backSideDiffuseLight == NoValue){
 					double factor = 2 * m_backSideAmbientLight;
-					return base.ad.a(normal, m_ambientIntensity * factor, -m_diffuseIntensity * factor, m_specularIntensity * factor, m_shininess);
+					return base.m_view.getBrightness(normal, m_ambientIntensity * factor, -m_diffuseIntensity * factor, m_specularIntensity * factor, m_shininess);
 				}
 
-				return base.ad.a(normal, m_backSideAmbientLight * 2, -m_backSideDiffuseLight * 2, m_backSideSpecularLight * 2, m_backSideShininess);
+				return base.m_view.getBrightness(normal, m_backSideAmbientLight * 2, -m_backSideDiffuseLight * 2, m_backSideSpecularLight * 2, m_backSideShininess);
 			}
 
-			return base.ad.a(normal, m_ambientIntensity * 2, m_diffuseIntensity * 2, m_specularIntensity * 2, m_shininess);
+			return base.m_view.getBrightness(normal, m_ambientIntensity * 2, m_diffuseIntensity * 2, m_specularIntensity * 2, m_shininess);
 		}
 
 		/// <summary>
@@ -2587,7 +2587,7 @@ namespace ChartDirector
 
 			queryFormat = ImageMapHelper.b(queryFormat, "");
 			url = ImageMapHelper.c(url, queryFormat);
-			int[] areaCoor = new int[] { 0, 0, kx - 1, ky - 1 };
+			int[] areaCoor = new int[] { 0, 0, m_width - 1, m_height - 1 };
 			m_dynamicMapId = (int) (ChartMath.newId());
 
 			StringBuilder htmlTag = new StringBuilder();
@@ -2636,12 +2636,12 @@ namespace ChartDirector
 				if (field.Length > 0){
 					int index = "xyzw".IndexOf(field[0]);
 					if (index >= 0)
-						formatter.a(base.d.b(formatter.c(), values[index]));
+						formatter.a(base.m_formatter.b(formatter.c(), values[index]));
 				}
 
 			}
 
-			return formatter.a(base.d);
+			return formatter.a(base.m_formatter);
 		}
 
 		private class SurfaceLine {

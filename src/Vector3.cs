@@ -3,40 +3,40 @@ using System;
 namespace ChartDirector
 {
     /// <summary>
-    /// A point or direction in 3D: qe to the right, qf up and qg toward the viewer.
+    /// A point or direction in 3D: x to the right, y up and z toward the viewer.
     /// </summary>
     internal class Vector3
     {
-        internal double qe;
-        internal double qf;
-        internal double qg;
+        internal double x;
+        internal double y;
+        internal double z;
 
         internal Vector3(double x, double y, double z)
         {
-            qe = x;
-            qf = y;
-            qg = z;
+            this.x = x;
+            this.y = y;
+            this.z = z;
         }
 
         /// <summary>
         /// The right-handed cross product of this vector and (x, y, z).
         /// </summary>
-        internal Vector3 d(double x, double y, double z)
+        internal Vector3 cross(double x, double y, double z)
         {
-            return new Vector3(qf * z - qg * y, qg * x - qe * z, qe * y - qf * x);
+            return new Vector3(this.y * z - this.z * y, this.z * x - this.x * z, this.x * y - this.y * x);
         }
 
         /// <summary>
         /// Scales this vector to unit length (a zero vector stays zero); returns this.
         /// </summary>
-        internal Vector3 d()
+        internal Vector3 normalize()
         {
-            double len = Math.Sqrt(qe * qe + qf * qf + qg * qg);
+            double len = Math.Sqrt(x * x + y * y + z * z);
             if (len > 0)
             {
-                qe /= len;
-                qf /= len;
-                qg /= len;
+                x /= len;
+                y /= len;
+                z /= len;
             }
             return this;
         }
@@ -69,19 +69,19 @@ namespace ChartDirector
         /// <summary>
         /// Transforms the vector in place and returns it.
         /// </summary>
-        internal Vector3 a(Vector3 v)
+        internal Vector3 transform(Vector3 v)
         {
-            double x = v.qe, y = v.qf, z = v.qg;
-            v.qe = m[0] * x + m[1] * y + m[2] * z;
-            v.qf = m[3] * x + m[4] * y + m[5] * z;
-            v.qg = m[6] * x + m[7] * y + m[8] * z;
+            double x = v.x, y = v.y, z = v.z;
+            v.x = m[0] * x + m[1] * y + m[2] * z;
+            v.y = m[3] * x + m[4] * y + m[5] * z;
+            v.z = m[6] * x + m[7] * y + m[8] * z;
             return v;
         }
 
         /// <summary>
         /// Inverts this transform in place and returns it.
         /// </summary>
-        internal Transform3 a()
+        internal Transform3 invert()
         {
             double[] r = new double[9];
             r[0] = m[4] * m[8] - m[5] * m[7];
