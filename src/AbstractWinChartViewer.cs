@@ -765,7 +765,7 @@ namespace ChartDirector
             double maxValue = getRange(id + "_max");
             if (minValue != maxValue) {
                 //max and min values are known
-                bool isHorizontal = !axis.af();
+                bool isHorizontal = !axis.isVertical();
                 // Vertical view port ratios grow downward while axis values grow upward, so the
                 // span is flipped. For example, top 0.2 and height 0.3 give ratios 0.5 to 0.8.
                 double startRatio = isHorizontal ? ViewPortLeft : 1 - ViewPortTop - ViewPortHeight;
@@ -812,7 +812,7 @@ namespace ChartDirector
                 double maxValue = getRange(pending.rangeId + "_max");
 
                 if (minValue == maxValue) {
-                    bool isHorizontal = !pending.axis.af();
+                    bool isHorizontal = !pending.axis.isVertical();
                     double vpStart = isHorizontal ? ViewPortLeft : 1 - ViewPortTop - ViewPortHeight;
                     double vpLength = isHorizontal ? ViewPortWidth : ViewPortHeight;
                     minValue = pending.axis.getMinValue();
@@ -881,7 +881,7 @@ namespace ChartDirector
         {
             // The "<*cdml*>" marker is replaced by CDMLToolTipPrefix, so a tip without the marker
             // is rendered unstyled.
-            return ChartMath.isNullOrEmpty(text) ? null : DrawArea.e(text.Replace("<*cdml*>",
+            return ChartMath.isNullOrEmpty(text) ? null : DrawArea.fromMarkup(text.Replace("<*cdml*>",
                 CDMLToolTipPrefix));
         }
 
@@ -894,10 +894,10 @@ namespace ChartDirector
             int[] ret = new int[] {defaultValue[0], defaultValue[1]};
             if (b != null)
             {
-                ChartDirector.Internal.a3 surface = new ChartDirector.Internal.a3();
-                if (surface.a(DrawArea.a(b), true))
+                ChartDirector.Internal.PixelReader surface = new ChartDirector.Internal.PixelReader();
+                if (surface.load(DrawArea.fromBitmap(b), true))
                 {
-                    int[] pixels = surface.b();
+                    int[] pixels = surface.getPixels();
                     int topMargin = 0;
                     // Counts the leading fully opaque pixels in row-major order, then divides by
                     // the width to get the first row that has any transparency.
@@ -909,7 +909,7 @@ namespace ChartDirector
                         int bottomMargin = pixels.Length - 1;
                         while ((bottomMargin >= 0) && (((pixels[bottomMargin] >> 24) & 0xff) == 0xff))
                             --bottomMargin;
-                        int w = surface.c();
+                        int w = surface.getWidth();
                         ret[0] = topMargin / w;
                         ret[1] = bottomMargin / w;
                     }
@@ -930,7 +930,7 @@ namespace ChartDirector
 
             int xx = (int)Math.Round(x);
             int yy = (int)Math.Round(y);
-            Hashtable ret = m_imageMapHandler.a(xx, yy, true);
+            Hashtable ret = m_imageMapHandler.getHotSpot(xx, yy, true);
             // A dynamic hotspot is resolved by the chart. If the chart gives nothing for this
             // point, the next hotspot under the point is tried.
             while ((ret != null) && ret.Contains("dynamic"))
@@ -953,7 +953,7 @@ namespace ChartDirector
                         break;
                     }
                 }
-                ret = m_imageMapHandler.a(xx, yy, false);
+                ret = m_imageMapHandler.getHotSpot(xx, yy, false);
             }
             return ret;
         }

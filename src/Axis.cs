@@ -104,7 +104,7 @@ namespace ChartDirector
         /// Scales the axis for data from min to max (+1.7E+308 and -1.7E+308 when there is
         /// none). A scale set by the user wins.
         /// </summary>
-        internal void a(double min, double max)
+        internal void setDataRange(double min, double max)
         {
             if (m_userScale)
                 return;
@@ -138,7 +138,7 @@ namespace ChartDirector
         /// <summary>
         /// Finishes the scale; the tick step follows the final range.
         /// </summary>
-        internal void ac()
+        internal void finishScale()
         {
             if ((m_syncAxis == null) && (m_scaleType != LogScale) && (m_min < m_max))
                 m_majorStep = tickStep(m_max - m_min);
@@ -147,7 +147,7 @@ namespace ChartDirector
         /// <summary>
         /// The pixel position of a value along the axis, 0 at the lower end of the scale.
         /// </summary>
-        internal double g(double v)
+        internal double toPixel(double v)
         {
             double min = getMinValue();
             double max = getMaxValue();
@@ -163,7 +163,7 @@ namespace ChartDirector
         /// <summary>
         /// The value at a pixel position along the axis.
         /// </summary>
-        internal double d(double px)
+        internal double toValue(double px)
         {
             double min = getMinValue();
             double max = getMaxValue();
@@ -176,10 +176,10 @@ namespace ChartDirector
         /// <summary>
         /// The tick values on the scale, as { double[] values, bool[] isMinor }.
         /// </summary>
-        internal object[] aj()
+        internal object[] getTicks()
         {
             if (m_syncAxis != null)
-                return m_syncAxis.aj();
+                return m_syncAxis.getTicks();
             List<double> values = new List<double>();
             List<bool> isMinor = new List<bool>();
             double lo = Math.Min(m_min, m_max);
@@ -209,12 +209,12 @@ namespace ChartDirector
         /// <summary>
         /// The length of the axis in pixels.
         /// </summary>
-        internal double ah()
+        internal double getLength()
         {
             return m_length;
         }
 
-        internal void ah(double length)
+        internal void setLength(double length)
         {
             m_length = length;
         }
@@ -222,7 +222,7 @@ namespace ChartDirector
         /// <summary>
         /// The i-th mark, or null.
         /// </summary>
-        internal Mark b(int i)
+        internal Mark getMark(int i)
         {
             return (i < m_marks.Count) ? m_marks[i] : null;
         }
@@ -230,7 +230,7 @@ namespace ChartDirector
         /// <summary>
         /// True for a vertical axis.
         /// </summary>
-        internal bool af()
+        internal bool isVertical()
         {
             return m_isVertical;
         }
@@ -291,7 +291,7 @@ namespace ChartDirector
         {
             double min = getMinValue();
             double max = getMaxValue();
-            double pos = (max > min) ? (g(value) / ah()) : 0.5;
+            double pos = (max > min) ? (toPixel(value) / getLength()) : 0.5;
             if (double.IsNaN(pos))
                 pos = 0.5;
             pos = ChartMath.clamp(0.0, pos, 1.0) * (s_colors.Length - 1);
@@ -312,7 +312,7 @@ namespace ChartDirector
         /// <summary>
         /// The lower and upper ends of the colour scale.
         /// </summary>
-        internal double[] m()
+        internal double[] getRange()
         {
             return new double[] { getMinValue(), getMaxValue() };
         }
@@ -320,7 +320,7 @@ namespace ChartDirector
         /// <summary>
         /// True when colours run linearly between the ends, so that they can be looked up by value.
         /// </summary>
-        internal bool k()
+        internal bool isLinear()
         {
             return !isLog();
         }
@@ -332,33 +332,33 @@ namespace ChartDirector
     public class Mark
     {
         private Axis m_axis;
-        internal double pu;
-        internal int pv;
-        internal int e = 1;
+        internal double value;
+        internal int color;
+        internal int width = 1;
         // Marks are drawn on the surface.
-        internal bool f = true;
+        internal bool onSurface = true;
 
         internal Mark(Axis axis, double value, int lineColor)
         {
             m_axis = axis;
-            pu = value;
-            pv = lineColor;
+            this.value = value;
+            color = lineColor;
         }
 
         /// <summary>
         /// True when the value is within the axis scale.
         /// </summary>
-        internal bool d()
+        internal bool isInRange()
         {
-            return ChartMath.inRange(m_axis.getMinValue(), pu, m_axis.getMaxValue());
+            return ChartMath.inRange(m_axis.getMinValue(), value, m_axis.getMaxValue());
         }
 
         /// <summary>
         /// True when the line is visible: a colour that is not transparent and a width.
         /// </summary>
-        internal bool c()
+        internal bool isVisible()
         {
-            return (pv != Chart.Transparent) && (e > 0);
+            return (color != Chart.Transparent) && (width > 0);
         }
     }
 }

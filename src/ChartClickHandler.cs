@@ -75,7 +75,7 @@ internal class ChartClickHandler
     // Returns null when there is no (further) area at the coordinate. Areas are tested in map
     // order, so the lastHit shortcut of getHotSpot plays no part here.
     //
-    internal Hashtable a(int x, int y, bool fromStart)
+    internal Hashtable getHotSpot(int x, int y, bool fromStart)
     {
         for (int i = fromStart ? 0 : nextArea; i < coors.Length; ++i)
             if ((coors[i] != null) && inShape(coors[i], x, y))

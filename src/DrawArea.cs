@@ -43,7 +43,8 @@ namespace ChartDirector
         // The dynamic layer of a chart, drawn over this surface in each output.
         internal DrawArea m_overlay;
 
-        // Set by the chart once it has painted this surface; l() clears it to have it painted again.
+        // Set by the chart once it has painted this surface; invalidate() clears it to have it
+        // painted again.
         internal bool m_painted;
 
         public DrawArea()
@@ -111,7 +112,7 @@ namespace ChartDirector
         /// <summary>
         /// Marks the painting as out of date, so that the chart paints it again before its next output.
         /// </summary>
-        internal void l()
+        internal void invalidate()
         {
             m_painted = false;
         }
@@ -149,7 +150,7 @@ namespace ChartDirector
         /// <summary>
         /// True for a colour that varies by position (a brush).
         /// </summary>
-        internal bool f(int color)
+        internal bool isBrush(int color)
         {
             return m_brushes.ContainsKey(color);
         }
@@ -160,8 +161,8 @@ namespace ChartDirector
         /// </summary>
         public int adjustBrightness(int color, double factor)
         {
-            if (!f(color))
-                return a(getARGBColor(color), (int)ChartMath.round(factor * 1024));
+            if (!isBrush(color))
+                return scaleBrightness(getARGBColor(color), (int)ChartMath.round(factor * 1024));
             if (m_adjustedBrush == 0)
                 m_adjustedBrush = add(null);
             else if (color == m_adjustedBrush)
@@ -178,7 +179,7 @@ namespace ChartDirector
         /// A plain colour with its brightness scaled by brightness / 1024. Above 1024 the colour
         /// goes toward white, reaching it at 2048.
         /// </summary>
-        internal static int a(int color, int brightness)
+        internal static int scaleBrightness(int color, int brightness)
         {
             if (brightness == 1024)
                 return color;
@@ -195,9 +196,9 @@ namespace ChartDirector
 
         /// <summary>
         /// A brush giving each position the colour of the value a * x + b * y + c in the colour
-        /// source; the plane is set with a(id, a, b, c, brightness).
+        /// source; the plane is set with setGradientPlane.
         /// </summary>
-        internal int a(IColorSource source)
+        internal int gradientColor(IColorSource source)
         {
             return add(new GradientBrush(source));
         }
@@ -205,14 +206,14 @@ namespace ChartDirector
         /// <summary>
         /// Sets the plane and brightness of a gradient brush.
         /// </summary>
-        internal void a(int id, double a, double b, double c, double brightness)
+        internal void setGradientPlane(int id, double a, double b, double c, double brightness)
         {
             GradientBrush g = m_brushes[id] as GradientBrush;
             if (g != null)
             {
-                g.pa = a;
-                g.pb = b;
-                g.pc = c;
+                g.planeA = a;
+                g.planeB = b;
+                g.planeC = c;
                 g.brightness = brightness;
             }
         }
@@ -221,7 +222,7 @@ namespace ChartDirector
         /// A brush that maps each position (x, y) to u = (ua * x + ub * y + uc) / 4096 and
         /// v = (va * x + vb * y + vc) / 4096 and takes the colour of the texture there.
         /// </summary>
-        internal int a(int texture, double ua, double ub, double uc, double va, double vb, double vc)
+        internal int textureColor(int texture, double ua, double ub, double uc, double va, double vb, double vc)
         {
             return add(new TextureBrush(this, texture, ua / 4096, ub / 4096, uc / 4096, va / 4096, vb / 4096, vc / 4096));
         }
@@ -237,7 +238,7 @@ namespace ChartDirector
         /// <summary>
         /// A brush that lays the colours over each other, the first at the bottom.
         /// </summary>
-        internal int b(int[] layers)
+        internal int layerColor(int[] layers)
         {
             return add(new LayerBrush(this, (int[])layers.Clone()));
         }
@@ -265,7 +266,7 @@ namespace ChartDirector
         /// <summary>
         /// Begins painting a surface; the fills that follow take each brush as it is at the call.
         /// </summary>
-        internal void o()
+        internal void beginPaint()
         {
             m_graphics.Flush();
         }
@@ -273,7 +274,7 @@ namespace ChartDirector
         /// <summary>
         /// Ends painting a surface.
         /// </summary>
-        internal void m()
+        internal void endPaint()
         {
             m_graphics.Flush();
         }
@@ -285,7 +286,7 @@ namespace ChartDirector
         {
             if ((width <= 0) || (color == Transparent))
                 return;
-            if (f(color))
+            if (isBrush(color))
             {
                 double dx = x2 - x1;
                 double dy = y2 - y1;
@@ -304,7 +305,7 @@ namespace ChartDirector
         /// <summary>
         /// Draws a piece of a longer line.
         /// </summary>
-        internal void a(double x1, double y1, double x2, double y2, int color, int width)
+        internal void lineSegment(double x1, double y1, double x2, double y2, int color, int width)
         {
             line(x1, y1, x2, y2, color, width);
         }
@@ -313,7 +314,7 @@ namespace ChartDirector
         /// Fills a triangle. Each corner has a brightness (1 = unchanged) that is interpolated
         /// across the triangle.
         /// </summary>
-        internal void a(double x0, double y0, double b0, double x1, double y1, double b1, double x2, double y2, double b2, int color)
+        internal void shadedTriangle(double x0, double y0, double b0, double x1, double y1, double b1, double x2, double y2, double b2, int color)
         {
             double det = (x1 - x0) * (y2 - y0) - (x2 - x0) * (y1 - y0);
             double[] plane = null;
@@ -359,8 +360,8 @@ namespace ChartDirector
                 // A raised border is light on the top and left edges and dark on the others; a
                 // sunken one the other way round.
                 int baseColor = (fillColor != Transparent) ? getARGBColor(fillColor) : 0xC0C0C0;
-                int light = a(baseColor, 1024 + 512);
-                int dark = a(baseColor, 512);
+                int light = scaleBrightness(baseColor, 1024 + 512);
+                int dark = scaleBrightness(baseColor, 512);
                 if (effect < 0)
                     ChartMath.swap(ref light, ref dark);
                 int n = Math.Min(Math.Abs(effect), Math.Min(w, h) / 2);
@@ -516,7 +517,7 @@ namespace ChartDirector
         /// <summary>
         /// A surface holding a copy of the bitmap.
         /// </summary>
-        internal static DrawArea a(Bitmap b)
+        internal static DrawArea fromBitmap(Bitmap b)
         {
             DrawArea ret = new DrawArea();
             ret.setSize(b.Width, b.Height);
@@ -532,7 +533,7 @@ namespace ChartDirector
         /// (bgColor, edgeColor, margin, roundedCorners) and &lt;*font,...*&gt; the text (color, size).
         /// Colours are hex RRGGBB or AARRGGBB with the alpha of this library (00 opaque).
         /// </summary>
-        internal static DrawArea e(string markup)
+        internal static DrawArea fromMarkup(string markup)
         {
             int bgColor = Transparent, edgeColor = Transparent, textColor = 0x000000, margin = 0, corner = 0;
             float size = 8;
@@ -669,7 +670,7 @@ namespace ChartDirector
                     {
                         double b = brightness[0] * cx + brightness[1] * cy + brightness[2];
                         if (b != 1)
-                            c = a(c, (int)(b * 1024 + 0.5));
+                            c = scaleBrightness(c, (int)(b * 1024 + 0.5));
                     }
                     blend(offset + col, c);
                 }
@@ -749,7 +750,7 @@ namespace ChartDirector
             private int[] m_table;
             private double m_low;
             private double m_scale;
-            internal double pa, pb, pc;
+            internal double planeA, planeB, planeC;
             internal double brightness = 1;
 
             internal GradientBrush(IColorSource source)
@@ -759,24 +760,24 @@ namespace ChartDirector
 
             internal override int colorAt(double x, double y)
             {
-                double v = pa * x + pb * y + pc;
+                double v = planeA * x + planeB * y + planeC;
                 int c;
-                if (m_table == null && m_source.b())
+                if (m_table == null && m_source.isLinear())
                 {
                     // A linear scale is looked up in a table of 1024 steps between its ends.
-                    double[] range = m_source.a();
+                    double[] range = m_source.getRange();
                     m_low = Math.Min(range[0], range[range.Length - 1]);
                     double high = Math.Max(range[0], range[range.Length - 1]);
                     m_scale = (high > m_low) ? 1023 / (high - m_low) : 0;
                     m_table = new int[1024];
                     for (int i = 0; i < 1024; ++i)
-                        m_table[i] = m_source.a(m_low + ((m_scale == 0) ? 0 : i / m_scale));
+                        m_table[i] = m_source.getColor(m_low + ((m_scale == 0) ? 0 : i / m_scale));
                 }
                 if (m_table != null)
                     c = m_table[(int)ChartMath.clamp(0.0, (v - m_low) * m_scale + 0.5, 1023.0)];
                 else
-                    c = m_source.a(v);
-                return (brightness == 1) ? c : a(c, (int)(brightness * 1024 + 0.5));
+                    c = m_source.getColor(v);
+                return (brightness == 1) ? c : scaleBrightness(c, (int)(brightness * 1024 + 0.5));
             }
         }
 
@@ -859,7 +860,7 @@ namespace ChartDirector
 
             internal override int colorAt(double x, double y)
             {
-                return a(m_owner.getARGBColor(inner, x, y), (int)(factor * 1024 + 0.5));
+                return scaleBrightness(m_owner.getARGBColor(inner, x, y), (int)(factor * 1024 + 0.5));
             }
         }
     }

@@ -14,7 +14,7 @@ namespace ChartDirector
         /// Fills the output by SplineInterpolate when smooth, else by LinearInterpolate; returns
         /// the output.
         /// </summary>
-        internal double[] a(int[] xCoords, int[] yCoords, double[] values, double[] output, int outputWidth, int step, bool smooth)
+        internal double[] Interpolate(int[] xCoords, int[] yCoords, double[] values, double[] output, int outputWidth, int step, bool smooth)
         {
             if (smooth)
                 SplineInterpolate(xCoords, yCoords, values, output, outputWidth, step);

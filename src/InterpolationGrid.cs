@@ -65,7 +65,7 @@ namespace ChartDirector
         /// Fills each output cell (c, r), at (c * step, r * step), that lies inside a triangle;
         /// the output is cols cells wide. Returns the output.
         /// </summary>
-        internal double[] a(double[] values, double[] output, int cols, int step, bool smooth)
+        internal double[] interpolate(double[] values, double[] output, int cols, int step, bool smooth)
         {
             int rows = output.Length / cols;
             double[] gx = null;

@@ -1113,7 +1113,7 @@ public class RazorChartViewer
         // With no stored full range, or one of zero width, the axis keeps its own scale and is
         // queued for syncAxis to record its range.
         if (Min != Max) {
-            bool isX = !axis.af();
+            bool isX = !axis.isVertical();
             // Y positions are flipped because viewport top 0 is the image top while a Y axis grows
             // upward. Example: top 0.2 and height 0.3 map to 0.5..0.8 of the axis.
             double p1 = isX ? ViewPortLeft : 1 - ViewPortTop - ViewPortHeight;
@@ -1155,7 +1155,7 @@ public class RazorChartViewer
             double Min = ChartMath.parseNumber(GetCustomAttr(p.id + "_min"));
             double Max = ChartMath.parseNumber(GetCustomAttr(p.id + "_max"));
             if (Min == Max) {
-                bool isX = !p.axis.af();
+                bool isX = !p.axis.isVertical();
                 double p1 = isX ? ViewPortLeft : 1 - ViewPortTop - ViewPortHeight;
                 // Unlike syncAxisWithViewPort, p2 is the viewport size here, not its far edge.
                 double p2 = isX ? ViewPortWidth : ViewPortHeight;

@@ -739,8 +739,8 @@ namespace ChartDirector
 			double maxXData = ArrayMath.max(m_xData);
 			double minYData = ArrayMath.min(m_yData);
 			double maxYData = ArrayMath.max(m_yData);
-			xAxis().a(minXData, maxXData);
-			yAxis().a(minYData, maxYData);
+			xAxis().setDataRange(minXData, maxXData);
+			yAxis().setDataRange(minYData, maxYData);
 			double minXCor = xAxis().getMinValue();
 			double maxXCor = xAxis().getMaxValue();
 			double minYCor = yAxis().getMinValue();
@@ -800,30 +800,30 @@ namespace ChartDirector
 				m_cachedContentSurface = new double[xCount];
 				m_cachedSurfaceCoor = new double[yCount];
 				for (int j = 0; j < xCount; ++j)
-					m_cachedContentSurface[j] = xAxis().g(m_xData[j]);
+					m_cachedContentSurface[j] = xAxis().toPixel(m_xData[j]);
 				for (int j = 0; j < yCount; ++j)
-					m_cachedSurfaceCoor[j] = yAxis().g(m_yData[j]);
+					m_cachedSurfaceCoor[j] = yAxis().toPixel(m_yData[j]);
 			}
 			m_cachedYImgCoor = new Vector3[xCount][];
 			for (int j = 0; j < m_cachedYImgCoor.Length; j++)
 				m_cachedYImgCoor[j] = new Vector3[yCount];
 			double minZData = ArrayMath.min(m_zData);
 			double maxZData = ArrayMath.max(m_zData);
-			zAxis().a(minZData, maxZData);
+			zAxis().setDataRange(minZData, maxZData);
 			bool hasWData = (sizeof_array(m_wData) > 0);
 			if (hasWData){
 				double minWData = ArrayMath.min(m_wData);
 				double maxWData = ArrayMath.max(m_wData);
-				colorAxis().a(minWData, maxWData);
+				colorAxis().setDataRange(minWData, maxWData);
 			} else {
-				colorAxis().a(minZData, maxZData);
+				colorAxis().setDataRange(minZData, maxZData);
 			}
 
-			xAxis().ac();
-			yAxis().ac();
-			zAxis().ac();
+			xAxis().finishScale();
+			yAxis().finishScale();
+			zAxis().finishScale();
 			if (hasWData)
-				colorAxis().ac();
+				colorAxis().finishScale();
 
 			double minZCor = zAxis().getMinValue();
 			double maxZCor = zAxis().getMaxValue();
@@ -857,7 +857,7 @@ namespace ChartDirector
 				for (int j = 0; j < xCount; j++){
 					double z = m_zData[rowStart + j];
 					if (z != NoValue)
-						m_cachedYImgCoor[j][i] = base.m_view.project(m_cachedContentSurface[j], zAxis().g(z), m_cachedSurfaceCoor[i]);
+						m_cachedYImgCoor[j][i] = base.m_view.project(m_cachedContentSurface[j], zAxis().toPixel(z), m_cachedSurfaceCoor[i]);
 				}
 
 			}
@@ -905,7 +905,7 @@ namespace ChartDirector
 			Array.Sort(m_valuesAtPixel);
 			Array.Reverse(m_valuesAtPixel);
 
-			m_drawArea.o();
+			m_drawArea.beginPaint();
 			m_isPainting = true;
 			if (Math.Abs(m_zPos) <= 268435455)
 				drawProjection(m_valuesAtPixel, m_zData, (m_wData == null) ? m_zData : m_wData, (origin & 0x1) == 0 ? m_zPos : base.m_boxHeight - m_zPos, 1);
@@ -1150,7 +1150,7 @@ namespace ChartDirector
 				drawSurfaceLines(xCoor, yCoor, m_cachedYImgCoor, cellIds, frontBuffer, backBuffer, bufferWidth, m_pendingSurfaceLines);
 			}
 			if (m_isPainting){
-				m_drawArea.m();
+				m_drawArea.endPaint();
 				m_isPainting = false;
 			}
 
@@ -1218,8 +1218,8 @@ namespace ChartDirector
 									int ia = cornerIndex[triangle[0]];
 									int ib = cornerIndex[triangle[1]];
 									int ic = cornerIndex[triangle[2]];
-									double xValue = xAxis().d(wa * cornerX[triangle[0]] + wb * cornerX[triangle[1]] + wc * cornerX[triangle[2]]);
-									double yValue = yAxis().d(base.m_boxDepth - (wa * cornerY[triangle[0]] + wb * cornerY[triangle[1]] + wc * cornerY[triangle[2]]));
+									double xValue = xAxis().toValue(wa * cornerX[triangle[0]] + wb * cornerX[triangle[1]] + wc * cornerX[triangle[2]]);
+									double yValue = yAxis().toValue(base.m_boxDepth - (wa * cornerY[triangle[0]] + wb * cornerY[triangle[1]] + wc * cornerY[triangle[2]]));
 									double zValue = wa * m_zData[ia] + wb * m_zData[ib] + wc * m_zData[ic];
 									double wValue = (sizeof_array(m_wData) <= 0) ? zValue : wa * m_wData[ia] + wb * m_wData[ib] + wc * m_wData[ic];
 									return new double[] { xValue, yValue, zValue, wValue };
@@ -1400,8 +1400,8 @@ namespace ChartDirector
 		private bool hasActiveMarks(Axis axis)
 		{
 			Mark mark;
-			for (int i = 0; (mark = axis.b(i)) != null; ++i)
-				if (mark.d() && mark.c() && mark.f)
+			for (int i = 0; (mark = axis.getMark(i)) != null; ++i)
+				if (mark.isInRange() && mark.isVisible() && mark.onSurface)
 					return true;
 			return false;
 		}
@@ -1561,7 +1561,7 @@ namespace ChartDirector
 			y1 = base.m_view.toImageY(y1);
 			if (idBuffer == null){
 				if (batch == null)
-					m_drawArea.a(x0, y0, x1, y1, color, lineWidth);
+					m_drawArea.lineSegment(x0, y0, x1, y1, color, lineWidth);
 				else
 					batch.addLine(x0, y0, x1, y1);
 
@@ -1626,7 +1626,7 @@ namespace ChartDirector
 					}
 
 					if (batch == null)
-						m_drawArea.a(segStart, segY0, segEnd, segY1, color, lineWidth);
+						m_drawArea.lineSegment(segStart, segY0, segEnd, segY1, color, lineWidth);
 					else
 						batch.addLine(segStart, segY0, segEnd, segY1);
 				}
@@ -1643,7 +1643,7 @@ namespace ChartDirector
 			if (!isVisibleLine(majorColor, majorWidth) && !isVisibleLine(minorColor, minorWidth))
 				return;
 
-			object[] ticks = axis.aj();
+			object[] ticks = axis.getTicks();
 			double[] tickValues = (double[]) ticks[0];
 			bool[] isMinor = (bool[]) ticks[1];
 
@@ -1653,9 +1653,9 @@ namespace ChartDirector
 				int color = isMinor[i] ? minorColor : majorColor;
 				int lineWidth = isMinor[i] ? minorWidth : majorWidth;
 				if ((color != Transparent) && (lineWidth > 0)){
-					double pos = axis.g(tickValues[i]);
+					double pos = axis.toPixel(tickValues[i]);
 					if (axis == yAxis())
-						pos = yAxis().ah() - pos;
+						pos = yAxis().getLength() - pos;
 					int backColor = isMinor[i] ? backMinorColor : backMajorColor;
 					drawGridLine(isYAxis, pos, coor, otherCoor, cellIds, color, backColor, lineWidth, frontBuffer, backBuffer, bufferWidth);
 				}
@@ -1731,16 +1731,16 @@ namespace ChartDirector
 			if (!isVisibleLine(majorColor, majorWidth) && !isVisibleLine(minorColor, minorWidth))
 				return;
 
-			object[] ticks = axis.aj();
+			object[] ticks = axis.getTicks();
 			double[] tickValues = (double[]) ticks[0];
 			bool[] isMinor = (bool[]) ticks[1];
 			for (int i = 0; i < tickValues.Length; i++){
 				int color = isMinor[i] ? minorColor : majorColor;
 				int lineWidth = isMinor[i] ? minorWidth : majorWidth;
 				if ((color != Transparent) && (lineWidth > 0)){
-					double pos = axis.g(tickValues[i]);
+					double pos = axis.toPixel(tickValues[i]);
 					if (axis == yAxis())
-						pos = yAxis().ah() - pos;
+						pos = yAxis().getLength() - pos;
 					drawProjectedLine(isYAxis, pos, coor, plane, color, lineWidth);
 				}
 
@@ -1754,12 +1754,12 @@ namespace ChartDirector
 		private void drawProjectedMarks(bool isYAxis, Axis axis, double[] coor, Vector3[][] plane)
 		{
 			Mark mark;
-			for (int i = 0; (mark = axis.b(i)) != null; i++){
-				if (mark.f && mark.d() && mark.c()){
-					double pos = axis.g(mark.pu);
+			for (int i = 0; (mark = axis.getMark(i)) != null; i++){
+				if (mark.onSurface && mark.isInRange() && mark.isVisible()){
+					double pos = axis.toPixel(mark.value);
 					if (axis == yAxis())
-						pos = yAxis().ah() - pos;
-					drawProjectedLine(isYAxis, pos, coor, plane, mark.pv, mark.e);
+						pos = yAxis().getLength() - pos;
+					drawProjectedLine(isYAxis, pos, coor, plane, mark.color, mark.width);
 				}
 
 			}
@@ -1834,12 +1834,12 @@ namespace ChartDirector
 		private void drawAxisMarks(bool isYAxis, Axis axis, double[] coor, double[] otherCoor, int[] cellIds, int[] frontBuffer, int[] backBuffer, int bufferWidth)
 		{
 			Mark mark;
-			for (int i = 0; (mark = axis.b(i)) != null; i++){
-				if (mark.f && mark.d() && mark.c()){
-					double pos = axis.g(mark.pu);
+			for (int i = 0; (mark = axis.getMark(i)) != null; i++){
+				if (mark.onSurface && mark.isInRange() && mark.isVisible()){
+					double pos = axis.toPixel(mark.value);
 					if (axis == yAxis())
-						pos = yAxis().ah() - pos;
-					drawGridLine(isYAxis, pos, coor, otherCoor, cellIds, mark.pv, backSideColor(mark.pv), mark.e, frontBuffer, backBuffer, bufferWidth);
+						pos = yAxis().getLength() - pos;
+					drawGridLine(isYAxis, pos, coor, otherCoor, cellIds, mark.color, backSideColor(mark.color), mark.width, frontBuffer, backBuffer, bufferWidth);
 				}
 			}
 
@@ -1876,7 +1876,7 @@ namespace ChartDirector
 			TriangleBatch backBatch = new TriangleBatch();
 
 			if (isVisibleLine(majorColor, majorWidth) || isVisibleLine(minorColor, minorWidth)){
-				object[] ticks = axis.aj();
+				object[] ticks = axis.getTicks();
 				double[] tickValues = (double[]) ticks[0];
 				bool[] isMinor = (bool[]) ticks[1];
 				if (ChartMath.isEmpty((Array)tickValues))
@@ -1902,11 +1902,11 @@ namespace ChartDirector
 
 			if ((axis != colorAxis()) || (m_wData != null)){
 				Mark mark;
-				for (int i = 0; (mark = axis.b(i)) != null; i++){
-					if (mark.f && mark.d() && mark.c()){
-						traceContour(frontBatch, backBatch, mark.pu, NoValue, values, points, cellIds, frontBuffer, backBuffer, bufferWidth);
-						frontBatch.draw(m_drawArea, 0, 0, mark.pv, mark.e, 0, false, false);
-						backBatch.draw(m_drawArea, 0, 0, backSideColor(mark.pv), mark.e, 0, false, false);
+				for (int i = 0; (mark = axis.getMark(i)) != null; i++){
+					if (mark.onSurface && mark.isInRange() && mark.isVisible()){
+						traceContour(frontBatch, backBatch, mark.value, NoValue, values, points, cellIds, frontBuffer, backBuffer, bufferWidth);
+						frontBatch.draw(m_drawArea, 0, 0, mark.color, mark.width, 0, false, false);
+						backBatch.draw(m_drawArea, 0, 0, backSideColor(mark.color), mark.width, 0, false, false);
 					}
 
 				}
@@ -2014,10 +2014,10 @@ namespace ChartDirector
 		/// </summary>
 		private void traceSurfaceSegment(TriangleBatch frontBatch, TriangleBatch backBatch, double x0, double y0, double x1, double y1, double[] xCoor, double[] yCoor, Vector3[][] points, int[] cellIds, int[] frontBuffer, int[] backBuffer, int bufferWidth)
 		{
-			x0 = xAxis().g(x0);
-			y0 = base.m_boxDepth - yAxis().g(y0);
-			x1 = xAxis().g(x1);
-			y1 = base.m_boxDepth - yAxis().g(y1);
+			x0 = xAxis().toPixel(x0);
+			y0 = base.m_boxDepth - yAxis().toPixel(y0);
+			x1 = xAxis().toPixel(x1);
+			y1 = base.m_boxDepth - yAxis().toPixel(y1);
 			double minX = Math.Min(x0, x1);
 			double maxX = Math.Max(x0, x1);
 			double yAtMinX = (minX == x0) ? y0 : y1;
@@ -2212,16 +2212,16 @@ namespace ChartDirector
 			double maxX = ArrayMath.max(m_xData);
 			if (minX > maxX)
 				return false;
-			minX = xAxis().g(minX);
-			maxX = xAxis().g(maxX);
+			minX = xAxis().toPixel(minX);
+			maxX = xAxis().toPixel(maxX);
 			double xScale = (minX == maxX) ? 1 : ((xSamples - 1) * resolution / Math.Abs(maxX - minX));
 			double xOrigin = Math.Min(minX, maxX);
 			double minY = ArrayMath.min(m_yData);
 			double maxY = ArrayMath.max(m_yData);
 			if (minY > maxY)
 				return false;
-			minY = yAxis().g(minY);
-			maxY = yAxis().g(maxY);
+			minY = yAxis().toPixel(minY);
+			maxY = yAxis().toPixel(maxY);
 			double yScale = (minY == maxY) ? 1 : ((ySamples - 1) * resolution / Math.Abs(maxY - minY));
 			double yOrigin = Math.Min(minY, maxY);
 			ChartMath.fill<double>(output, NoValue);
@@ -2234,8 +2234,8 @@ namespace ChartDirector
 				int validCount = 0;
 				for (int i = 0; i < pointCount; i++){
 					if ((m_xData[i] != NoValue) && (m_yData[i] != NoValue) && (m_zData[i] != NoValue)){
-						xs[validCount] = (int) ChartMath.round(xScale * (xAxis().g(m_xData[i]) - xOrigin));
-						ys[validCount] = (int) ChartMath.round(yScale * (yAxis().g(m_yData[i]) - yOrigin));
+						xs[validCount] = (int) ChartMath.round(xScale * (xAxis().toPixel(m_xData[i]) - xOrigin));
+						ys[validCount] = (int) ChartMath.round(yScale * (yAxis().toPixel(m_yData[i]) - yOrigin));
 						zs[validCount] = m_zData[i];
 						if (hasWData)
 							m_wData[validCount] = m_wData[i];
@@ -2246,8 +2246,8 @@ namespace ChartDirector
 
 				InterpolationGrid grid = new InterpolationGrid(xs, ys, validCount);
 				if (hasWData)
-					m_wData = grid.a(m_wData, (double[]) output.Clone(), xSamples, resolution, m_smoothColor);
-				grid.a(zs, output, xSamples, resolution, m_smoothGeometry);
+					m_wData = grid.interpolate(m_wData, (double[]) output.Clone(), xSamples, resolution, m_smoothColor);
+				grid.interpolate(zs, output, xSamples, resolution, m_smoothGeometry);
 			} else{
 				int xCount = m_xData.Length;
 				int yCount = Math.Min(m_yData.Length, m_zData.Length / xCount);
@@ -2256,9 +2256,9 @@ namespace ChartDirector
 				int[] xPos = new int[xCount];
 				int[] yPos = new int[yCount];
 				for (int i = 0; i < xCount; ++i)
-					xPos[i] = (int) ChartMath.round(xScale * (xAxis().g(m_xData[i]) - xOrigin));
+					xPos[i] = (int) ChartMath.round(xScale * (xAxis().toPixel(m_xData[i]) - xOrigin));
 				for (int i = 0; i < yCount; i++)
-					yPos[i] = (int) ChartMath.round(yScale * (yAxis().g(m_yData[i]) - yOrigin));
+					yPos[i] = (int) ChartMath.round(yScale * (yAxis().toPixel(m_yData[i]) - yOrigin));
 				int missingCount = countNoValue(m_zData);
 				if (missingCount > 0){
 					int pointCount = (xCount * yCount) - missingCount;
@@ -2286,13 +2286,13 @@ namespace ChartDirector
 
 					InterpolationGrid grid = new InterpolationGrid(xs, ys, pointCount);
 					if (hasWData)
-						m_wData = grid.a(ws, (double[]) output.Clone(), xSamples, resolution, m_smoothColor);
-					grid.a(zs, output, xSamples, resolution, m_smoothGeometry);
+						m_wData = grid.interpolate(ws, (double[]) output.Clone(), xSamples, resolution, m_smoothColor);
+					grid.interpolate(zs, output, xSamples, resolution, m_smoothGeometry);
 				} else{
 					GridInterpolator rasterizer = new GridInterpolator();
 					if (hasWData)
-						m_wData = rasterizer.a((int[]) xPos.Clone(), (int[]) yPos.Clone(), m_wData, (double[]) output.Clone(), xSamples, resolution, m_smoothColor);
-					rasterizer.a(xPos, yPos, m_zData, output, xSamples, resolution, m_smoothGeometry);
+						m_wData = rasterizer.Interpolate((int[]) xPos.Clone(), (int[]) yPos.Clone(), m_wData, (double[]) output.Clone(), xSamples, resolution, m_smoothColor);
+					rasterizer.Interpolate(xPos, yPos, m_zData, output, xSamples, resolution, m_smoothGeometry);
 				}
 
 			}
@@ -2309,7 +2309,7 @@ namespace ChartDirector
 		private int colorGradient()
 		{
 			if (m_colorGradient == 0)
-				m_colorGradient = m_drawArea.a(new ColorAxisSource(colorAxis()));
+				m_colorGradient = m_drawArea.gradientColor(new ColorAxisSource(colorAxis()));
 			return m_colorGradient;
 		}
 
@@ -2328,10 +2328,10 @@ namespace ChartDirector
 						SurfaceZone zone = m_surfaceZones[i];
 						if (zone.fillColor != Transparent){
 							if (zone.fillBrush == Transparent){
-								zone.left = xAxis().g(zone.x1);
-								zone.top = base.m_boxDepth - yAxis().g(zone.y1);
-								zone.right = xAxis().g(zone.x2);
-								zone.bottom = base.m_boxDepth - yAxis().g(zone.y2);
+								zone.left = xAxis().toPixel(zone.x1);
+								zone.top = base.m_boxDepth - yAxis().toPixel(zone.y1);
+								zone.right = xAxis().toPixel(zone.x2);
+								zone.bottom = base.m_boxDepth - yAxis().toPixel(zone.y2);
 								if (zone.left > zone.right)
 									ChartMath.swap<double>(ref zone.left, ref zone.right);
 								if (zone.top > zone.bottom)
@@ -2361,12 +2361,12 @@ namespace ChartDirector
 
 				if (textures != null){
 					m_drawArea.reuseBrush(m_zoneBrush);
-					texture = m_zoneBrush = m_drawArea.b(textures.ToArray());
+					texture = m_zoneBrush = m_drawArea.layerColor(textures.ToArray());
 				}
 				if (texture != Transparent){
 					int textureFill = textureColor(x0, y0, cx0, cy0, x1, y1, cx1, cy1, x2, y2, cx2, cy2, texture);
 					m_drawArea.reuseBrush(m_combinedBrush);
-					color = m_combinedBrush = m_drawArea.b(new int[] { color, textureFill });
+					color = m_combinedBrush = m_drawArea.layerColor(new int[] { color, textureFill });
 				}
 
 			}
@@ -2382,7 +2382,7 @@ namespace ChartDirector
 			planeCoefficients(x0, y0, v0, x1, y1, v1, x2, y2, v2, out a, out b, out c);
 			if ((0 == a) && (0 == b))
 				return colorAxis().getColor(c);
-			m_drawArea.a(colorGradient(), a, b, c, 1);
+			m_drawArea.setGradientPlane(colorGradient(), a, b, c, 1);
 			return m_colorGradient;
 		}
 
@@ -2406,24 +2406,24 @@ namespace ChartDirector
 			if (isSolid){
 				if (brightness == 1)
 					return minColor;
-				return DrawArea.a(minColor, (int) ChartMath.round(brightness * 1024));
+				return DrawArea.scaleBrightness(minColor, (int) ChartMath.round(brightness * 1024));
 			}
 
 			if (absDx >= absDy){
 				double slope = dv / dx;
-				m_drawArea.a(colorGradient(), slope, 0, v0 - (slope * x0), brightness);
+				m_drawArea.setGradientPlane(colorGradient(), slope, 0, v0 - (slope * x0), brightness);
 				return m_colorGradient;
 			}
 
 			double ySlope = dv / dy;
-			m_drawArea.a(colorGradient(), 0, ySlope, v0 - (ySlope * y0), brightness);
+			m_drawArea.setGradientPlane(colorGradient(), 0, ySlope, v0 - (ySlope * y0), brightness);
 			return m_colorGradient;
 		}
 
 		private int textureColor(double x0, double y0, double cx0, double cy0, double x1, double y1, double cx1, double cy1, double x2, double y2, double cx2, double cy2, int texture)
 		{
 			texture = m_drawArea.getARGBColor(texture);
-			if (!m_drawArea.f(texture))
+			if (!m_drawArea.isBrush(texture))
 				return texture;
 
 			double ua, ub, uc, va, vb, vc;
@@ -2436,7 +2436,7 @@ namespace ChartDirector
 			}
 
 			m_drawArea.reuseBrush(m_textureBrush);
-			m_textureBrush = m_drawArea.a(texture, ua * 4096, ub * 4096, uc * 4096, va * 4096, vb * 4096, vc * 4096);
+			m_textureBrush = m_drawArea.textureColor(texture, ua * 4096, ub * 4096, uc * 4096, va * 4096, vb * 4096, vc * 4096);
 			return m_textureBrush;
 		}
 
@@ -2515,7 +2515,7 @@ namespace ChartDirector
 				b0 = flat;
 			} else
 				color = surfaceColor(x0, y0, cx0, cy0, v0, x1, y1, cx1, cy1, v1, x2, y2, cx2, cy2, v2);
-			m_drawArea.a(x0, y0, b0, x1, y1, b1, x2, y2, b2, color);
+			m_drawArea.shadedTriangle(x0, y0, b0, x1, y1, b1, x2, y2, b2, color);
 		}
 
 		private void drawWireLine(double x0, double y0, double cx0, double cy0, double v0, double x1, double y1, double cx1, double cy1, double v1, double brightness, int lineWidth)
@@ -2585,13 +2585,13 @@ namespace ChartDirector
 			if ((url != null) && url.Equals("{disable}"))
 				return null;
 
-			queryFormat = ImageMapHelper.b(queryFormat, "");
-			url = ImageMapHelper.c(url, queryFormat);
+			queryFormat = ImageMapHelper.getQueryFormat(queryFormat, "");
+			url = ImageMapHelper.addQuery(url, queryFormat);
 			int[] areaCoor = new int[] { 0, 0, m_width - 1, m_height - 1 };
 			m_dynamicMapId = (int) (ChartMath.newId());
 
 			StringBuilder htmlTag = new StringBuilder();
-			ImageMapHelper.a(htmlTag, areaCoor, offsetX, offsetY, url,
+			ImageMapHelper.appendArea(htmlTag, areaCoor, offsetX, offsetY, url,
 				"dynamic='" + m_dynamicMapId.ToString() + "' " + extraAttr);
 			return htmlTag.ToString();
 		}
@@ -2618,7 +2618,7 @@ namespace ChartDirector
 				string value = (string) entry.Value;
 				if (!ChartMath.isNullOrEmpty(value) && (value.IndexOf('{') >= 0)){
 					changes.Add(entry.Key);
-					formatter.a(value, 0);
+					formatter.load(value, 0);
 					changes.Add(formatTemplate(formatter, values));
 				}
 
@@ -2632,16 +2632,16 @@ namespace ChartDirector
 		private string formatTemplate(TemplateFormatter formatter, double[] values)
 		{
 			string field;
-			while ((field = formatter.b()) != null){
+			while ((field = formatter.nextField()) != null){
 				if (field.Length > 0){
 					int index = "xyzw".IndexOf(field[0]);
 					if (index >= 0)
-						formatter.a(base.m_formatter.b(formatter.c(), values[index]));
+						formatter.setFieldText(base.m_formatter.format(formatter.getFormat(), values[index]));
 				}
 
 			}
 
-			return formatter.a(base.m_formatter);
+			return formatter.getResult(base.m_formatter);
 		}
 
 		private class SurfaceLine {
@@ -2685,19 +2685,19 @@ namespace ChartDirector
 				m_colorAxis = colorAxis;
 			}
 
-			public double[] a()
+			public double[] getRange()
 			{
-				return m_colorAxis.m();
+				return m_colorAxis.getRange();
 			}
 
-			public int a(double value)
+			public int getColor(double value)
 			{
 				return m_colorAxis.getColor(value);
 			}
 
-			public bool b()
+			public bool isLinear()
 			{
-				return m_colorAxis.k();
+				return m_colorAxis.isLinear();
 			}
 		}
 	}

@@ -42,10 +42,10 @@ namespace ChartDirector
             m_plotTop = (int)Math.Floor(m_view.toImageY(b[3]));
             m_plotBottom = (int)Math.Ceiling(m_view.toImageY(b[2]));
 
-            m_xAxis.ah(m_boxWidth);
-            m_yAxis.ah(m_boxDepth);
-            m_zAxis.ah(m_boxHeight);
-            m_colorAxis.ah(m_boxHeight);
+            m_xAxis.setLength(m_boxWidth);
+            m_yAxis.setLength(m_boxDepth);
+            m_zAxis.setLength(m_boxHeight);
+            m_colorAxis.setLength(m_boxHeight);
             m_colorAxis.syncAxis(m_zAxis);
         }
 

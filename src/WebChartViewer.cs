@@ -659,7 +659,7 @@ public class WebChartViewer : WebChartImage, IPostBackEventHandler
         // Equal bounds mean no full range has been set for this id yet.
         if (minValue != maxValue)
         {
-            bool isHorizontalAxis = !axis.af();
+            bool isHorizontalAxis = !axis.isVertical();
             // Vertical positions are flipped because the view port top is measured downward, while
             // the value ratio grows from the bottom. Top 0.2 with height 0.5 gives start 0.3 and
             // end 0.8.
@@ -723,7 +723,7 @@ public class WebChartViewer : WebChartImage, IPostBackEventHandler
                 // drawn.
                 //
 
-                bool isHorizontalAxis = !dummy.TargetAxis.af();
+                bool isHorizontalAxis = !dummy.TargetAxis.isVertical();
                 double start = isHorizontalAxis ? ViewPortLeft : 1 -
                     ViewPortTop - ViewPortHeight;
                 double len = isHorizontalAxis ? ViewPortWidth : ViewPortHeight;

@@ -701,7 +701,7 @@ namespace ChartDirector
         public void redrawDisplay()
         {
             if (Chart != null)
-                Chart.getDrawArea().l();
+                Chart.getDrawArea().invalidate();
             updateDisplay();
         }
 

@@ -91,7 +91,7 @@ namespace ChartDirector.Tests
             int[] xs = { 0, 8, 0, 2 }, ys = { 0, 0, 8, 2 };
             double[] values = { 1, 2, 3, 4 };
             double[] output = Enumerable.Repeat(NoValue, 25).ToArray();
-            new InterpolationGrid(xs, ys, 4).a(values, output, 5, 2, smooth);
+            new InterpolationGrid(xs, ys, 4).interpolate(values, output, 5, 2, smooth);
             Assert.Equal(1, output[0], 9);
             Assert.Equal(2, output[4], 9);
             Assert.Equal(3, output[20], 9);
@@ -114,8 +114,8 @@ namespace ChartDirector.Tests
                 values[i] = xs[i] * xs[i];
             }
             InterpolationGrid grid = new InterpolationGrid(xs, ys, 9);
-            double[] linear = grid.a(values, new double[25], 5, 2, false);
-            double[] smooth = grid.a(values, new double[25], 5, 2, true);
+            double[] linear = grid.interpolate(values, new double[25], 5, 2, false);
+            double[] smooth = grid.interpolate(values, new double[25], 5, 2, true);
             // cell (1, 2) is at x = 2, y = 4, where v = 4; both pass through the points
             Assert.Equal(8, linear[2 * 5 + 1], 9);
             Assert.True(Math.Abs(smooth[2 * 5 + 1] - 4) < 3, "smooth " + smooth[2 * 5 + 1]);

@@ -18,7 +18,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// The query format, or dflt if there is none.
         /// </summary>
-        internal static string b(string fmt, string dflt)
+        internal static string getQueryFormat(string fmt, string dflt)
         {
             return fmt ?? dflt;
         }
@@ -28,7 +28,7 @@ namespace ChartDirector.Internal
         /// name=value pairs joined by \x1E in place of {queryParam}, and the text between
         /// {escape_js} and {noescape_js} is escaped for a JavaScript string.
         /// </summary>
-        internal static string c(string url, string query)
+        internal static string addQuery(string url, string query)
         {
             url = url ?? "";
             if (url.IndexOf("{queryParam}") < 0)
@@ -52,7 +52,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// Appends a rectangular &lt;area&gt; tag. coords holds two corners; the offsets move it.
         /// </summary>
-        internal static void a(StringBuilder html, int[] coords, int offsetX, int offsetY, string url, string extraAttr)
+        internal static void appendArea(StringBuilder html, int[] coords, int offsetX, int offsetY, string url, string extraAttr)
         {
             html.Append("<area shape=\"rect\" coords=\"")
                 .Append(coords[0] + offsetX).Append(',').Append(coords[1] + offsetY).Append(',')

@@ -8,17 +8,17 @@ namespace ChartDirector.Internal
         /// <summary>
         /// The lowest and highest values of the colour scale.
         /// </summary>
-        double[] a();
+        double[] getRange();
 
         /// <summary>
         /// The colour of a value.
         /// </summary>
-        int a(double value);
+        int getColor(double value);
 
         /// <summary>
-        /// True when colours change smoothly between those values.
+        /// True when the colours run linearly between those values.
         /// </summary>
-        bool b();
+        bool isLinear();
     }
 
     /// <summary>

@@ -18,13 +18,13 @@ namespace ChartDirector.Internal
 
         internal TemplateFormatter(string template, int start)
         {
-            a(template, start);
+            load(template, start);
         }
 
         /// <summary>
         /// Loads a template; fields are searched from the given position.
         /// </summary>
-        internal void a(string template, int start)
+        internal void load(string template, int start)
         {
             m_template = template ?? "";
             m_result = new StringBuilder(m_template.Substring(0, Math.Min(start, m_template.Length)));
@@ -35,7 +35,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// Moves to the next field and returns its name, or null when there are no more.
         /// </summary>
-        internal string b()
+        internal string nextField()
         {
             flush();
             int open = m_template.IndexOf('{', m_pos);
@@ -59,7 +59,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// The format part of the current field, or null.
         /// </summary>
-        internal string c()
+        internal string getFormat()
         {
             return m_format;
         }
@@ -67,7 +67,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// Puts the text in place of the current field.
         /// </summary>
-        internal void a(string text)
+        internal void setFieldText(string text)
         {
             if (m_field != null)
                 m_fieldText = text;
@@ -77,9 +77,9 @@ namespace ChartDirector.Internal
         /// <summary>
         /// The template with its fields filled in; fields that got no text stay as they were.
         /// </summary>
-        internal string a(NumberFormatter formatter)
+        internal string getResult(NumberFormatter formatter)
         {
-            while (b() != null)
+            while (nextField() != null)
                 ;
             return m_result.ToString();
         }
@@ -98,7 +98,7 @@ namespace ChartDirector.Internal
     /// </summary>
     internal class NumberFormatter
     {
-        internal string b(string format, double v)
+        internal string format(string format, double v)
         {
             int decimals;
             if (string.IsNullOrEmpty(format))

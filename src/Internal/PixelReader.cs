@@ -3,7 +3,7 @@ namespace ChartDirector.Internal
     /// <summary>
     /// Reads the pixels of a surface, row by row.
     /// </summary>
-    internal class a3
+    internal class PixelReader
     {
         private int[] m_pixels;
         private int m_width;
@@ -12,7 +12,7 @@ namespace ChartDirector.Internal
         /// Loads the pixels of the surface, in the colour form of this library when invertAlpha
         /// (alpha 0xFF is transparent). False when the surface has no pixels.
         /// </summary>
-        internal bool a(DrawArea src, bool invertAlpha)
+        internal bool load(DrawArea src, bool invertAlpha)
         {
             if (src == null)
                 return false;
@@ -24,7 +24,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// The pixels loaded.
         /// </summary>
-        internal int[] b()
+        internal int[] getPixels()
         {
             return m_pixels;
         }
@@ -32,7 +32,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// The width of the pixel rows.
         /// </summary>
-        internal int c()
+        internal int getWidth()
         {
             return m_width;
         }
