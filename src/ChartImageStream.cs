@@ -73,8 +73,9 @@ namespace ChartDirector
 			} catch {
 				return;
 			}
-			if (request != null && response != null && Internal.ImageStore.a(Internal.ImageStore.a(request),
-					Internal.ImageStore.a(response), Internal.ImageStore.a(sessionState)))
+			if (request != null && response != null && Internal.ImageStore.TryHandleRequest(
+					Internal.ImageStore.getHttpRequest(request), Internal.ImageStore.getHttpResponse(response),
+					Internal.ImageStore.getHttpSession(sessionState)))
 			{
 				// Ends the request here so later stages do not add to the response.
 				app.CompleteRequest();

@@ -203,7 +203,7 @@ public class RazorChartViewer
                 // The timestamp is in seconds, 60 seconds ahead of now.
                 m_imageBean.timeStamp = System.DateTime.Now.Ticks / 10000000 + 60;
             }
-            m_imageBean.a(value);
+            m_imageBean.decodeImageMap(value);
         }
     }
 
@@ -309,7 +309,7 @@ public class RazorChartViewer
 
         // output image map
         if (! ChartMath.isNullOrEmpty(m_ChartMap)) {
-            ImageStore.a(output, GetViewerId(), m_ChartMap);
+            ImageStore.outputImageMap(output, GetViewerId(), m_ChartMap);
         }
 
         // Allocate a cache ID for the image
@@ -334,7 +334,7 @@ public class RazorChartViewer
 
     private void AllocateCacheId() {
         // A null result keeps the current ImageUrl.
-        string url = ImageStore.a(m_imageBean, m_context.Request, m_context.Response,
+        string url = ImageStore.getChartImageUrl(m_imageBean, m_context.Request, m_context.Response,
             m_context.Session, GetImageSessionIdInternal(), contentDisposition, extraQueryParam);
         if (url != null)
             ImageUrl = url;
@@ -368,7 +368,7 @@ public class RazorChartViewer
      * Get the callback URL with the given query parameter.
      */
     private string GetURLWithParam(string str) {
-        return ImageStore.a(m_context.Request, m_context.Response, str, extraQueryParam);
+        return ImageStore.getChartUrl(m_context.Request, m_context.Response, str, extraQueryParam);
     }
 
     /*
@@ -378,7 +378,7 @@ public class RazorChartViewer
         if (m_imageBean == null)
             return null;
         if (m_context != null)
-            ImageStore.a(m_context.Request, m_context.Response, m_imageBean.image, false, null);
+            ImageStore.outputChartImage(m_context.Request, m_context.Response, m_imageBean.image, false, null);
         return m_imageBean.image;
     }
 
@@ -503,28 +503,28 @@ public class RazorChartViewer
      * @return True if the request is an image streaming request.
      */
     public static bool IsStreamRequest(HttpRequestBase request) {
-        return ImageStore.e(request);
+        return ImageStore.isStreamRequest(request);
     }
 
     /*
      * Returns true if an HTTP request is a WebChartViewer or RazorChartViewer request.
      */
     public static bool IsPartialUpdateRequest(HttpRequestBase request) {
-        return ImageStore.d(request);
+        return ImageStore.isLoopBackRequest(request);
     }
 
     /*
      * Returns the sender clientId of a ChartViewer request.
      */
     public static string GetSenderClientId(HttpRequestBase request) {
-        return ImageStore.a(request);
+        return ImageStore.getSenderClientId(request);
     }
 
     /*
      * True if the previous HTTP request is for the attachment.
      */
     public bool IsAttachmentRequest() {
-        return ImageStore.c(m_context.Request);
+        return ImageStore.isAttachmentRequest(m_context.Request);
     }
 
     private bool LoadState() {
@@ -715,10 +715,10 @@ public class RazorChartViewer
         // Store chart metrics into the viewer state
         if (m_imageBean != null) {
             // Store image width height
-            SetDouble(MarginLeftKey, m_imageBean.ajh);
-            SetDouble(MarginTopKey, m_imageBean.b);
-            SetDouble(MarginRightKey, m_imageBean.c);
-            SetDouble(MarginBottomKey, m_imageBean.d);
+            SetDouble(MarginLeftKey, m_imageBean.naturalWidth);
+            SetDouble(MarginTopKey, m_imageBean.naturalHeight);
+            SetDouble(MarginRightKey, m_imageBean.actualScaleSizeFactor);
+            SetDouble(MarginBottomKey, m_imageBean.actualChartSizeFactor);
             SetDouble(ImageWidthKey, m_imageBean.width);
             SetDouble(ImageHeightKey, m_imageBean.height);
         }

@@ -450,7 +450,7 @@ namespace ChartDirector {
 
             // When the request was served as an image or map, the rest of the page lifecycle is
             // stopped.
-            if (TryHandleRequest(ImageStore.getHttpRequest(request), ImageStore.a(response), ImageStore.getHttpSession(session)))
+            if (TryHandleRequest(ImageStore.getHttpRequest(request), ImageStore.getHttpResponse(response), ImageStore.getHttpSession(session)))
                 p.Response.End();
         }
 
@@ -500,7 +500,7 @@ namespace ChartDirector {
         // Create image URL.
         private string getChartUrl(string arguments)
         {
-            return getChartUrl(ImageStore.getHttpRequest(Page.Request), ImageStore.a(Page.Response), arguments, ExtraQueryParam);
+            return getChartUrl(ImageStore.getHttpRequest(Page.Request), ImageStore.getHttpResponse(Page.Response), arguments, ExtraQueryParam);
         }
 
         internal static string getChartUrl(HttpRequestBase request, HttpResponseBase response, string arguments, string extraQueryParam)
@@ -815,7 +815,7 @@ namespace ChartDirector {
         {
             // With a null image nothing is written, but the response still ends.
             if (image != null)
-                outputChartImage(ImageStore.getHttpRequest(Page.Request), ImageStore.a(Page.Response), ImageStore.getHttpSession(Page.Session), image, filename, asAttachment);
+                outputChartImage(ImageStore.getHttpRequest(Page.Request), ImageStore.getHttpResponse(Page.Response), ImageStore.getHttpSession(Page.Session), image, filename, asAttachment);
             // Response.End throws ThreadAbortException, so code after a call to this method does
             // not run.
             Page.Response.End();
@@ -837,7 +837,7 @@ namespace ChartDirector {
         public void StreamChart(string filename, bool asAttachment)
         {
             if (chartImage != null)
-                outputChartImage(ImageStore.getHttpRequest(Page.Request), ImageStore.a(Page.Response), ImageStore.getHttpSession(Page.Session), chartImage.image, filename,
+                outputChartImage(ImageStore.getHttpRequest(Page.Request), ImageStore.getHttpResponse(Page.Response), ImageStore.getHttpSession(Page.Session), chartImage.image, filename,
                     asAttachment);
             Page.Response.End();
         }

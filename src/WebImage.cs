@@ -39,11 +39,6 @@ namespace ChartDirector
         public double actualScaleSizeFactor;
         public double actualChartSizeFactor;
 
-        internal double ajh { get { return naturalWidth; } }
-        internal double b { get { return naturalHeight; } }
-        internal double c { get { return actualScaleSizeFactor; } }
-        internal double d { get { return actualChartSizeFactor; } }
-
         /// <summary>
         /// Reads the text of BaseChart.getChartMetrics: "name=value" pairs separated by ';' for
         /// the image width (w), height (h) and plot area margins (l, t, r, b).
@@ -66,11 +61,6 @@ namespace ChartDirector
                     case "b": actualChartSizeFactor = v; break;
                 }
             }
-        }
-
-        internal void a(string metrics)
-        {
-            decodeImageMap(metrics);
         }
     }
 }

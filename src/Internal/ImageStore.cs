@@ -9,8 +9,7 @@ namespace ChartDirector.Internal
     /// <summary>
     /// Stores chart images for the browser to fetch, and answers the requests of the web
     /// viewers. An image is kept under its variable name in the session, or in the application
-    /// cache when there is no session, until its expiry time. The short names are those the
-    /// module and the Razor viewer call; they do the same as the readable ones.
+    /// cache when there is no session, until its expiry time.
     /// </summary>
     internal static class ImageStore
     {
@@ -23,22 +22,12 @@ namespace ChartDirector.Internal
             return (session == null) ? null : new HttpSessionStateWrapper(session);
         }
 
-        internal static HttpSessionStateBase a(HttpSessionState session)
-        {
-            return getHttpSession(session);
-        }
-
         internal static HttpRequestBase getHttpRequest(HttpRequest request)
         {
             return new HttpRequestWrapper(request);
         }
 
-        internal static HttpRequestBase a(HttpRequest request)
-        {
-            return getHttpRequest(request);
-        }
-
-        internal static HttpResponseBase a(HttpResponse response)
+        internal static HttpResponseBase getHttpResponse(HttpResponse response)
         {
             return new HttpResponseWrapper(response);
         }
@@ -81,7 +70,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// Serves an image request, as WebChartImage does for its page; true when it was served.
         /// </summary>
-        internal static bool a(HttpRequestBase request, HttpResponseBase response, HttpSessionStateBase session)
+        internal static bool TryHandleRequest(HttpRequestBase request, HttpResponseBase response, HttpSessionStateBase session)
         {
             return WebChartImage.TryHandleRequest(request, response, session);
         }
@@ -90,7 +79,7 @@ namespace ChartDirector.Internal
         /// Writes the &lt;map&gt; of an image map given as area tags, and the usemap attribute of
         /// the next tag; nothing for a map given as a URL.
         /// </summary>
-        internal static void a(HtmlTextWriter output, string viewerId, string imageMap)
+        internal static void outputImageMap(HtmlTextWriter output, string viewerId, string imageMap)
         {
             WebChartImage.outputImageMap(output, viewerId, imageMap);
         }
@@ -98,7 +87,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// Stores the image and returns the URL that fetches it, or null when there is no image.
         /// </summary>
-        internal static string a(WebImage img, HttpRequestBase request, HttpResponseBase response, HttpSessionStateBase session,
+        internal static string getChartImageUrl(WebImage img, HttpRequestBase request, HttpResponseBase response, HttpSessionStateBase session,
             string varName, string contentDisposition, string extraQueryParam)
         {
             if ((img == null) || (img.image == null))
@@ -112,7 +101,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// The URL of the current page with the given query parameter.
         /// </summary>
-        internal static string a(HttpRequestBase request, HttpResponseBase response, string param, string extraQueryParam)
+        internal static string getChartUrl(HttpRequestBase request, HttpResponseBase response, string param, string extraQueryParam)
         {
             return WebChartImage.getChartUrl(request, response, param, extraQueryParam);
         }
@@ -120,7 +109,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// Writes the image as the response, with its content type and disposition.
         /// </summary>
-        internal static void a(HttpRequestBase request, HttpResponseBase response, byte[] image, bool asAttachment, string filename)
+        internal static void outputChartImage(HttpRequestBase request, HttpResponseBase response, byte[] image, bool asAttachment, string filename)
         {
             WebChartImage.outputChartImage(request, response, null, image, filename, asAttachment);
         }
@@ -128,7 +117,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// True for a direct stream request.
         /// </summary>
-        internal static bool e(HttpRequestBase request)
+        internal static bool isStreamRequest(HttpRequestBase request)
         {
             return WebChartImage.isStreamRequest(request);
         }
@@ -136,7 +125,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// True for a partial update request.
         /// </summary>
-        internal static bool d(HttpRequestBase request)
+        internal static bool isLoopBackRequest(HttpRequestBase request)
         {
             return WebChartImage.isLoopBackRequest(request);
         }
@@ -144,7 +133,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// The client id of the viewer that sent a partial update or stream request.
         /// </summary>
-        internal static string a(HttpRequestBase request)
+        internal static string getSenderClientId(HttpRequestBase request)
         {
             return request["cdPartialUpdate"] ?? request["cdDirectStream"];
         }
@@ -152,7 +141,7 @@ namespace ChartDirector.Internal
         /// <summary>
         /// True for an attachment request (a non-zero cdAttachment).
         /// </summary>
-        internal static bool c(HttpRequestBase request)
+        internal static bool isAttachmentRequest(HttpRequestBase request)
         {
             int type;
             return int.TryParse(request["cdAttachment"], out type) && (type != 0);
