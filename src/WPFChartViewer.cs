@@ -463,17 +463,17 @@ namespace ChartDirector
         //
         // Specifies how the chart is to be fitted inside the chart viewer 
         //
-        private WinChartSizeMode noPublicRef_sizeMode = WinChartSizeMode.AutoSize;
+        private WinChartSizeMode chartSizeMode = WinChartSizeMode.AutoSize;
         [Category("Layout"), DefaultValue(WinChartSizeMode.AutoSize), Description("Controls how the chart image is to be fitted inside the chart viewer")]
         public WinChartSizeMode ChartSizeMode
         {
             get
             {
-                return noPublicRef_sizeMode;
+                return chartSizeMode;
             }
             set
             {
-                noPublicRef_sizeMode = value;
+                chartSizeMode = value;
                 // In the designer the image stretch set by Init is kept, so this property changes
                 // only the stored value there.
                 if (IsInDesignMode())
@@ -759,7 +759,7 @@ namespace ChartDirector
         private Cursor zoomOutCursor = null;
         private Cursor noZoomCursor = null;
         private Cursor scrollCursor = null;
-        private Rectangle noPublicRef_selectBoxCtl = null;
+        private Rectangle selectBoxCtl = null;
         private Cursor hotSpotCursor = Cursors.Hand;
         private int selectionBorderWidth = 2;
         private Color selectionBorderColor = Colors.Black;
@@ -774,11 +774,11 @@ namespace ChartDirector
         private double dragStartViewPortY;
         private bool mouseOnPlotArea = false;
         private int minUpdateInterval = 20;
-        private String noPublicRef_dynamicLayerEvent = null;
-        private bool noPublicRef_needUpdateChart = false;
-        private bool noPublicRef_needUpdateImageMap = false;
-        private bool noPublicRef_intervalPassed = false;
-        private long noPublicRef_lastViewPortEventTime = 0;
+        private String dynamicLayerEventId = null;
+        private bool needUpdateChartWhenViewportReady = false;
+        private bool needUpdateImageMapWhenViewportReady = false;
+        private bool viewportUpdatePending = false;
+        private long lastUpdateTime = 0;
         private bool inViewPortChangedEvent = false;
 
         //
@@ -1337,8 +1337,8 @@ namespace ChartDirector
             set
             {
                 selectionBorderWidth = value;
-                if (noPublicRef_selectBoxCtl != null)
-                    noPublicRef_selectBoxCtl.StrokeThickness = selectionBorderWidth;
+                if (selectBoxCtl != null)
+                    selectBoxCtl.StrokeThickness = selectionBorderWidth;
             }
         }
 
@@ -1355,8 +1355,8 @@ namespace ChartDirector
             set
             {
                 selectionBorderColor = value;
-                if (noPublicRef_selectBoxCtl != null)
-                    noPublicRef_selectBoxCtl.Stroke = new SolidColorBrush(selectionBorderColor);
+                if (selectBoxCtl != null)
+                    selectBoxCtl.Stroke = new SolidColorBrush(selectionBorderColor);
             }
         }
 
@@ -1383,8 +1383,8 @@ namespace ChartDirector
         private void updateSelectionRect(MouseEventArgs e, double x, double y, double w, double h)
         {
             // The rectangle is created lazily on first use and reused afterwards.
-            if (noPublicRef_selectBoxCtl == null)
-                Children.Add(noPublicRef_selectBoxCtl = new Rectangle());
+            if (selectBoxCtl == null)
+                Children.Add(selectBoxCtl = new Rectangle());
 
             if (SelectionChanged != null)
             {
@@ -1405,13 +1405,13 @@ namespace ChartDirector
             //
             // Draw the selection rectangle
             //
-            noPublicRef_selectBoxCtl.StrokeThickness = selectionBorderWidth;
-            noPublicRef_selectBoxCtl.Stroke = new SolidColorBrush(selectionBorderColor);
-            noPublicRef_selectBoxCtl.Width = w;
-            noPublicRef_selectBoxCtl.Height = h;
-            Canvas.SetLeft(noPublicRef_selectBoxCtl, x);
-            Canvas.SetTop(noPublicRef_selectBoxCtl, y);
-            noPublicRef_selectBoxCtl.Visibility = Visibility.Visible;
+            selectBoxCtl.StrokeThickness = selectionBorderWidth;
+            selectBoxCtl.Stroke = new SolidColorBrush(selectionBorderColor);
+            selectBoxCtl.Width = w;
+            selectBoxCtl.Height = h;
+            Canvas.SetLeft(selectBoxCtl, x);
+            Canvas.SetTop(selectBoxCtl, y);
+            selectBoxCtl.Visibility = Visibility.Visible;
         }
 
         //
@@ -1421,12 +1421,12 @@ namespace ChartDirector
         {
             // A hidden event (visible false, 0, 0, 1, 1) is raised only when a visible box is
             // actually being hidden, so handlers do not see repeated hide notifications.
-            if ((SelectionChanged != null) && (!visible) && (noPublicRef_selectBoxCtl != null) &&
-                (noPublicRef_selectBoxCtl.Visibility == Visibility.Visible))
+            if ((SelectionChanged != null) && (!visible) && (selectBoxCtl != null) &&
+                (selectBoxCtl.Visibility == Visibility.Visible))
                 OnSelectionChanged(new WPFSelectionEventArgs(e, false, 0, 0, 1, 1));
 
-            if (noPublicRef_selectBoxCtl != null)
-                noPublicRef_selectBoxCtl.Visibility = visible ? Visibility.Visible : Visibility.Hidden;
+            if (selectBoxCtl != null)
+                selectBoxCtl.Visibility = visible ? Visibility.Visible : Visibility.Hidden;
         }
 
         //
@@ -1625,9 +1625,9 @@ namespace ChartDirector
         {
             // Event IDs are compared case-insensitively. "now" removes the layer immediately, and
             // any other ID waits until OnDynamicLayer receives that event.
-            noPublicRef_dynamicLayerEvent = (eventId == null) ? eventId : eventId.ToLower();
-            if (noPublicRef_dynamicLayerEvent == "now")
-                OnDynamicLayer(noPublicRef_dynamicLayerEvent);
+            dynamicLayerEventId = (eventId == null) ? eventId : eventId.ToLower();
+            if (dynamicLayerEventId == "now")
+                OnDynamicLayer(dynamicLayerEventId);
         }
 
         private void OnDynamicLayer(String eventId)
@@ -1635,11 +1635,11 @@ namespace ChartDirector
             eventId = (eventId == null) ? eventId : eventId.ToLower();
             // Only the event that was registered removes the layer, and the registration is then
             // cleared so it fires only once.
-            if ((eventId != null) && (eventId.Equals(noPublicRef_dynamicLayerEvent)))
+            if ((eventId != null) && (eventId.Equals(dynamicLayerEventId)))
             {
                 if (Chart != null)
                     Chart.removeDynamicLayer();
-                noPublicRef_dynamicLayerEvent = null;
+                dynamicLayerEventId = null;
                 updateDisplay();
             }
         }
@@ -2302,16 +2302,16 @@ namespace ChartDirector
         //
         private void updateChart(object sender, EventArgs args)
         {
-            // The timer is one-shot per interval. Clearing intervalPassed lets the pending request
-            // below run immediately instead of being throttled again.
+            // The timer is one-shot per interval. Clearing viewportUpdatePending lets the pending
+            // request below run immediately instead of being throttled again.
             updateTimer.IsEnabled = false;
             // This marks that no throttle interval is running, so the updateViewPort call below
             // raises its event at once.
-            noPublicRef_intervalPassed = false;
+            viewportUpdatePending = false;
             // A request deferred by the throttle is raised now with the flags accumulated since
             // the last event.
-            if (noPublicRef_needUpdateChart || noPublicRef_needUpdateImageMap)
-                updateViewPort(noPublicRef_needUpdateChart, noPublicRef_needUpdateImageMap);
+            if (needUpdateChartWhenViewportReady || needUpdateImageMapWhenViewportReady)
+                updateViewPort(needUpdateChartWhenViewportReady, needUpdateImageMapWhenViewportReady);
             else if (chartIsUpdating)
                 ApplyChartUpdate();
         }
@@ -2348,22 +2348,22 @@ namespace ChartDirector
             {
                 // The flags are OR-ed, so a deferred "chart needed" or "image map needed" request
                 // survives later requests that do not need it.
-                noPublicRef_needUpdateChart |= needUpdateChart;
-                noPublicRef_needUpdateImageMap |= needUpdateImageMap;
+                needUpdateChartWhenViewportReady |= needUpdateChart;
+                needUpdateImageMapWhenViewportReady |= needUpdateImageMap;
 
                 //
                 // If the update interval has not yet passed, the timer will raise the event later.
                 //
-                if (noPublicRef_intervalPassed)
+                if (viewportUpdatePending)
                 {
                     // Throttling: within one UpdateInterval of the last raised event, the request
                     // is only accumulated in the flags above and the pending timer raises it
                     // later. Example: with 20 ms, a request 5 ms after the last event returns here
                     // and updateChart raises it about 15 ms later.
-                    if ((DateTime.Now.Ticks - noPublicRef_lastViewPortEventTime) < updateTimer.Interval.Ticks)
+                    if ((DateTime.Now.Ticks - lastUpdateTime) < updateTimer.Interval.Ticks)
                         return;
                     updateTimer.IsEnabled = false;
-                    noPublicRef_intervalPassed = false;
+                    viewportUpdatePending = false;
                 }
 
                 // When this runs during a mouse move while a chart update is in progress, a full
@@ -2378,14 +2378,14 @@ namespace ChartDirector
                 // The view port is clamped into its valid range before handlers read it, so
                 // ViewPortChanged never sees out-of-range values.
                 validateViewPort();
-                OnViewPortChanged(new WPFViewPortEventArgs(noPublicRef_needUpdateChart, noPublicRef_needUpdateImageMap));
+                OnViewPortChanged(new WPFViewPortEventArgs(needUpdateChartWhenViewportReady, needUpdateImageMapWhenViewportReady));
                 inViewPortChangedEvent = false;
 
                 //
                 // The event have been handled, so reset the trigger flags.
                 //
-                noPublicRef_needUpdateChart = false;
-                noPublicRef_needUpdateImageMap = false;
+                needUpdateChartWhenViewportReady = false;
+                needUpdateImageMapWhenViewportReady = false;
 
                 //
                 // Initialize the update timer.
@@ -2397,8 +2397,8 @@ namespace ChartDirector
                     //
                     updateTimer.Interval = new TimeSpan(minUpdateInterval * 10000);
                     updateTimer.IsEnabled = true;
-                    noPublicRef_intervalPassed = true;
-                    noPublicRef_lastViewPortEventTime = DateTime.Now.Ticks;
+                    viewportUpdatePending = true;
+                    lastUpdateTime = DateTime.Now.Ticks;
                 }
             }
         }
