@@ -92,8 +92,8 @@ namespace ChartDirector
         public bool inPlotArea(double x, double y)
         {
             // The edges of the plot area count as inside.
-            return ChartMath.inRange((double)m_plotAreaLeft, x, (double)(m_plotAreaLeft + m_plotAreaWidth)) &&
-                ChartMath.inRange((double)m_plotAreaTop, y, (double)(m_plotAreaTop + m_plotAreaHeight));
+            return ChartMath.inRange(m_plotAreaLeft, x, m_plotAreaLeft + m_plotAreaWidth) &&
+                ChartMath.inRange(m_plotAreaTop, y, m_plotAreaTop + m_plotAreaHeight);
         }
 
         //

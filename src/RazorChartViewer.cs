@@ -710,7 +710,7 @@ public class RazorChartViewer
     private string encodeJsAttributes() {
         // ResetKey is stored as null, and EncodeJsAttrs drops null values, so any incoming reset
         // flag is not sent back.
-        SetString(ResetKey, (string)null);
+        SetString(ResetKey, null);
 
         // Store chart metrics into the viewer state
         if (m_imageBean != null) {

@@ -881,8 +881,8 @@ namespace ChartDirector
 			new Transform3(transform).invert().transform(eye);
 			m_eyeX = eye.x + base.m_boxWidth / 2.0;
 			m_eyeZ = eye.z + base.m_boxDepth / 2.0;
-			double eyeX = ChartMath.clamp(0.0, m_eyeX, (double)base.m_boxWidth);
-			double eyeZ = ChartMath.clamp(0.0, m_eyeZ, (double)base.m_boxDepth);
+			double eyeX = ChartMath.clamp(0.0, m_eyeX, base.m_boxWidth);
+			double eyeZ = ChartMath.clamp(0.0, m_eyeZ, base.m_boxDepth);
 			int xOffset = nearestOffset(m_cachedContentSurface, eyeX);
 			int yOffset = nearestOffset(m_cachedSurfaceCoor, eyeZ);
 			m_valuesAtPixel = new long[cellsX * cellsY];
@@ -1610,8 +1610,8 @@ namespace ChartDirector
 				}
 
 				stop--;
-				double segStart = Math.Max((double) start, x0);
-				double segEnd = Math.Min((double) stop, x1);
+				double segStart = Math.Max(start, x0);
+				double segEnd = Math.Min(stop, x1);
 				if (segStart <= segEnd){
 					double segY0 = (segStart == x0) ? y0 : (intercept + slope * segStart);
 					double segY1 = (segEnd == x1) ? y1 : (intercept + slope * segEnd);
@@ -1879,7 +1879,7 @@ namespace ChartDirector
 				object[] ticks = axis.getTicks();
 				double[] tickValues = (double[]) ticks[0];
 				bool[] isMinor = (bool[]) ticks[1];
-				if (ChartMath.isEmpty((Array)tickValues))
+				if (ChartMath.isEmpty(tickValues))
 					return;
 
 				double maxLevel = Math.Max(tickValues[0], tickValues[tickValues.Length - 1]);

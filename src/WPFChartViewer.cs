@@ -1111,7 +1111,7 @@ namespace ChartDirector
         //
         // The cursor that appears when the mouse can click to zoom in.
         //
-        [Category("Zoom and Scroll"), DefaultValue((string)null), Description("The cursor that appears when the mouse can click to zoom in.")]
+        [Category("Zoom and Scroll"), DefaultValue(null), Description("The cursor that appears when the mouse can click to zoom in.")]
         public Cursor ZoomInCursor
         {
             get
@@ -1127,7 +1127,7 @@ namespace ChartDirector
         //
         // The cursor that appears when the mouse can click to zoom out.
         //
-        [Category("Zoom and Scroll"), DefaultValue((string)null), Description("The cursor that appears when the mouse can click to zoom out.")]
+        [Category("Zoom and Scroll"), DefaultValue(null), Description("The cursor that appears when the mouse can click to zoom out.")]
         public Cursor ZoomOutCursor
         {
             get
@@ -1143,7 +1143,7 @@ namespace ChartDirector
         //
         // The cursor that appears when the zoom in/out limit has been reached.
         //
-        [Category("Zoom and Scroll"), DefaultValue((string)null), Description("The cursor that appears when the mouse is in zoom in/out mode, but the zoom in/out limit has been reached.")]
+        [Category("Zoom and Scroll"), DefaultValue(null), Description("The cursor that appears when the mouse is in zoom in/out mode, but the zoom in/out limit has been reached.")]
         public Cursor NoZoomCursor
         {
             get
@@ -1159,7 +1159,7 @@ namespace ChartDirector
         //
         // The cursor that appears when the mouse can drag to scroll.
         //
-        [Category("Zoom and Scroll"), DefaultValue((string)null), Description("The cursor that appears when the mouse can drag to scroll.")]
+        [Category("Zoom and Scroll"), DefaultValue(null), Description("The cursor that appears when the mouse can drag to scroll.")]
         public Cursor ScrollCursor
         {
             get
@@ -2066,7 +2066,7 @@ namespace ChartDirector
             if (ZoomXYRatio > 0) {
                 // Fixed aspect ratio. Round the selection rectangle size such that it has correct aspect
                 // ratio and is a little big larger than the actual selection area.   
-                double ratio = (double)PlotAreaWidth / (double)PlotAreaHeight;
+                double ratio = (double)PlotAreaWidth / PlotAreaHeight;
                 // The sign says whether the dragged box is too narrow (-1) or too flat (1) for the
                 // plot area's aspect ratio. Only the short side is enlarged, so the box always
                 // grows to contain the drag. Example: a 400x200 plot area (ratio 2) and a 100x30
@@ -2592,7 +2592,7 @@ namespace ChartDirector
                 tt.IsOpen = false;
                 // Milliseconds are converted to 100 ns ticks. A delay of 0 still goes through the
                 // timer, so the tip opens on the next tick.
-                this.timer.Interval = new TimeSpan((long)(num * 10000L));
+                this.timer.Interval = new TimeSpan(num * 10000L);
                 this.timer.Start();
             }
 
@@ -2630,7 +2630,7 @@ namespace ChartDirector
                     currentTip.VerticalOffset = ToolTipService.GetVerticalOffset(this.element);
                     // After opening, the same timer closes the tip once the service's show
                     // duration has elapsed.
-                    this.timer.Interval = new TimeSpan((long)(ToolTipService.GetShowDuration(this.element) * 10000L));
+                    this.timer.Interval = new TimeSpan(ToolTipService.GetShowDuration(this.element) * 10000L);
                     this.timer.Start();
                     currentTip.IsOpen = true;
                 }

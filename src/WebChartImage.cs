@@ -863,7 +863,7 @@ namespace ChartDirector {
         /// </summary>
         public void StreamChart()
         {
-            StreamChart((string)null, false);
+            StreamChart(null, false);
         }
 
         /// <summary>
@@ -1008,7 +1008,7 @@ namespace ChartDirector {
         /// </summary>
         public void PartialUpdateChart()
         {
-            PartialUpdateChart((string)null, 0);
+            PartialUpdateChart(null, 0);
         }
 
         /// <summary>
@@ -1209,7 +1209,7 @@ namespace ChartDirector {
                 // The test compares the length with i - 2, so it is always true for a found '*'; a
                 // value of "k**" still gives an empty string because Substring at the end of the
                 // string returns "".
-                decodedValue = (v.Length > i - 2) ? (object)v.Substring(i + 2) : "";
+                decodedValue = (v.Length > i - 2) ? v.Substring(i + 2) : "";
             } else
                 decodedValue = ChartMath.parseNumber(v.Substring(i + 1));
             return v.Substring(0, i);

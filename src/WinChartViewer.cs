@@ -612,7 +612,7 @@ namespace ChartDirector
                 }
                 finally
                 {
-                    if (b != null) ((IDisposable)b).Dispose();
+                    if (b != null) b.Dispose();
                 }
             }
             return cursorAdjustments[c];

@@ -441,7 +441,7 @@ namespace ChartDirector {
                     selY2 = isVerticalZoomAllowed ? ChartMath.clamp(topBound, selY2, bottomBound) : imgY2;
 
                     d.rect(selX1, selY1, selX2, selY2, ChartDirector.Chart.CColor(selectionBorderColor),
-                        unchecked((int)0xff000000), ChartDirector.Chart.flatBorder(selectionBorderWidth));
+                        ChartDirector.Chart.Transparent, ChartDirector.Chart.flatBorder(selectionBorderWidth));
                 }
             }
 
@@ -467,7 +467,7 @@ namespace ChartDirector {
                 unchecked((int)0xb0000001), imgX1, imgY1, imgX2, imgY1, imgX2, imgY2, imgX1, imgY2
             };
 
-            d.polyShape(points, unchecked((int)0xff000000), externalFillColor);
+            d.polyShape(points, ChartDirector.Chart.Transparent, externalFillColor);
             // The view port rectangle is drawn after the external shape so that its border and
             // fill lie on top.
             d.rect(imgX1, imgY1, imgX2, imgY2, ChartDirector.Chart.CColor(viewPortBorderColor),
@@ -1078,7 +1078,7 @@ namespace ChartDirector {
             // vertex. The margin is added on the side away from the arm, so the hit area extends
             // slightly outside the corner.
             return ChartMath.inRange(lineX - margin, x, lineX + margin)
-                && ChartMath.inRange(lineY - margin * ChartMath.sign((double)lineUp),
+                && ChartMath.inRange(lineY - margin * ChartMath.sign(lineUp),
                 y, lineY + lineUp);
         }
 
@@ -1094,8 +1094,8 @@ namespace ChartDirector {
             else {
                 // The arms point toward the opposite corner, so they lie along the two borders
                 // that meet at this vertex.
-                int curveAdjX = cornerWidth * ChartMath.sign((double)(x2 - vertexX));
-                int curveAdjY = cornerWidth * ChartMath.sign((double)(y2 - vertexY));
+                int curveAdjX = cornerWidth * ChartMath.sign(x2 - vertexX);
+                int curveAdjY = cornerWidth * ChartMath.sign(y2 - vertexY);
                 if (eval2(x, y, vertexX, vertexY, curveAdjY, curveRadius) || eval2(y, x, vertexY, vertexX, curveAdjX, curveRadius))
                     return dist2(x, y, vertexX, vertexY, vertexX, vertexY);
                 else
