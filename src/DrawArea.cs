@@ -162,7 +162,7 @@ namespace ChartDirector
         public int adjustBrightness(int color, double factor)
         {
             if (!isBrush(color))
-                return scaleBrightness(getARGBColor(color), (int)ChartMath.round(factor * 1024));
+                return scaleBrightness(getARGBColor(color), ChartMath.roundToInt(factor * 1024));
             if (m_adjustedBrush == 0)
                 m_adjustedBrush = add(null);
             else if (color == m_adjustedBrush)
